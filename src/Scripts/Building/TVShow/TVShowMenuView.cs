@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Belvovia
+{
+    public class TVShowMenuView : MonoBehaviour
+    {
+        void Start()
+        {
+        }
+
+        public void Open()
+        {
+            gameObject.SetActive(true);
+        }
+
+        public void Close()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}

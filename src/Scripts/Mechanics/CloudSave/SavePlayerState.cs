@@ -1,0 +1,42 @@
+using Belvovia.Database;
+using Belvovia.Mechanics;
+using System;
+using UniRx;
+using UnityEngine;
+
+namespace Belvovia
+{
+    public class PlayerStateData
+    {
+
+    }
+
+    public class StateDataBase
+    {
+        protected string Key { get; }
+
+        public void Save()
+        {
+            Persistence.SaveToString(JsonUtility.ToJson(this), Key);
+        }
+
+        public void Load()
+        {
+            JsonUtility.FromJson<StateDataBase>(Persistence.LoadFromString<string>(Key));
+        }
+    }
+
+    [Serializable]
+    public class StudioStateData
+    {
+        public FloatReactiveProperty coinDelta;
+        public FloatReactiveProperty durationProgress;
+        public FloatReactiveProperty durationTime;
+        public DoubleReactiveProperty incomeByDirector;
+        public IntReactiveProperty status;
+        public IntReactiveProperty[] featuring;
+        public StringReactiveProperty genre;
+        public BoolReactiveProperty unlockStudio;
+        public DateTime finishMovieDuration;
+    }
+}

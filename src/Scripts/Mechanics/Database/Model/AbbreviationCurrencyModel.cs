@@ -1,0 +1,11 @@
+using System;
+
+namespace Belvovia
+{
+    [System.Serializable]
+    public class AbbreviationCurrencyModel
+    {
+        public string G2U_ID;
+        public string[] AbbrType;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Belvovia
+{
+    [System.Serializable]
+    public class BalancingVerModel
+    {
+        public string balancingVersion;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Belvovia {
+	public class CVNotifView : MonoBehaviour {
+        public void Open()
+        {
+            gameObject.SetActive(true);
+        }
+        public void Close()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}
