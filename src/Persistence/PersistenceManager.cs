@@ -148,7 +148,7 @@ namespace Belvovia
 			return ES2.Exists(fileName);
 		}
 
-		public void UploadUserData(Action callback)
+		public void UploadUserData(Action callback = null)
 	    {
 	        // Set to latest version during upload
 	        AddUserData(AppVersion.VER, VER_APPEND);
@@ -162,7 +162,7 @@ namespace Belvovia
 			});
 		}
 
-		public void DownloadUserData(Action callback)
+		public void DownloadUserData(Action callback = null)
 		{
 			MonoBehaviourSingleton<GameServiceManager>.Instance.DownloadUserData("SaveData", (userDataJson, error) => {
 				if (error == null)

@@ -215,8 +215,7 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb && !mb.m_destroyed)
             {
-                if (Live(mb)) Sleep(mb);
-                StopCoroutines(mb);
+                Sleep(mb);
                 if (mb.awoken) Call(mb, Msgs(mb).OnDestroy);
                 RemoveRef(behaviours, mb);
             }
@@ -326,7 +325,7 @@ namespace UnityEngine
         internal static void AddTimer(Object owner, string tag, float delay, Action act) =>
             timers.Add(new Timer { owner = owner, tag = tag, due = now + delay, act = act });
         internal static void CancelTimers(Object owner, string tag) =>
-            timers.RemoveAll(t => ReferenceEquals(t.owner, owner) && (tag == null || t.tag == tag));
+            timers.RemoveAll(t => ReferenceEquals(t.owner, owner) && t.tag == tag);
 
         // Sends a parameterless message by name to the first GameObject, from go upwards, that has a receiver.
         internal static void SendUpwards(GameObject go, string method)
@@ -467,7 +466,7 @@ namespace UnityEngine
         }
 
         // ---- Instantiate ------------------------------------------------------------------------------------------------
-        internal static T Instantiate<T>(T original, Transform parent, bool worldStays) where T : Object
+        internal static T Instantiate<T>(T original) where T : Object
         {
             var src = original as GameObject ?? (original as Component)?.m_gameObject;
             if (src is null)
@@ -490,7 +489,6 @@ namespace UnityEngine
                 foreach (var kv in map) if (kv.Key is Component c) CopyFields(c, kv.Value, map, 0);
             }
             finally { collecting = outer; assetDepth = saved; }
-            if (parent is not null) clone.transform.SetParent(parent, worldStays);
             if (outer == null) WakeAll(list);
             return (T)map[original];
         }

@@ -29,8 +29,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) => Engine.DontDestroyOnLoad(target);
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Engine.FindObjectOfType(type);
-        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object => Engine.Instantiate(original, parent, worldPositionStays);
+        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original);
     }
 
     public sealed class GameObject : Object

@@ -61,7 +61,7 @@ namespace Belvovia
             return time;
         }
 
-        public static string ToDayTime(float seconds, bool displaySec, bool dynamic = false)
+        public static string ToDayTime(float seconds, bool displaySec = true, bool dynamic = false)
         {
             string time = string.Empty;
             string months = string.Empty;
@@ -140,7 +140,7 @@ namespace Belvovia
         /// </summary>
         /// <returns>The abbreviation.</returns>
         /// <param name="numbers">Numbers.</param>
-        public static string ToAbbreviation(double numbers, bool test = false)
+        public static string ToAbbreviation(this double numbers, bool test = false)
         {
             double mathNum;
 
@@ -392,7 +392,7 @@ namespace Belvovia
             return GameObject.Instantiate(Resources.Load<StudioEffect>("Effect/Studio/studioEffect"));
         }
 
-        public static T ObjectConversion<T>(object ConvertFrom)
+        public static T ObjectConversion<T>(this object ConvertFrom)
         {
 
 

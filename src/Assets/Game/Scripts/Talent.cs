@@ -197,14 +197,14 @@ namespace Belvovia
                     LoadTalent();
                 }
 
-                status.Where(stat => stat == TalentStatus.EVOLVING).Subscribe(stat =>
+                this.status.Where(stat => stat == TalentStatus.EVOLVING).Subscribe(stat =>
                 {
                     TimeManager.PauseEvent += PauseMovieDuration;
                     TimeManager.unPauseEvent += UnPauseMovieDuration;
                     TimeManager.onTickE += Progressing;
                     TapAnywherePresenter.onTapE += tapProgressing;
                 }).AddTo(disposablesLevel);
-                status.Where(stat => stat != TalentStatus.EVOLVING).Subscribe(stat =>
+                this.status.Where(stat => stat != TalentStatus.EVOLVING).Subscribe(stat =>
                 {
                     TimeManager.PauseEvent -= PauseMovieDuration;
                     TimeManager.unPauseEvent -= UnPauseMovieDuration;

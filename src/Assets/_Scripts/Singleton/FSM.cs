@@ -80,7 +80,7 @@ namespace Belvovia {
             stateResearchFactoryProfile = ResearchProfilePresenter.Instance;
 
             statePopUpLaunching = LaunchingPresenter.Instance;
-            statePopUpEvolve = EvolvePresenter.Instance;
+            statePopUpEvolve = PopUp.EvolvePresenter.Instance;
             statePopUpBuyConfirmation = BuyConfirmationPresenter.Instance;
             statePopUpLeave = LeavePresenter.Instance;
             statePopUpWatchAds = WatchAdsPresenter.Instance;

@@ -1,4 +1,4 @@
-using Belvovia.Database;
+using static Belvovia.Database;
 using Belvovia.Mechanics;
 using System;
 using UniRx;

@@ -11,7 +11,7 @@ namespace Belvovia
     {
         public EvolveTutorialView view;
         [HideInInspector]
-        public EvolveView evolveView;
+        public PopUp.EvolveView evolveView;
         public PageSelectionView pageSelectionTutorial;
         public PageSelectionView realPageSelection;
 
@@ -96,7 +96,7 @@ namespace Belvovia
 
         public void InitStart(Action callback)
         {
-            evolveView =  EvolvePresenter.Instance.view;
+            evolveView =  PopUp.EvolvePresenter.Instance.view;
 
             disposableCheck.Clear();
             if (!Persistence.Exists(startTutorialKey))

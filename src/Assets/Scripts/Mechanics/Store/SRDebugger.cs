@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using SRDebugger;
 using Belvovia;
-using Belvovia.Database;
+using static Belvovia.Database;
 using Belvovia.PopUp;
 using UniRx;
 

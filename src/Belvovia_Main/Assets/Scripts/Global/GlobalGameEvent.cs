@@ -24,7 +24,7 @@ namespace Belvovia
         /*--------------------------------------------------------------------------------------------------------*/
         public delegate void OnSendDesignTutorialHandler(ProgressionEvent id, bool finish);
         public static event OnSendDesignTutorialHandler onSendDesignTutorialE;
-        public static void OnSendDesignTutorial(ProgressionEvent id, bool finish) { if (onSendDesignTutorialE != null) onSendDesignTutorialE(id, finish); }
+        public static void OnSendDesignTutorial(ProgressionEvent id, bool finish = false) { if (onSendDesignTutorialE != null) onSendDesignTutorialE(id, finish); }
 
         public delegate void OnSendDesignButtonhandler(ButtonEvent id);
         public static event OnSendDesignButtonhandler onSendDesignButtonE;

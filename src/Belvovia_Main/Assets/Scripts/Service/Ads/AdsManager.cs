@@ -39,7 +39,7 @@ namespace Belvovia.Ads
             return SSAgent.Instance.isVideoAdsAvailable(id.ToString());
         }
 
-        public void showVideoAds(System.Action callback, AdsType id, bool skip)
+        public void showVideoAds(System.Action callback, AdsType id, bool skip = false)
         {
             currentType = id;
             if (callback != null)

@@ -224,7 +224,7 @@ namespace Belvovia
 
         }
 
-        public double GetWorthCoin(float second)
+        public double GetWorthCoin(double second)
         {
             double worthCoin = 0;
             double amountCoin = 0;
@@ -236,7 +236,7 @@ namespace Belvovia
             //show
             for (int i = 0; i < showOn.Count; i++)
             {
-                if (showOn[i].status.Value == StudioStatus.ON)
+                if (showOn[i].status.Value == ShowStatus.UNLOCKED)
                 {
                     double v = showOn[i].model.baseYieldPerSec * showOn[i].level.Value;
                     for (int j = 0; j < PerkPersistence.SavedPerk.Count; j++)
@@ -291,7 +291,7 @@ namespace Belvovia
             //Belvovia-generate coin test
             for (int i = 0; i < talentOn.Count; i++)
             {
-                if (talentOn[i].status.Value != StudioStatus.ON)
+                if (talentOn[i].status.Value != TalentStatus.EMPTY)
                 {
                     double v = Database.TVShow[0].baseYieldPerSec + (i * (Database.TVShow[0].baseYieldPerSec / 2));
                     v *= talentOn[i].level.Value * Database.EvoTier[talentOn[i].tier.Value].tierMultiplier;
