@@ -42,7 +42,8 @@ namespace DG.Tweening
                 int done = t.Loops();
                 t.elapsed += Time.deltaTime;
                 if (t.loops > 0 && t.elapsed > t.FullDuration - Eps) t.elapsed = t.FullDuration;
-                t.Evaluate(t.elapsed);
+                try { t.Evaluate(t.elapsed); }
+                catch (Exception) { t.Stop(false); continue; } // safe mode: a tween whose target is missing is killed
                 int now = t.duration > 0 ? t.Loops() : t.loops;
                 if (t.loops > 0) now = Math.Min(now, t.loops);
                 for (; done < now && !t.killed; done++) Call(t.onStepComplete);

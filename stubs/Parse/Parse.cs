@@ -80,7 +80,7 @@ namespace Parse
         public static ParseConfig CurrentConfig { get; private set; } = new ParseConfig(new Dictionary<string, object>());
 
         public static Task<ParseConfig> GetAsync() =>
-            ParseServer.Run(() => CurrentConfig = new ParseConfig((IDictionary<string, object>)ParseServer.ToNet(ParseServer.Read("config"))));
+            ParseServer.Run(() => CurrentConfig = new ParseConfig((IDictionary<string, object>)ParseServer.ToNet(ParseServer.Config())));
 
         // A key the config lacks throws KeyNotFoundException, as in the SDK.
         public T Get<T>(string key) { return ParseServer.Convert<T>(properties[key]); }

@@ -1,6 +1,7 @@
 // Stand-in for the Parse server behind the Parse SDK: an in-process server keeping its classes (_User, _Session),
 // config and cloud functions as JSON files in a folder: env PARSE_SERVER_DIR, else <data folder>/parse-server.
-// Files: _User.json and _Session.json ({objectId or token: record}), config.json ({key: value}, read by ParseConfig).
+// Files: _User.json and _Session.json ({objectId or token: record}), config.json ({key: value}, read by ParseConfig;
+// seeded on first use with the game's RemoteConfig: this build's version as the live one, so no forced update).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,6 +31,13 @@ namespace Parse
         {
             var path = Path.Combine(Dir, file + ".json");
             return File.Exists(path) ? ParseJson(File.ReadAllText(path)) : new JObject();
+        }
+
+        internal static JObject Config()
+        {
+            if (!File.Exists(Path.Combine(Dir, "config.json")))
+                Write("config", new JObject { ["RemoteConfig"] = new JObject { ["configID"] = "local", ["liveAppVer"] = Application.version }.ToString(Formatting.None) });
+            return Read("config");
         }
 
         internal static void Write(string file, JObject content)

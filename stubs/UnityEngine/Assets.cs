@@ -142,7 +142,7 @@ namespace UnityEngine
             if (o == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
             {
                 Engine.assetDepth++;
-                try { o = new GameObject(name); } finally { Engine.assetDepth--; }
+                try { o = new GameObject(name); Engine.BuildPrefab(path, (GameObject)o); } finally { Engine.assetDepth--; }
                 cache[path] = o;
                 return type == typeof(GameObject) ? o : AddTo((GameObject)o, type);
             }

@@ -434,7 +434,7 @@ namespace UnityEngine
                 FillFields(o, owner, chain, depth + 1);
                 return o;
             }
-            if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract) return null;
+            if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || unset.Contains(t)) return null;
             if (typeof(Component).IsAssignableFrom(t))
             {
                 if (t.Assembly != stubs)
@@ -463,6 +463,28 @@ namespace UnityEngine
                 return go;
             }
             finally { if (asset) assetDepth--; }
+        }
+
+        // ---- what player/ tells about its scenes' and prefabs' content (stand-in only) ----------------------------------
+        static readonly HashSet<Type> unset = new HashSet<Type>();
+        static readonly List<(string prefix, Action<GameObject> build)> prefabs = new List<(string, Action<GameObject>)>();
+
+        // Component types the game sets at run time: scenes and prefabs leave references of these types empty (None).
+        public static void LeaveUnset(params Type[] types) => unset.UnionWith(types);
+
+        // What the placeholder prefabs under a Resources path carry (components, children), built when first loaded.
+        public static void RegisterPrefab(string pathPrefix, Action<GameObject> build) => prefabs.Add((pathPrefix, build));
+
+        internal static void BuildPrefab(string path, GameObject go)
+        {
+            foreach (var (prefix, build) in prefabs) if (path.StartsWith(prefix)) build(go);
+            FillTree(go);
+        }
+
+        static void FillTree(GameObject go)
+        {
+            foreach (var c in go.components.ToArray()) Fill(c);
+            foreach (var ch in go.transform.children.ToArray()) FillTree(ch.gameObject);
         }
 
         // ---- Instantiate ------------------------------------------------------------------------------------------------

@@ -62,8 +62,11 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
+        public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
-        public bool isOn { get { return m_IsOn; } set { m_IsOn = value; } }
+        readonly ToggleEvent m_OnValueChanged = new ToggleEvent();
+        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } }
+        public bool isOn { get { return m_IsOn; } set { if (m_IsOn == value) return; m_IsOn = value; m_OnValueChanged.Invoke(value); } }
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
     }
 
@@ -72,23 +75,36 @@ namespace UnityEngine.UI
         public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
+        [SerializeField] Text m_TextComponent;
         readonly OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         readonly SubmitEvent m_OnEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
+        // The Text that shows what is typed (scenes point game code at it).
+        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
         public string text
         {
             get { return m_Text; }
-            set { value = value ?? ""; if (m_Text == value) return; m_Text = value; m_OnValueChanged.Invoke(value); }
+            set
+            {
+                value = value ?? "";
+                if (m_Text == value) return;
+                m_Text = value;
+                if (m_TextComponent) m_TextComponent.text = value;
+                m_OnValueChanged.Invoke(value);
+            }
         }
     }
 
-    public class Dropdown : Selectable
+    // A tap opens the list, as Unity's does: a child "Dropdown List" with a Toggle "Item i: text" per option (the chosen
+    // one on); tapping an item chooses it and closes the list.
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         public class OptionData { public OptionData(string text) { this.text = text; } public string text { get; set; } }
         public class DropdownEvent : UnityEvent<int> { }
         [SerializeField] int m_Value;
         List<OptionData> m_Options = new List<OptionData>();
+        GameObject m_List;
         readonly DropdownEvent m_OnValueChanged = new DropdownEvent();
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } }
@@ -99,6 +115,20 @@ namespace UnityEngine.UI
         }
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); }
         public void AddOptions(List<string> options) { foreach (var o in options) m_Options.Add(new OptionData(o)); }
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || m_List) return;
+            var list = m_List = new GameObject("Dropdown List");
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text).AddComponent<Toggle>();
+                item.transform.SetParent(list.transform, false);
+                item.isOn = i == m_Value;
+                item.onValueChanged.AddListener(on => { value = index; Destroy(list); });
+            }
+        }
     }
 
     public class ScrollRect : UIBehaviour

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.WWW: a real HTTP GET (or POST of bytes) through HttpClient; a coroutine polls isDone
-// or yields the WWW itself.
+// or yields the WWW itself. The frames run on simulated time, so the request is answered within the frame that makes it.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -39,7 +39,7 @@ namespace UnityEngine
                 }
                 catch (Exception e) { err = e.Message; }
                 done = true;
-            });
+            }).Wait();
         }
 
         public bool isDone { get { return done; } }

@@ -303,7 +303,7 @@ namespace Belvovia {
 		// --parse api
 		private ParseAccountType AccountType{
 			get{
-				var accountType = ParseAccountType.ANONYMOUS;
+				var accountType = ParseAccountType.GOOGLE_PLAY_GAMES;
 				#if UNITY_ANDROID
 				accountType = ParseAccountType.GOOGLE_PLAY_GAMES;
 				#elif UNITY_IOS

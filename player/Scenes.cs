@@ -1,0 +1,337 @@
+// The scene builders: what Unity's scene files would hold (the roots, the fixed arrays, the TextAssets, the buttons
+// and animation events wired in the editor). The order of the roots is the order of their Awake.
+using System;
+using System.Linq;
+using Belvovia;
+using Belvovia.Achievements;
+using Belvovia.Ads;
+using Belvovia.Bonus;
+using Belvovia.CrossPromote;
+using Belvovia.Iap;
+using Belvovia.Menu;
+using Belvovia.PopUp;
+using Belvovia.Story;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            Engine.RegisterScene("SplashScreen", SplashScreen);
+            Engine.RegisterScene("MainGame", MainGame);
+            // The game's run-time objects (made from prefabs and handed around by code): scenes leave such references empty.
+            Engine.LeaveUnset(typeof(CharacterAnimation), typeof(SpotView), typeof(Talent), typeof(Genre), typeof(Show), typeof(Cast),
+                typeof(Store), typeof(IAP), typeof(Achievement), typeof(Studio));
+            // The evolution animation ends with an event that finishes the evolution.
+            Animator.AddClipEvent("evolve", "FinishEvolve");
+            // Character and studio-effect prefabs carry their Spine renderers on the root.
+            Engine.RegisterPrefab("Character/", go =>
+            {
+                go.AddComponent<SkeletonAnimation>();
+                go.AddComponent<MeshRenderer>();
+                go.AddComponent<SkeletonGraphic>();
+            });
+            Engine.RegisterPrefab("Effect/Studio/", go => go.AddComponent<SkeletonAnimation>());
+        }
+
+        static void SplashScreen()
+        {
+            Root<PersistenceManager>();
+            Root<GameServiceManager>();
+            Root<CrossPromoteManager>();
+            Root<PushNotifManager>();
+            var splash = Root<SplashScreenManager>();
+            splash.isDebuggerOn = Program.Debugger;
+            splash.essentials = Child<Essentials>(splash, "Essentials");
+            foreach (var menu in new[] { typeof(SplashMenu), typeof(LoadingMenu), typeof(DebuggerMenu), typeof(ForceUpdateMenu), typeof(DataWipeNotificationMenu), typeof(DebugCloudSaveComparisonMenu) })
+                Child(splash, menu.Name, menu);
+            splash.audioController = new GameObject("AudioController");
+            var story = Root<StoryAnimation>("StoryPanel");
+            story.gameObject.SetActive(false);
+            story.story = story.gameObject;
+            story.animSequence = Children<StoryAnimationView>(story, "Page", 14);
+            story.skipBtn = Child<Button>(story, "skipBtn");
+            story.skipBtn.gameObject.SetActive(false);
+            splash.storyPanel = story.gameObject;
+        }
+
+        static void MainGame()
+        {
+            var database = Root<Database>();
+            foreach (var f in typeof(Database).GetFields().Where(f => f.FieldType == typeof(TextAsset)))
+                f.SetValue(database, Resources.Load<TextAsset>("Database/" + f.Name));
+            var init = Root<InitializeManager>();
+            Type[] services = { typeof(TimeManager), typeof(SoundEffect), typeof(Prize), typeof(AdsManager), typeof(IAPManager), typeof(AnalyticsManager),
+                typeof(AppsflyerManager), typeof(LocalNotifManager), typeof(CloudSavePersistence), typeof(StudioPersistence), typeof(SecretItemPersistence),
+                typeof(BackButton), typeof(ToastPresenter),
+                typeof(CompensationCircleView), typeof(CompensationPopupPresenter), typeof(ErrorPopUpPresenter), typeof(LoadingPopUpPresenter),
+                typeof(MentorExpiryPopUpPresenter), typeof(PrestigeEffect), typeof(TapAnywherePresenter), typeof(SecretItemSidePresenter),
+                typeof(TutorialPresenter), typeof(EnterNameTutorialPresenter), typeof(SkipMovieTutorialPresenter), typeof(SecondSlotTalentTutorialPresenter),
+                typeof(DecorationTutorialPresenter), typeof(StudioNotifPresenter), typeof(TVShowNotifPresenter), typeof(TrophyNotifPresenter),
+                typeof(ResearchNotifPresenter), typeof(CanvasManager), typeof(Trophy),
+                typeof(PlayerPersistencePrestige), typeof(PerkPersistencePrestige), typeof(SelectStudioPresenterPrestige), typeof(SelectGenrePresenterPrestige),
+                typeof(SelectCastPresenterPrestige), typeof(TalentTablePresenterPrestige), typeof(TVShowTablePresenterPrestige), typeof(BuildingPresenterPrestige),
+                typeof(StudioBuildingViewPrestige), typeof(TVShowBuildingViewPrestige) };
+            Type[] awake = { typeof(PlayerPersistence), typeof(FSM), typeof(GenrePersistence), typeof(BuildingSpotManager), typeof(ProfileDetailPresenter),
+                typeof(AchievementPresenter), typeof(PerkPersistence), typeof(TalentTablePresenter), typeof(TalentNotificationPresenter),
+                typeof(TVShowTablePresenter), typeof(MentorPresenter), typeof(SelectCastPresenter), typeof(Booster), typeof(Bundle),
+                typeof(CircleOfflinePresenter), typeof(StoreAdsCircleView), typeof(TapEffectCollection), typeof(TalentLevelUpEffectCollection),
+                typeof(EncyclopediaPanelPresenter), typeof(ProfilePanelPresenter), typeof(SettingPanelPresenter), typeof(Belvovia.EvolvePresenter),
+                typeof(Belvovia.PopUp.EvolvePresenter), typeof(LaunchingPresenter), typeof(TrophyPopUpPresenter), typeof(BundlePopUpPresenter),
+                typeof(ResearchPopUpPresenter), typeof(RebirthPopUpPresenter), typeof(PrestigePopUpPresenter), typeof(PrestigePresenter),
+                typeof(RateUsPresenter), typeof(DirectorPopUpPresenter), typeof(DisbandPopUpPresenter), typeof(LeavePresenter),
+                typeof(ResearchProfilePresenter), typeof(TVShowProfilePresenter) };
+            Type[] start = { typeof(UnlockPersistence), typeof(SelectStudioPresenter), typeof(SelectGenrePresenter), typeof(TrophyTablePresenter),
+                typeof(TopUIPresenter), typeof(TalentPersistence), typeof(PlayerPersistence), typeof(MakingMoviePresenter), typeof(TalentProfilePresenter),
+                typeof(TrophyProfilePresenter), typeof(EncyclopediaCastProfilePresenter), typeof(WatchAdsPresenter), typeof(OfflineCoinPresenter),
+                typeof(MentorClaimPopUpPresenter), typeof(BuyConfirmationPresenter), typeof(ResearchTablePresenter), typeof(StoreTablePresenter),
+                typeof(BonusPresenter), typeof(TapEffectCollection), typeof(PerkPersistence), typeof(TalentTablePresenter), typeof(TVShowTablePresenter),
+                typeof(EncyclopediaPanelPresenter), typeof(AchievementPresenter), typeof(CVNotifPresenter), typeof(EncyclopediaNotifPresenter),
+                typeof(ProfileDetailPresenter), typeof(ProfilePanelPresenter), typeof(StudioPresenter), typeof(TVShowPresenter), typeof(TrophyPresenter),
+                typeof(ResearchPresenter), typeof(AcademyPresenter), typeof(StorePresenter), typeof(PropsPresenter), typeof(BuildingScrollSnap),
+                typeof(BuildingScrollSnapView), typeof(CloseMenuIcon), typeof(MenuScrollSnap), typeof(OpenCloseMenu), typeof(EvolveTutorialPresenter),
+                typeof(UpgradeTalentTutorialPresenter), typeof(FirstMatchingTutorialPresenter), typeof(MakeMovieTutorialPresenter),
+                typeof(TvShowTutorialPresenter), typeof(StoreTutorialPresenter), typeof(ResearchFactoryTutorialPresenter), typeof(ProminenceTutorialPresenter) };
+            foreach (var t in services.Concat(awake).Concat(start).Distinct()) Root(t.Name, t);
+            Root<ScrollRect>("BuildingScrollSnapRect").gameObject.AddComponent<BuildingScrollSnapRect>();
+
+            // The six building pages, in FSM page order, and their page-selection buttons.
+            string[] pages = { "Trophy", "Research", "Academy", "Studio", "Store", "TV Show" };
+            var pageSelection = Root<PageSelectionView>();
+            pageSelection.buttons = pages.Select(n => Child<Button>(pageSelection, n)).ToArray();
+            pageSelection.images = pageSelection.buttons.Select(b => b.image).ToArray();
+            pageSelection.indicator = pageSelection.buttons.Select(b => Child<Image>(b, "indicator").gameObject).ToArray();
+            pageSelection.dots = pageSelection.buttons.Select(b => Child<Image>(b, "dot")).ToArray();
+            Find<TapAnywherePresenter>().building = new BuildingPresenter[] { Find<TrophyPresenter>(), Find<ResearchPresenter>(), Find<AcademyPresenter>(), Find<StudioPresenter>(), Find<StorePresenter>(), Find<TVShowPresenter>() };
+            var props = Find<PropsPresenter>();
+            props.decors = new[] { "Bush Decoration", "Fountain Decoration" }.Select(n => Child<PropsView>(props, n)).ToArray();
+
+            // The studios: three Studio children of SelectStudioPresenter, their item views and effect views.
+            var selectStudio = Find<SelectStudioPresenter>();
+            var studios = Children<Studio>(selectStudio, "Studio", 3);
+            selectStudio.studios = new System.Collections.Generic.List<Studio>(); // [HideInInspector], yet serialized: an empty list
+            selectStudio.view = Child<SelectStudioView>(selectStudio, "view");
+            selectStudio.view.itemViewList = Child<Transform>(selectStudio.view, "itemViewList");
+            var studioItems = Children<StudioItemView>(selectStudio.view.itemViewList, "StudioItemView", 3);
+            selectStudio.studioEffectViewCollection = Child<Transform>(selectStudio, "studioEffectViewCollection");
+            var effectViews = Children<StudioEffectView>(selectStudio.studioEffectViewCollection, "StudioEffectView", 3);
+            var tapEffects = Find<TapEffectCollection>();
+            tapEffects.studios = studios;
+            tapEffects.myCanvas = Root<Canvas>();
+            Children<Effect>(tapEffects, "Effect", 10);
+            Children<Effect>(Find<TalentLevelUpEffectCollection>(), "Effect", 5);
+            Find<MakeMovieTutorialPresenter>().studio = studios[0];
+
+            // Buildings: spots (three per studio, four elsewhere); the others' view managers, each with its coloured
+            // building (the presenter's view) and the grey prefab shown while the building is locked.
+            foreach (var building in new BuildingPresenter[] { Find<TrophyPresenter>(), Find<ResearchPresenter>(), Find<AcademyPresenter>(), Find<StudioPresenter>(), Find<TVShowPresenter>(), Find<StorePresenter>() })
+            {
+                building.spots = Children<SpotView>(building, "Spot", building is StudioPresenter ? 9 : 4);
+                var managerField = building.GetType().GetField("viewManager");
+                if (managerField == null) continue;
+                var manager = Child(building, "viewManager", managerField.FieldType);
+                managerField.SetValue(building, manager);
+                var viewField = building.GetType().GetField("viewBuilding");
+                var color = Child(manager, "colorBuilding", viewField.FieldType);
+                viewField.SetValue(building, color);
+                manager.GetType().GetField("buildingColor").SetValue(manager, color);
+                foreach (var f in manager.GetType().GetFields().Where(f => f.FieldType == typeof(GameObject)))
+                    f.SetValue(manager, f.Name.StartsWith("grey") ? Prefab(viewField.FieldType).gameObject : color.gameObject);
+            }
+            var trophyBuilding = Find<TrophyPresenter>().viewBuilding;
+            trophyBuilding.animEffect = Children<TrophyAnimationEffect>(trophyBuilding, "animEffect", Rows(database.trophiesText));
+            var showBuilding = Find<TVShowPresenter>().viewBuilding;
+            showBuilding.showDisplay = Children<TVShowDisplayEffectView>(showBuilding, "showDisplay", Rows(database.tvShowText) - 1);
+            var studioBuilding = Root<StudioBuildingView>();
+            studioBuilding.padlock = Children<SpriteRenderer>(studioBuilding, "padlock", 3).Select(r => r.transform).ToArray();
+            studioBuilding.gate = Children<Transform>(studioBuilding, "gate", 3);
+            studioBuilding.backdrop = Children<SpriteRenderer>(studioBuilding, "backdrop", 3);
+
+            // The encyclopedia: a column per talent tier, and the cast view prefab.
+            var encyclopedia = Find<EncyclopediaPanelPresenter>();
+            encyclopedia.CastTier = Children<Transform>(encyclopedia, "CastTier", 4);
+            encyclopedia.EncylopediaCastView = Prefab(typeof(EncyclopediaCastView)).gameObject;
+            Find<ProfileDetailPresenter>().prefab = (ProfileCVItemView)Prefab(typeof(ProfileCVItemView));
+
+            // The tutorials' views with their two conversation boxes (each box holds one element of each array).
+            const string small = "smallConvoText nameText smallconvoAnim handNext icon", popUp = "smallConvoPopUpText namePopUp smallconvoAnimPopUp handNextPopUp iconPopUp";
+            foreach (var t in new[] { typeof(MakeMovieTutorialPresenter), typeof(EvolveTutorialPresenter), typeof(UpgradeTalentTutorialPresenter), typeof(ProminenceTutorialPresenter) })
+                Convo(Convo(View(Find(t)), small), popUp);
+            foreach (var t in new[] { typeof(ResearchFactoryTutorialPresenter), typeof(SecondSlotTalentTutorialPresenter), typeof(SkipMovieTutorialPresenter), typeof(StoreTutorialPresenter), typeof(TvShowTutorialPresenter) })
+                Convo(View(Find(t)), small);
+            Convo(Convo(View(Find<FirstMatchingTutorialPresenter>()), small), "smallConvoTextPopUp nameTextPopUp smallConvoAnimPopUp handNextPopUp iconPopUp");
+
+            // Enter name: the big conversation (its panel is the button that moves it on) and the name panel, whose
+            // input field shows its text in the Text the presenter reads.
+            var enterName = (EnterNameTutorialView)View(Find<EnterNameTutorialPresenter>());
+            enterName.bigConvoPanel = Inactive<Transform>(enterName, "bigConvoPanel").gameObject;
+            enterName.bigConvoPanelBtn = enterName.bigConvoPanel.AddComponent<Button>();
+            Convo(enterName, "bigConvoText nameText bigconvoAnim handNext icon", enterName.bigConvoPanel.transform);
+            enterName.AskNamePanel = Inactive<Transform>(enterName, "AskNamePanel").gameObject;
+            enterName.field = Child<InputField>(enterName.AskNamePanel.transform, "field");
+            enterName.inputField = Child<Text>(enterName.field, "inputField");
+            enterName.field.textComponent = enterName.inputField;
+            enterName.nameBtn = Child<Button>(enterName.AskNamePanel.transform, "nameBtn");
+
+            // Making a movie: three Featuring children of the presenter, three featuring item views in its list.
+            var makingMovie = Find<MakingMoviePresenter>();
+            Children<Featuring>(makingMovie, "Featuring", 3);
+            var makingMovieView = (MakingMovieView)View(makingMovie);
+            makingMovieView.itemViewList = Child<Transform>(makingMovieView, "itemViewList");
+            Children<FeaturingItemView>(makingMovieView.itemViewList, "FeaturingItemView", 3);
+
+            // Profiles: one perk item per milestone row.
+            var talentProfile = (TalentProfileView)View(Find<TalentProfilePresenter>());
+            talentProfile.bonusGroup = Child<Transform>(talentProfile, "bonusGroup");
+            Children<TalentPerkItemView>(talentProfile.bonusGroup, "TalentPerkItemView", Rows(database.talentMilestoneText));
+            var showProfile = (TVShowProfileView)View(Find<TVShowProfilePresenter>());
+            showProfile.bonusGroup = Child<Transform>(showProfile, "bonusGroup");
+            Children<ShowPerkItemView>(showProfile.bonusGroup, "ShowPerkItemView", Rows(database.showMilestoneText));
+
+            // The trophy table's list starts with its two item views; the trophies follow.
+            var trophyTable = (TrophyTableView)View(Find<TrophyTablePresenter>());
+            trophyTable.itemViewList = Child<Transform>(trophyTable, "itemViewList");
+            trophyTable.ItemView1 = Child<TrophyItemView>(trophyTable.itemViewList, "ItemView1");
+            trophyTable.ItemView2 = Child<TrophyItemView>(trophyTable.itemViewList, "ItemView2");
+
+            // Other arrays the code indexes at fixed positions or by table rows.
+            var launching = (LaunchingView)View(Find<LaunchingPresenter>());
+            launching.upperTalent = Children<Image>(launching, "upperTalent", 4);
+            launching.bottomTalent = Children<Image>(launching, "bottomTalent", 3);
+            launching.featuringTxt = Children<Text>(launching, "featuringTxt", 3);
+            launching.pointBar = Children<RectTransform>(launching, "pointBar", 3);
+            launching.potatoIconSprite = Enumerable.Range(0, 3).Select(_ => new Sprite()).ToArray();
+            launching.genreFont = Enumerable.Range(0, Rows(database.genreText)).Select(_ => new Font()).ToArray();
+            launching.defaultColor = new[] { Color.white, Color.white, Color.white };
+            foreach (var item in studioItems)
+            {
+                item.featuringImg_progress = Children<Image>(item, "featuringImg_progress", 3);
+                item.colorText = new[] { Color.white, Color.white, Color.white };
+            }
+            var booster = Find<Booster>();
+            booster.RarityColor = new[] { Color.white, Color.white, Color.white, Color.white };
+            booster.animView = Child<LootboxOpeningView>(booster, "animView");
+            booster.animView.cardImage = Children<Image>(booster.animView, "cardImage", 3);
+            booster.animView.rarityBackground = Children<Image>(booster.animView, "rarityBackground", 3);
+            var researchProfile = (ResearchProfileView)View(Find<ResearchProfilePresenter>());
+            researchProfile.RarityColor = Children<Image>(researchProfile, "RarityColor", 4);
+            var bundlePopUp = (BundlePopUpView)View(Find<BundlePopUpPresenter>());
+            bundlePopUp.bundleRewardsTitle = Children<Text>(bundlePopUp, "bundleRewardsTitle", 2);
+            bundlePopUp.bundleRewardsInfo = Children<Text>(bundlePopUp, "bundleRewardsInfo", 2);
+            bundlePopUp.iconRewards = Children<Image>(bundlePopUp, "iconRewards", 2);
+            var castProfile = (EncyclopediaCastProfileView)View(Find<EncyclopediaCastProfilePresenter>());
+            encyclopedia.profileView = castProfile;
+            castProfile.prevEvoImg = Children<Image>(castProfile, "prevEvoImg", 4);
+            castProfile.nextEvoImg = Children<Image>(castProfile, "nextEvoImg", 4);
+            castProfile.prevBranch = Children<Transform>(castProfile, "prevBranch", 4).Select(t => t.gameObject).ToArray();
+            castProfile.nextBranch = Children<Transform>(castProfile, "nextBranch", 4).Select(t => t.gameObject).ToArray();
+            Find<BonusPresenter>().showPropAnim = Children<Animator>(Find<BonusPresenter>(), "showPropAnim", Rows(database.tvShowText) - 1);
+            Find<CVNotifPresenter>().view = Children<CVNotifView>(Find<CVNotifPresenter>(), "view", 1);
+            var mentors = Find<MentorPresenter>();
+            mentors.mentors = Children<Mentor>(mentors, "Mentor", 3);
+            for (int i = 0; i < 3; i++)
+            {
+                mentors.mentors[i].id = i.ToString();
+                mentors.mentors[i].ClaimBtn = Child<Button>(Child<Transform>(mentors.mentors[i], "claim"), "ClaimBtn");
+            }
+
+            // Pop-ups that bring their content in piece by piece (a tutorial may stop at the second-last piece).
+            foreach (var t in new[] { typeof(LaunchingPresenter), typeof(TrophyPopUpPresenter), typeof(ResearchPopUpPresenter), typeof(PrestigePopUpPresenter),
+                typeof(Belvovia.PopUp.EvolvePresenter), typeof(DirectorPopUpPresenter) })
+            {
+                var presenter = Find(t);
+                var view = (Component)t.GetField("view").GetValue(presenter) ?? View(presenter);
+                view.GetType().GetField("popupContent").SetValue(view, Children<Transform>(view, "popupContent", 4).Select(c => c.gameObject).ToArray());
+            }
+
+            // Buttons the scene wires to methods in the inspector.
+            var rebirth = Find<RebirthPopUpPresenter>();
+            var rebirthView = (RebirthPopUpView)View(rebirth);
+            rebirthView.ConfirmBtn = Wire(rebirthView, "ConfirmBtn", rebirth.Confirm);
+            rebirthView.CancelBtn = Wire(rebirthView, "CancelBtn", rebirth.Cancel);
+            var research = Find<ResearchPopUpPresenter>();
+            research.defaultThings = Child<DefaultThingsLargeView>(research, "defaultThings");
+            research.defaultThings.gameObject.AddComponent<Button>().onClick.AddListener(research.Cancel);
+            var compensation = Find<CompensationCircleView>();
+            compensation.gameObject.AddComponent<Button>().onClick.AddListener(compensation.OnPressed);
+            talentProfile.disbandBtn = Wire(talentProfile, "disbandBtn", Find<TalentProfilePresenter>().Disband);
+
+            var topUI = Find<TopUIPresenter>();
+            topUI.target = new[] { "ticket", "coin", "gem", "star" }.Select(n => Child<TopUITarget>(topUI, n)).ToArray();
+
+            init.interfaceAwake = awake.Select(t => Find(t).gameObject).ToArray();
+            init.interfaceStart = effectViews.Select(v => v.gameObject).Concat(start.Select(t => Find(t).gameObject)).ToArray();
+        }
+
+        // A root GameObject carrying one component; named after the component unless a name is given.
+        static T Root<T>(string name = null) where T : Component => (T)Root(name ?? typeof(T).Name, typeof(T));
+        static Component Root(string name, Type type) => new GameObject(name).AddComponent(type);
+
+        static T Child<T>(Component parent, string name) where T : Component => (T)Child(parent, name, typeof(T));
+        static Component Child(Component parent, string name, Type type)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent(type);
+        }
+
+        // An inspector prefab: a placeholder asset carrying the component.
+        static Component Prefab(Type type) => (Component)typeof(Resources).GetMethod("Load", 1, new[] { typeof(string) })
+            .MakeGenericMethod(type).Invoke(null, new object[] { "Prefabs/" + type.Name });
+
+        static Button Wire(Component parent, string name, UnityEngine.Events.UnityAction action)
+        {
+            var button = Child<Button>(parent, name);
+            button.onClick.AddListener(action);
+            return button;
+        }
+
+        static int Rows(TextAsset table) => Newtonsoft.Json.Linq.JArray.Parse(table.text).Count;
+
+        // The presenter's view, created so that the builder can fill its arrays.
+        static Component View(Component presenter)
+        {
+            var field = presenter.GetType().GetField("view");
+            var view = Child(presenter, "view", field.FieldType);
+            field.SetValue(presenter, view);
+            return view;
+        }
+
+        // Two conversation boxes (inactive until a text opens one), each holding one element of each named array.
+        static Component Convo(Component view, string arrays, Transform parent = null)
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                var box = Inactive<Transform>(parent ?? view.transform, (arrays.Contains("PopUp") ? "convoPopUp" : "convo") + i);
+                foreach (var name in arrays.Split(' '))
+                {
+                    var field = view.GetType().GetField(name);
+                    var type = field.FieldType.GetElementType();
+                    var array = (Array)field.GetValue(view) ?? Array.CreateInstance(type, 2);
+                    var element = Child<Transform>(box, name);
+                    array.SetValue(type == typeof(GameObject) ? element.gameObject : (object)element.gameObject.AddComponent(type), i);
+                    field.SetValue(view, array);
+                }
+            }
+            return view;
+        }
+
+        // A child the scene holds hidden until the game shows it.
+        static T Inactive<T>(Component parent, string name) where T : Component
+        {
+            var c = Child<T>(parent, name);
+            c.gameObject.SetActive(false);
+            return c;
+        }
+
+        static T[] Children<T>(Component parent, string name, int count) where T : Component =>
+            Enumerable.Range(0, count).Select(i => Child<T>(parent, name)).ToArray();
+
+        static T Find<T>() where T : Component => (T)Find(typeof(T));
+        static Component Find(Type type) => Engine.Roots.Select(g => g.GetComponent(type)).First(c => c != null);
+    }
+}
