@@ -23,6 +23,7 @@ namespace Player
         {
             Engine.RegisterScene("SplashScreen", SplashScreen);
             Engine.RegisterScene("MainGame", MainGame);
+            DemoScenes.Register();
             // The game's run-time objects (made from prefabs and handed around by code): scenes leave such references empty.
             Engine.LeaveUnset(typeof(CharacterAnimation), typeof(SpotView), typeof(Talent), typeof(Genre), typeof(Show), typeof(Cast),
                 typeof(Store), typeof(IAP), typeof(Achievement), typeof(Studio));
@@ -36,6 +37,19 @@ namespace Player
                 go.AddComponent<SkeletonGraphic>();
             });
             Engine.RegisterPrefab("Effect/Studio/", go => go.AddComponent<SkeletonAnimation>());
+            // The TV show item: each status's widgets under its group (unlocked, locked, progress, launching), the upgrade
+            // button held to repeat, the unlocked icon animated.
+            Engine.RegisterPrefab("Item View/ShowItemView", go =>
+            {
+                var view = go.AddComponent<ShowItemView>();
+                var groups = new[] { "unlocked", "locked", "progress", "launching" }.ToDictionary(n => n, n => Child<Transform>(view, n));
+                foreach (var g in groups) typeof(ShowItemView).GetField(g.Key).SetValue(view, g.Value.gameObject);
+                foreach (var f in typeof(ShowItemView).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(HoldButton)))
+                    if (groups.TryGetValue(f.Name.StartsWith("skip") ? "progress" : f.Name == "finishBtn" ? "launching" : f.Name[(f.Name.IndexOf('_') + 1)..].ToLower(), out var group))
+                        f.SetValue(view, Child(group, f.Name, f.FieldType));
+                view.holdUpgradeBtn_unlocked = view.upgradeBtn_unlocked.gameObject.AddComponent<HoldButton>();
+                view.iconImg_unlocked.gameObject.AddComponent<Animator>();
+            });
         }
 
         static void SplashScreen()
@@ -191,6 +205,9 @@ namespace Player
             var showProfile = (TVShowProfileView)View(Find<TVShowProfilePresenter>());
             showProfile.bonusGroup = Child<Transform>(showProfile, "bonusGroup");
             Children<ShowPerkItemView>(showProfile.bonusGroup, "ShowPerkItemView", Rows(database.showMilestoneText));
+            var showTable = (TVShowTableView)View(Find<TVShowTablePresenter>());
+            showTable.tvShowList = Child<Transform>(showTable, "tvShowList").gameObject; // the show list is hidden while TV Show is locked
+            showTable.itemViewList = Child<Transform>(showTable.tvShowList.transform, "itemViewList");
 
             // The trophy table's list starts with its two item views; the trophies follow.
             var trophyTable = (TrophyTableView)View(Find<TrophyTablePresenter>());
@@ -203,7 +220,7 @@ namespace Player
             launching.upperTalent = Children<Image>(launching, "upperTalent", 4);
             launching.bottomTalent = Children<Image>(launching, "bottomTalent", 3);
             launching.featuringTxt = Children<Text>(launching, "featuringTxt", 3);
-            launching.pointBar = Children<RectTransform>(launching, "pointBar", 3);
+            launching.pointBar = Children<RectTransform>(launching, "pointBar", 4); // one per upperTalent (3 talents and the secret-movie bonus)
             launching.potatoIconSprite = Enumerable.Range(0, 3).Select(_ => new Sprite()).ToArray();
             launching.genreFont = Enumerable.Range(0, Rows(database.genreText)).Select(_ => new Font()).ToArray();
             launching.defaultColor = new[] { Color.white, Color.white, Color.white };
@@ -247,6 +264,8 @@ namespace Player
                 var view = (Component)t.GetField("view").GetValue(presenter) ?? View(presenter);
                 view.GetType().GetField("popupContent").SetValue(view, Children<Transform>(view, "popupContent", 4).Select(c => c.gameObject).ToArray());
             }
+            launching.claimBtn = launching.popupContent[3].AddComponent<Button>(); // the launching pop-up's last piece is its claim button
+            launching.claimBtn.name = "claimBtn";
 
             // Buttons the scene wires to methods in the inspector.
             var rebirth = Find<RebirthPopUpPresenter>();

@@ -40,6 +40,27 @@ public sealed class GameRun
 
 	public string Output => output.ToString();
 
+	/// Keys of a player who has seen the story, named themselves and done every tutorial.
+	public static readonly string[] PastTutorials = { "player/story", "player/name=Tester", "tutorial/entername", "tutorial/makemoviestudio",
+		"tutorial/startstudio", "tutorial/firstmatch", "tutorial/secondtraining", "tutorial/skipmovie", "tutorial/secondslotstart",
+		"tutorial/upgradetalentstartkey", "tutorial/upgradesecondtalentstartkey", "tutorial/hirethirdtutorialkey", "tutorial/evolvestart",
+		"tutorial/evolvefinish", "tutorial/evolvesecondstart", "tutorial/evolvesecondfinish", "tutorial/tvshowstart", "tutorial/storestart",
+		"tutorial/researchstart", "tutorial/prominencetutorial", "tutorial/goldenticket", "tutorial/decoration" };
+
+	/// A fresh data folder holding these saved keys ("key=value", or "key" for True), as the game saves them.
+	public static string Seed(params string[] entries)
+	{
+		var dir = Directory.CreateTempSubdirectory("game-").FullName;
+		foreach (var entry in entries)
+		{
+			var eq = entry.IndexOf('=');
+			var file = Path.Combine(dir, "Ver_1", eq < 0 ? entry : entry[..eq]);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllText(file, new Newtonsoft.Json.Linq.JObject { ["type"] = "System.String", ["value"] = eq < 0 ? "True" : entry[(eq + 1)..] }.ToString());
+		}
+		return dir;
+	}
+
 	/// A saved value (Persistence key, e.g. "player/name") as the game wrote it, or null when it is not saved.
 	public string Saved(string key)
 	{

@@ -55,14 +55,14 @@ public static class ReceiptServer
             var posted = new MemoryStream();
             context.Request.InputStream.CopyTo(posted);
             IAPVerifyContents receipts = null;
-            string error = !versions.Contains(path[2].TrimStart('v')) ? "version " + path[2] + " is not served"
-                : !sec.TryDecrypt(posted.ToArray(), out var text) ? "cannot decrypt the receipts"
-                : (receipts = Read(text)) == null ? "cannot read the receipts" : null;
+            var (code, error) = !versions.Contains(path[2].TrimStart('v')) ? (IAPCode.CLIENT_ERROR, "version " + path[2] + " is not served")
+                : !sec.TryDecrypt(posted.ToArray(), out var text) || (receipts = Read(text)) == null ? (IAPCode.CLIENT_DECRYPT, "cannot read the receipts")
+                : (IAPCode.SUCCESS, null);
             if (error != null)
             {
                 response.StatusCode = 550;
                 response.StatusDescription = "Receipt Error";
-                body = System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { status = error.StartsWith("version") ? IAPCode.CLIENT_ERROR : IAPCode.CLIENT_DECRYPT, message = error }));
+                body = System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { status = code, message = error }));
             }
             else body = sec.Encrypt(JsonConvert.SerializeObject(Enumerable.Range(0, receipts.contents.Length / 3)
                 .Select(i => new IAPVerifyResult { productId = receipts.contents[i * 3], result = Verify(receipts.contents[i * 3], receipts.contents[i * 3 + 1]) })));

@@ -144,7 +144,7 @@ namespace UnityEngine
                 Engine.assetDepth++;
                 try { o = new GameObject(name); Engine.BuildPrefab(path, (GameObject)o); } finally { Engine.assetDepth--; }
                 cache[path] = o;
-                return type == typeof(GameObject) ? o : AddTo((GameObject)o, type);
+                return type == typeof(GameObject) ? o : ((GameObject)o).GetComponent(type) ?? AddTo((GameObject)o, type);
             }
             if (o == null && type != typeof(Object) && !type.IsAbstract)
                 o = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Engine.New(type);

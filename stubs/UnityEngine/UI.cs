@@ -96,25 +96,28 @@ namespace UnityEngine.UI
         }
     }
 
-    // A tap opens the list, as Unity's does: a child "Dropdown List" with a Toggle "Item i: text" per option (the chosen
-    // one on); tapping an item chooses it and closes the list.
+    // The caption Text shows the chosen option. A tap opens the list, as Unity's does: a child "Dropdown List" with a
+    // Toggle "Item i: text" per option (the chosen one on); tapping an item chooses it and closes the list.
     public class Dropdown : Selectable, IPointerClickHandler
     {
         public class OptionData { public OptionData(string text) { this.text = text; } public string text { get; set; } }
         public class DropdownEvent : UnityEvent<int> { }
         [SerializeField] int m_Value;
         List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] Text m_CaptionText;
         GameObject m_List;
         readonly DropdownEvent m_OnValueChanged = new DropdownEvent();
         public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } }
+        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
         public int value
         {
             get { return m_Value; }
-            set { if (m_Options.Count == 0) return; value = Mathf.Clamp(value, 0, m_Options.Count - 1); if (m_Value == value) return; m_Value = value; m_OnValueChanged.Invoke(value); }
+            set { if (m_Options.Count == 0) return; value = Mathf.Clamp(value, 0, m_Options.Count - 1); if (m_Value == value) return; m_Value = value; RefreshShownValue(); m_OnValueChanged.Invoke(value); }
         }
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); }
-        public void AddOptions(List<string> options) { foreach (var o in options) m_Options.Add(new OptionData(o)); }
+        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
+        public void AddOptions(List<string> options) { foreach (var o in options) m_Options.Add(new OptionData(o)); RefreshShownValue(); }
+        public void RefreshShownValue() { if (m_CaptionText) m_CaptionText.text = m_Options.Count > 0 ? m_Options[m_Value].text : ""; }
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (!IsActive() || !IsInteractable() || m_List) return;
