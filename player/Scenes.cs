@@ -37,6 +37,13 @@ namespace Player
                 go.AddComponent<SkeletonGraphic>();
             });
             Engine.RegisterPrefab("Effect/Studio/", go => go.AddComponent<SkeletonAnimation>());
+            // An achievement item has a reward circle per requirement, filled once that reward is claimed.
+            Engine.RegisterPrefab("Item View/AchievementItemView", go =>
+            {
+                var view = go.AddComponent<AchievementItemView>();
+                view.circle = Children<Animator>(view, "circle", 5);
+                view.fillCircle = Children<Transform>(view, "fillCircle", 5).Select(t => t.gameObject).ToArray();
+            });
             // The TV show item: each status's widgets under its group (unlocked, locked, progress, launching), the upgrade
             // button held to repeat, the unlocked icon animated.
             Engine.RegisterPrefab("Item View/ShowItemView", go =>
@@ -50,6 +57,24 @@ namespace Player
                 view.holdUpgradeBtn_unlocked = view.upgradeBtn_unlocked.gameObject.AddComponent<HoldButton>();
                 view.iconImg_unlocked.gameObject.AddComponent<Animator>();
             });
+            // The talent item: each status's widgets under the group that status shows, the stat buttons held to repeat.
+            Engine.RegisterPrefab("Item View/TalentItemView", go =>
+            {
+                var view = go.AddComponent<TalentItemView>();
+                foreach (var (group, names) in new[] { ("hired", "iconImg_hired nameTxt_hired clasTxt_hired incomeTxt_hired"),
+                    ("hiredButtons", "costTxt_hired physicalBtn_hired charismaBtn_hired actingBtn_hired"), ("level", "levelTxt_hired nextLevelTxt_hired"),
+                    ("empty", "hireCostTxt_empty hireBtn_empty"), ("used", "usedTxt_used usedButton"), ("evolveButtons", "evolveCostTxt_evolve evolveButtonTxt evolveBtn_evolve"),
+                    ("Evolving", "iconImage_evolving nameTxt_evolving tierTxt_EvolvingFrom tierTxt_EvolvingTo onProgressTxt progressingText skipGem skipGemText skipAds skipAdsText"),
+                    ("Launching", "iconImage_launching nameTxt_launching tierTxt_launching FinishLaunchingTxt finishEvolve") })
+                {
+                    var parent = Child<Transform>(view, group);
+                    typeof(TalentItemView).GetField(group).SetValue(view, parent.gameObject);
+                    foreach (var f in names.Split(' ').Select(typeof(TalentItemView).GetField)) f.SetValue(view, Child(parent, f.Name, f.FieldType));
+                }
+                view.holdPhysicalBtn_hired = view.physicalBtn_hired.gameObject.AddComponent<HoldButton>();
+                view.holdCharismaBtn_hired = view.charismaBtn_hired.gameObject.AddComponent<HoldButton>();
+                view.holdActingBtn_hired = view.actingBtn_hired.gameObject.AddComponent<HoldButton>();
+            });
         }
 
         static void SplashScreen()
@@ -61,8 +86,9 @@ namespace Player
             var splash = Root<SplashScreenManager>();
             splash.isDebuggerOn = Program.Debugger;
             splash.essentials = Child<Essentials>(splash, "Essentials");
-            foreach (var menu in new[] { typeof(SplashMenu), typeof(LoadingMenu), typeof(DebuggerMenu), typeof(ForceUpdateMenu), typeof(DataWipeNotificationMenu), typeof(DebugCloudSaveComparisonMenu) })
+            foreach (var menu in new[] { typeof(SplashMenu), typeof(LoadingMenu), typeof(ForceUpdateMenu), typeof(DataWipeNotificationMenu), typeof(DebugCloudSaveComparisonMenu) })
                 Child(splash, menu.Name, menu);
+            Root<DebuggerMenu>(); // SRDebugger's panel: a root of its own, kept across scenes once shown
             splash.audioController = new GameObject("AudioController");
             var story = Root<StoryAnimation>("StoryPanel");
             story.gameObject.SetActive(false);
@@ -165,11 +191,40 @@ namespace Player
             studioBuilding.gate = Children<Transform>(studioBuilding, "gate", 3);
             studioBuilding.backdrop = Children<SpriteRenderer>(studioBuilding, "backdrop", 3);
 
-            // The encyclopedia: a column per talent tier, and the cast view prefab.
+            // The encyclopedia: its tabs inside the panel, a column per talent tier in the cast tab, and the cast view prefab.
             var encyclopedia = Find<EncyclopediaPanelPresenter>();
-            encyclopedia.CastTier = Children<Transform>(encyclopedia, "CastTier", 4);
+            var encyclopediaView = View(encyclopedia);
+            encyclopedia.encyclopediaCast = Child<RectTransform>(encyclopediaView, "encyclopediaCast");
+            encyclopedia.HiddenItemView = Child<RectTransform>(encyclopediaView, "HiddenItemView");
+            encyclopedia.hiddenItemProfileView = Child<RectTransform>(encyclopediaView, "hiddenItemProfileView");
+            encyclopedia.profileViewRect = Child<RectTransform>(encyclopediaView, "profileViewRect");
+            encyclopedia.CastTier = Children<Transform>(encyclopedia.encyclopediaCast, "CastTier", 4);
             encyclopedia.EncylopediaCastView = Prefab(typeof(EncyclopediaCastView)).gameObject;
-            Find<ProfileDetailPresenter>().prefab = (ProfileCVItemView)Prefab(typeof(ProfileCVItemView));
+            // The profile panel: its CV and achievement tabs are the presenters' views; the CV list lies in the CV view,
+            // each CV item shows its level, icon and name in the locked, unlocked or next-level state.
+            var profilePanel = Find<ProfilePanelPresenter>();
+            var profileDetail = Find<ProfileDetailPresenter>();
+            profilePanel.profile = (ProfileDetailView)View(profileDetail);
+            profilePanel.achievement = (AchievementView)View(Find<AchievementPresenter>());
+            profileDetail.parent = profileDetail.view.ItemViewList = Child<Transform>(profileDetail.view, "ItemViewList");
+            var cv = profileDetail.prefab = (ProfileCVItemView)Prefab(typeof(ProfileCVItemView));
+            foreach (var (state, parts) in new[] { (cv.locked, new Component[] { cv.level_locked, cv.iconImg_locked, cv.lockedNameTxt }),
+                (cv.unlocked, new Component[] { cv.level_unlocked, cv.iconImg_unlocked, cv.nameTxt }), (cv.nextLevel, new Component[] { cv.level_next, cv.iconImg_nextlevel, cv.nextLevelNameText }) })
+                foreach (var part in parts) part.transform.SetParent(state.transform, false);
+            // Settings: the sound switches mute the sound effect player's sources; titles, labels and credits by position.
+            var settings = Find<SettingPanelPresenter>();
+            var sound = Find<SoundEffect>();
+            settings.sfxSource = sound.source = Child<AudioSource>(sound, "source");
+            settings.sfxLoopedSource = sound.loopedSource = Child<AudioSource>(sound, "loopedSource");
+            var settingsView = (SettingPanelView)View(settings);
+            settingsView.TitleText = Children<Text>(settingsView, "TitleText", 10);
+            settingsView.ButtonText = Children<Text>(settingsView, "ButtonText", 10);
+            var credits = settings.creditView = Child<CreditPanelView>(settings, "creditView");
+            foreach (var f in new[] { "nameText", "jobText", "Description" }) typeof(CreditPanelView).GetField(f).SetValue(credits, Children<Text>(credits, f, 6));
+            // Side-panel backgrounds and the error pop-up are hidden until opened.
+            foreach (var panel in new SidePanelPresenter[] { profilePanel, settings, encyclopedia })
+                panel.backgroundView = Inactive<BackgroundPanelView>(panel, "backgroundView");
+            View(Find<ErrorPopUpPresenter>()).gameObject.SetActive(false);
 
             // The tutorials' views with their two conversation boxes (each box holds one element of each array).
             const string small = "smallConvoText nameText smallconvoAnim handNext icon", popUp = "smallConvoPopUpText namePopUp smallconvoAnimPopUp handNextPopUp iconPopUp";
@@ -201,7 +256,9 @@ namespace Player
             // Profiles: one perk item per milestone row.
             var talentProfile = (TalentProfileView)View(Find<TalentProfilePresenter>());
             talentProfile.bonusGroup = Child<Transform>(talentProfile, "bonusGroup");
-            Children<TalentPerkItemView>(talentProfile.bonusGroup, "TalentPerkItemView", Rows(database.talentMilestoneText));
+            foreach (var perk in Children<TalentPerkItemView>(talentProfile.bonusGroup, "TalentPerkItemView", Rows(database.talentMilestoneText)))
+                perk.level_locked = Child<Text>(Child<Transform>(perk, "levelLocked"), "level_locked"); // the level a locked perk needs, in its own box
+            talentProfile.starRewardTxt = Child<Text>(Child<Transform>(talentProfile, "rebirthReward"), "starRewardTxt"); // shown with the rebirth button
             var showProfile = (TVShowProfileView)View(Find<TVShowProfilePresenter>());
             showProfile.bonusGroup = Child<Transform>(showProfile, "bonusGroup");
             Children<ShowPerkItemView>(showProfile.bonusGroup, "ShowPerkItemView", Rows(database.showMilestoneText));
@@ -214,6 +271,17 @@ namespace Player
             trophyTable.itemViewList = Child<Transform>(trophyTable, "itemViewList");
             trophyTable.ItemView1 = Child<TrophyItemView>(trophyTable.itemViewList, "ItemView1");
             trophyTable.ItemView2 = Child<TrophyItemView>(trophyTable.itemViewList, "ItemView2");
+
+            // The award ceremony, swiped up to hand out a trophy, shows only while a trophy is awarded.
+            var trophy = Find<Trophy>();
+            trophy.animView = Child<AwardCeremonyView>(trophy, "animView");
+            trophy.animView.gameObject.SetActive(false);
+
+            // The gem pieces a claimed achievement sends flying to the gem counter, waiting hidden in their holder.
+            var achievementView = Find<AchievementPresenter>().view;
+            var gems = Child<Transform>(achievementView, "gems");
+            achievementView.Gem = Enumerable.Range(0, 10).Select(_ => Inactive<AchievementGem>(gems, "Gem")).ToArray();
+            foreach (var gem in achievementView.Gem) gem.myParent = gems;
 
             // Other arrays the code indexes at fixed positions or by table rows.
             var launching = (LaunchingView)View(Find<LaunchingPresenter>());
@@ -234,6 +302,8 @@ namespace Player
             booster.animView = Child<LootboxOpeningView>(booster, "animView");
             booster.animView.cardImage = Children<Image>(booster.animView, "cardImage", 3);
             booster.animView.rarityBackground = Children<Image>(booster.animView, "rarityBackground", 3);
+            booster.animView.finishAnimBtn = Wire(booster.animView, "finishAnimBtn", booster.animView.FinishReward); // tap to end the opening early
+            booster.animView.gameObject.SetActive(false); // the lootbox opening shows only while a box opens
             var researchProfile = (ResearchProfileView)View(Find<ResearchProfilePresenter>());
             researchProfile.RarityColor = Children<Image>(researchProfile, "RarityColor", 4);
             var bundlePopUp = (BundlePopUpView)View(Find<BundlePopUpPresenter>());
@@ -247,6 +317,12 @@ namespace Player
             castProfile.prevBranch = Children<Transform>(castProfile, "prevBranch", 4).Select(t => t.gameObject).ToArray();
             castProfile.nextBranch = Children<Transform>(castProfile, "nextBranch", 4).Select(t => t.gameObject).ToArray();
             Find<BonusPresenter>().showPropAnim = Children<Animator>(Find<BonusPresenter>(), "showPropAnim", Rows(database.tvShowText) - 1);
+            Find<LoadingPopUpPresenter>().Loading = Inactive<Transform>(Find<LoadingPopUpPresenter>(), "Loading").gameObject; // shown while a purchase or video runs
+            var bonus = Find<BonusPresenter>(); // the bonus cars are Spine animations
+            bonus.carAds = Child<BonusCarView>(bonus, "carAds");
+            bonus.carAds.gameObject.AddComponent<SkeletonAnimation>();
+            bonus.carFree = Child<BonusCarView>(bonus, "carFree");
+            bonus.carFree.gameObject.AddComponent<SkeletonAnimation>();
             Find<CVNotifPresenter>().view = Children<CVNotifView>(Find<CVNotifPresenter>(), "view", 1);
             var mentors = Find<MentorPresenter>();
             mentors.mentors = Children<Mentor>(mentors, "Mentor", 3);
@@ -254,6 +330,8 @@ namespace Player
             {
                 mentors.mentors[i].id = i.ToString();
                 mentors.mentors[i].ClaimBtn = Child<Button>(Child<Transform>(mentors.mentors[i], "claim"), "ClaimBtn");
+                mentors.mentors[i].mentorParent = Child<Transform>(mentors.mentors[i], "mentorParent"); // shown while a mentor is hired
+                mentors.mentors[i].Timer = Child<Text>(Child<Transform>(mentors.mentors[i].mentorParent, "timer"), "Timer"); // shown while not claimable
             }
 
             // Pop-ups that bring their content in piece by piece (a tutorial may stop at the second-last piece).
@@ -266,8 +344,12 @@ namespace Player
             }
             launching.claimBtn = launching.popupContent[3].AddComponent<Button>(); // the launching pop-up's last piece is its claim button
             launching.claimBtn.name = "claimBtn";
+            var evolveNext = Find<Belvovia.PopUp.EvolvePresenter>().view; // the four next evolutions, each image in its own slot
+            evolveNext.nextEvoImg = Children<Transform>(evolveNext, "nextEvo", 4).Select(slot => Child<Image>(slot, "nextEvoImg")).ToArray();
 
             // Buttons the scene wires to methods in the inspector.
+            var trophyPopUp = Find<TrophyPopUpPresenter>();
+            trophyPopUp.view.Reroll = Wire(trophyPopUp.view, "Reroll", trophyPopUp.Reroll);
             var rebirth = Find<RebirthPopUpPresenter>();
             var rebirthView = (RebirthPopUpView)View(rebirth);
             rebirthView.ConfirmBtn = Wire(rebirthView, "ConfirmBtn", rebirth.Confirm);
@@ -277,7 +359,53 @@ namespace Player
             research.defaultThings.gameObject.AddComponent<Button>().onClick.AddListener(research.Cancel);
             var compensation = Find<CompensationCircleView>();
             compensation.gameObject.AddComponent<Button>().onClick.AddListener(compensation.OnPressed);
+            View(Find<CompensationPopupPresenter>()).gameObject.SetActive(false); // the compensation pop-up shows only when pushed
             talentProfile.disbandBtn = Wire(talentProfile, "disbandBtn", Find<TalentProfilePresenter>().Disband);
+
+            // Tutorials watch the real buttons the player presses through their masks (their own buttons act for themselves).
+            var makeMovieTutor = Find<MakeMovieTutorialPresenter>().view;
+            makeMovieTutor.makeMovieBtn = makingMovieView.nextBtn ??= Child<Button>(makingMovieView, "nextBtn");
+            makeMovieTutor.claimBtn = launching.claimBtn;
+            var directorPopUp = Find<DirectorPopUpPresenter>().view;
+            Find<UpgradeTalentTutorialPresenter>().view.levelUpBtn = ((DecorationTutorialView)View(Find<DecorationTutorialPresenter>())).levelUpBtn = directorPopUp.Okay ??= Child<Button>(directorPopUp, "Okay");
+            var evolveView = Find<Belvovia.PopUp.EvolvePresenter>().view;
+            var evolveTutor = Find<EvolveTutorialPresenter>().view;
+            evolveTutor.claimBtn = evolveView.okBtn ??= Child<Button>(evolveView, "okBtn");
+            evolveTutor.SickAssEvoPopUp = Child<Image>(evolveTutor, "SickAssEvoPopUp").transform; // the two career pop-ups are images
+            evolveTutor.WarmBoyEvoPopUp = Child<Image>(evolveTutor, "WarmBoyEvoPopUp").transform;
+            Find<FirstMatchingTutorialPresenter>().view.claimBtn = launching.claimBtn;
+            var castView = Find<SelectCastPresenter>().view ?? (SelectCastView)View(Find<SelectCastPresenter>());
+            Find<SecondSlotTalentTutorialPresenter>().view.nextMovieBtn = castView.nextBtn ??= Child<Button>(castView, "nextBtn");
+            var researchTable = Find<ResearchTablePresenter>().view ?? (ResearchTableView)View(Find<ResearchTablePresenter>());
+            var researchPopUp = Find<ResearchPopUpPresenter>().view;
+            var researchTutor = Find<ResearchFactoryTutorialPresenter>().view;
+            researchTutor.lootBoxButton = researchTable.buyBtn ??= Child<Button>(researchTable, "buyBtn");
+            researchTutor.claimBtn = researchPopUp.claimBtn ??= Child<Button>(researchPopUp, "claimBtn");
+            // Masks lie in a holder of their own, which the tutorial shows and hides.
+            researchTutor.maskingPanel = Child<Image>(Inactive<Transform>(researchTutor, "masking"), "maskingPanel");
+            var secondSlotTutor = Find<SecondSlotTalentTutorialPresenter>().view;
+            secondSlotTutor.maskingCast = Child<Image>(Inactive<Transform>(secondSlotTutor, "masking"), "maskingCast");
+            var prominenceTutor = Find<ProminenceTutorialPresenter>().view;
+            prominenceTutor.trophyView = trophyTable; // the golden-ticket details are copied from the trophy table
+            prominenceTutor.whiteText = Children<Text>(Inactive<Transform>(prominenceTutor, "goldenDetail"), "whiteText", 3);
+            // The decorations have no page button and no street transition: None in the scene (a destroyed object reads as null).
+            foreach (var decor in Find<PropsPresenter>().decors)
+            {
+                decor.BuildingButton = new GameObject("None");
+                decor.BuildingButton.SetActive(false);
+                decor.streetView = decor.BuildingButton.AddComponent<StreetView>();
+                UnityEngine.Object.Destroy(decor.BuildingButton);
+            }
+            // The page tutorials show their own copy of the page selection over the mask, hidden until then.
+            foreach (var t in new[] { typeof(UpgradeTalentTutorialPresenter), typeof(EvolveTutorialPresenter), typeof(FirstMatchingTutorialPresenter), typeof(ProminenceTutorialPresenter) })
+            {
+                var copy = Inactive<PageSelectionView>(Find(t), "pageSelectionTutorial");
+                copy.buttons = pages.Select(n => Child<Button>(copy, n)).ToArray();
+                copy.images = copy.buttons.Select(b => b.image).ToArray();
+                copy.indicator = copy.buttons.Select(b => Child<Image>(b, "indicator").gameObject).ToArray();
+                copy.dots = copy.buttons.Select(b => Child<Image>(b, "dot")).ToArray();
+                t.GetField("pageSelectionTutorial").SetValue(Find(t), copy);
+            }
 
             var topUI = Find<TopUIPresenter>();
             topUI.target = new[] { "ticket", "coin", "gem", "star" }.Select(n => Child<TopUITarget>(topUI, n)).ToArray();

@@ -31,10 +31,19 @@ namespace UniRx
         public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime) => R.Timeout(source, dueTime, MainThreadScheduler.Instance);
 
         public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, GameObject target) =>
-            R.TakeUntil(source, target == null ? R.Return(Unit.Default) : Trigger<ObservableDisableTrigger>(target).OnDisableAsObservable());
+            TakeUntil(source, target == null ? R.Return(Unit.Default) : Trigger<ObservableDisableTrigger>(target).OnDisableAsObservable());
 
         public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, GameObject target) =>
-            R.TakeUntil(source, target == null ? R.Return(Unit.Default) : Trigger<ObservableDestroyTrigger>(target).OnDestroyAsObservable());
+            TakeUntil(source, target == null ? R.Return(Unit.Default) : Trigger<ObservableDestroyTrigger>(target).OnDestroyAsObservable());
+
+        // UniRx's TakeUntil passes on a value raised while the one before is still being handled (System.Reactive's drops it).
+        static IObservable<T> TakeUntil<T>(IObservable<T> source, IObservable<Unit> other) => R.Create<T>(o =>
+        {
+            var all = new rx::System.Reactive.Disposables.CompositeDisposable();
+            all.Add(rx::System.ObservableExtensions.Subscribe(other, _ => { o.OnCompleted(); all.Dispose(); }));
+            if (!all.IsDisposed) all.Add(source.Subscribe(o));
+            return all;
+        });
 
         static T Trigger<T>(GameObject target) where T : Component
         {

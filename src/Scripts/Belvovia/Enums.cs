@@ -2,9 +2,9 @@ namespace Belvovia
 {
     // Saved as int ("talent/<n>/status", "show/<id>/status", "studio/<n>/status"): the first values keep their numbers.
     // The last ones are only tested for.
-    public enum TalentStatus { EMPTY, HIRED, EVOLVING, FINISHEVOLVING, AVAILABLE, LOCKED }
-    public enum ShowStatus { LOCKED, UNLOCKED, EVOLVING, FINISHEVOLVING, UNPURCHASED }
-    public enum StudioStatus { START, PROGRESS, FINISH, LOCKED_ADS, WAIT, ON }
+    public enum TalentStatus { EMPTY, HIRED, EVOLVING, FINISHEVOLVING, AVAILABLE, LOCKED = EMPTY }
+    public enum ShowStatus { LOCKED, UNLOCKED, EVOLVING, FINISHEVOLVING, UNPURCHASED = UNLOCKED }
+    public enum StudioStatus { START, PROGRESS, FINISH, LOCKED_ADS, WAIT = START, ON = 5 }
 
     // Index of BuildingSpotManager.containable.
     public enum BuildingType { TROPHY, RESEARCH, ACADEMY, STUDIO, TVSHOW, STORE, Studio = STUDIO }

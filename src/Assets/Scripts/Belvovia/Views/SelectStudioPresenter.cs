@@ -208,13 +208,15 @@ namespace Belvovia {
     public void OpenStudio2 () {
       var key = "studio/unlockStudio2";
       StudioPresenter.Instance.OpenGate (1);
-      studios[1].status.Value = StudioStatus.START;
+      if (studios[1].status.Value == StudioStatus.LOCKED_ADS)
+        studios[1].status.Value = StudioStatus.START;
     }
 
     public void OpenStudio3 () {
       var key = "studio/unlockStudio3";
       StudioPresenter.Instance.OpenGate (2);
-      studios[2].status.Value = StudioStatus.START;
+      if (studios[2].status.Value == StudioStatus.LOCKED_ADS)
+        studios[2].status.Value = StudioStatus.START;
     }
 
     public static SelectStudioPresenter Instance {

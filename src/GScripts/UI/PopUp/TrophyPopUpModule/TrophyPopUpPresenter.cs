@@ -57,6 +57,7 @@ namespace Belvovia.PopUp
                 ItemTypes.TROPHY,
                 "DISCOVER TROPHY",
                 new Vector2(view.Confirm.transform.position.x, view.Confirm.transform.position.y + 1));
+            Persistence.Delete("temp/star");
         }
 
         public void Confirm()

@@ -1,0 +1,161 @@
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+// J29 notifications, J30 cloud save, J31 game-service login and the Parse account, J34 analytics, J35 cross-promotion.
+public class CloudTests
+{
+	const string Studio = "SelectStudioPresenter/view/itemViewList/StudioItemView";
+
+	static GameRun Veteran(params string[] keys) => new GameRun(GameRun.Seed(GameRun.PastTutorials.Concat(keys).ToArray()));
+
+	static void MakeMovie(GameRun run) => run.Do("tap " + Studio + "/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
+		"tap SelectCastPresenter/view/itemViewList/CastItemView(Clone)/chooseBtn_available", "wait 1", "tap SelectCastPresenter/view/nextBtn", "wait 1", "tap MakingMoviePresenter/view/nextBtn", "wait 2");
+
+	static JObject ParseUser(string dataDir) => (JObject)JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "parse-server", "_User.json"))).Properties().Single().Value;
+
+	// A second install of the same player: a fresh data folder whose local Parse server is the first install's.
+	static GameRun SecondInstall(string first, params string[] keys)
+	{
+		var dir = GameRun.Seed(keys);
+		Directory.CreateDirectory(Path.Combine(dir, "parse-server"));
+		foreach (var file in Directory.GetFiles(Path.Combine(first, "parse-server"))) File.Copy(file, Path.Combine(dir, "parse-server", Path.GetFileName(file)));
+		var run = new GameRun(dir, debugger: true);
+		run.Do("wait 3", "tap DebuggerMenu/okBtn", "wait 12");
+		return run;
+	}
+
+	// A player past the tutorials with revenue 5000 starts a movie: the save goes up to the Parse user.
+	static GameRun Uploaded()
+	{
+		var run = Veteran("player/revenue=5000", "player/totalexp=10", "player/coin=777");
+		run.Do("wait 20");
+		MakeMovie(run);
+		return run;
+	}
+
+	[Fact]
+	public void MakingAMovieUploadsTheSaveAndASecondInstallTakesItFromTheCloudComparison()
+	{
+		var first = Uploaded();
+		var save = JObject.Parse((string)ParseUser(first.DataDir)["SaveData"]);
+		Assert.Equal("Tester", (string)save["player/name"]);
+		Assert.Equal("1", (string)save["studio/0/status"]);
+
+		var second = SecondInstall(first.DataDir);
+		const string Menu = "SplashScreenManager/DebugCloudSaveComparisonMenu/";
+		Assert.Contains("\"The cloud save is ahead of the device.\"", second.Do("show " + Menu + "infoTxt"));
+		second.Do("tap " + Menu + "useCloudBtn", "wait 16");
+		Assert.Equal("5000", second.Saved("player/revenue"));
+		Assert.Equal("Tester", second.Get("Belvovia.PlayerPersistence.Instance.name.Value"));
+		Assert.Equal(777d, second.Get("Belvovia.PlayerPersistence.Instance.coin.Value"));
+		Assert.Contains("StoryPanel  (inactive)", second.Do("show StoryPanel"));
+	}
+
+	// The comparison goes by revenue first, then exp: equal revenue and more exp on the device keeps the device's save.
+	[Fact]
+	public void TheDeviceKeepsItsSaveWhenAheadOnTheFirstKeyThatDiffers()
+	{
+		var second = SecondInstall(Uploaded().DataDir, "player/revenue=5000", "player/totalexp=20", "player/coin=5");
+		const string Menu = "SplashScreenManager/DebugCloudSaveComparisonMenu/";
+		Assert.Contains("\"The device save is ahead of the cloud.\"", second.Do("show " + Menu + "infoTxt"));
+		Assert.Contains("Compare stop, result: -1 from player/totalexp", second.Output);
+		second.Do("tap " + Menu + "keepDeviceBtn", "wait 16");
+		Assert.Equal("5", second.Saved("player/coin"));
+		Assert.Equal("20", second.Saved("player/totalexp"));
+	}
+
+	[Fact]
+	public void TheSplashSignsInAndTheProfilePanelLogsOutAndInWhileTheParseUserStays()
+	{
+		var run = Veteran();
+		run.Do("wait 20");
+		Assert.Equal("True", run.Saved("player/loginAttempt"));
+		var user = (string)run.Get("Parse.ParseUser.CurrentUser.ObjectId");
+		Assert.Equal("local-player", (string)ParseUser(run.DataDir)["authData"]["gpgames"]["id"]);
+
+		run.Do("tap TopUIPresenter/primaryView/profileBtn", "wait 1", "tap ProfilePanelPresenter/view/googlePlayBtn", "wait 1");
+		Assert.Equal("False", run.Saved("player/loginAttempt"));
+		Assert.Contains("[GameAgent] signed out", run.Output);
+		run.Do("tap ProfilePanelPresenter/view/googlePlayBtn", "wait 2");
+		Assert.Equal("True", run.Saved("player/loginAttempt"));
+		Assert.Equal("local-player", run.Get("Belvovia.GameServiceManager.Instance.playerModel.id"));
+
+		var again = new GameRun(run.DataDir);
+		Assert.Contains("Parse is already connected.", again.Do("wait 20"));
+		Assert.Equal(user, again.Get("Parse.ParseUser.CurrentUser.ObjectId"));
+	}
+
+	// A Parse user already on the device (signed up anonymously on the Parse demo screen) gets the game-service id linked.
+	[Fact]
+	public void TheSplashLinksTheGameServiceIdToAParseUserAlreadyLoggedIn()
+	{
+		var demo = new GameRun(scene: "ParseDemo");
+		demo.Do("tap ParseDemo/m_loginMethodDropDown", "tap \"ParseDemo/m_loginMethodDropDown/Dropdown List/Item 1: Anonymous\"", "tap ParseDemo/OnSignUpClicked", "wait 0.1");
+		var user = (string)demo.Get("Parse.ParseUser.CurrentUser.ObjectId");
+
+		var run = new GameRun(demo.DataDir);
+		Assert.Contains("user logged in but not linked. linking...", run.Do("wait 20"));
+		Assert.Equal(user, run.Get("Parse.ParseUser.CurrentUser.ObjectId"));
+		Assert.Equal("local-player", (string)ParseUser(run.DataDir)["authData"]["gpgames"]["id"]);
+	}
+
+	[Fact]
+	public void PauseSchedulesTheRemindersAndTheMovieInProgressAndResumeCancelsThem()
+	{
+		var run = Veteran();
+		Assert.Contains("[OneSignal] started for app", run.Do("wait 20"));
+		MakeMovie(run);
+		run.Do("pause");
+		Assert.Equal(7, run.Get("LocalNotification.Scheduled.Count"));
+		Assert.Equal(86400000L, run.Get("LocalNotification.Scheduled[0].delayMs")); // a day, then 3, 5, 7, 14 and 30 days
+		Assert.Equal(2592000000L, run.Get("LocalNotification.Scheduled[5].delayMs"));
+		Assert.Equal("Movie finished", run.Get("LocalNotification.Scheduled[6].title"));
+		Assert.Equal(300000L, run.Get("LocalNotification.Scheduled[6].delayMs")); // the movie ends in seconds: announced at the 5-minute floor
+		Assert.Contains("[1,2,3,4,5,6,7]", run.Saved("Notification/notifId"));
+		run.Do("resume");
+		Assert.Equal(0, run.Get("LocalNotification.Scheduled.Count"));
+	}
+
+	[Fact]
+	public void WithNotificationsOffPauseSchedulesNothing()
+	{
+		var run = Veteran("Setting/Notification=False");
+		run.Do("wait 20", "pause");
+		Assert.Equal(0, run.Get("LocalNotification.Scheduled.Count"));
+	}
+
+	[Fact]
+	public void AnalyticsGetsStartLoadingProgressionAndResourceEventsAndKeepsTheFirstTimeProgress()
+	{
+		var run = Veteran("player/exp=99");
+		var start = run.Do("wait 20");
+		foreach (var e in new[] { "design: START_GAME", "design: TUTORIAL:FirstStart", "design: FINISH_LOADING", "design: LOADING_TIME", "design: TUTORIAL:FirstLoading" })
+			Assert.Contains("[GameAnalytics] " + e, start);
+		Assert.Contains("[AppsFlyer] started", start);
+		Assert.Equal("True", run.Saved("Analytics/Progress_FirstStart"));
+
+		MakeMovie(run);
+		var claim = run.Do("wait 25", "tap " + Studio + "/finishBtn_finish", "wait 2", "tap LaunchingPresenter/view/claimBtn", "wait 3");
+		foreach (var e in new[] { "resource: Source | COIN | 44 | STUDIO | STUDIO0", "progression: Complete | TOTAl_REVENUE | 44", "progression: Complete | DIRECTOR_LEVEL | 2" })
+			Assert.Contains("[GameAnalytics] " + e, claim);
+		Assert.Contains("\"totalCoin\":44.0", run.Saved("Analytics/TrackProgression"));
+		Assert.Contains("[GameAnalytics] design: COIN:GAIN | 44", run.Do("pause"));
+
+		var again = new GameRun(run.DataDir).Do("wait 20");
+		Assert.Contains("design: START_GAME", again);
+		Assert.DoesNotContain("TUTORIAL:FirstStart", again);
+	}
+
+	[Fact]
+	public void ConsentAtTheSplashMoreGamesInSettingsAndInterstitialsAfterTheirCoolDowns()
+	{
+		var run = Veteran();
+		Assert.Contains("[APCP] consent asked", run.Do("wait 20"));
+		string Close(string open, string panel) => run.Do("tap TopUIPresenter/primaryView/" + open, "wait 1", "tap " + panel + "/backgroundView/button", "wait 1");
+		Assert.DoesNotContain("[APCP] interstitial", Close("encyclopediaBtn", "EncyclopediaPanelPresenter"));
+		run.Do("wait 300");
+		Assert.Contains("[APCP] interstitial player_profile shown", Close("profileBtn", "ProfilePanelPresenter"));
+		Assert.DoesNotContain("[APCP] interstitial", Close("encyclopediaBtn", "EncyclopediaPanelPresenter")); // the next one after 900 s
+		Assert.Contains("[APCP] more games shown", run.Do("tap TopUIPresenter/primaryView/settingBtn", "wait 1", "tap SettingPanelPresenter/view/moreGamesBtn"));
+	}
+}
