@@ -388,6 +388,7 @@ namespace Player
             var prominenceTutor = Find<ProminenceTutorialPresenter>().view;
             prominenceTutor.trophyView = trophyTable; // the golden-ticket details are copied from the trophy table
             prominenceTutor.whiteText = Children<Text>(Inactive<Transform>(prominenceTutor, "goldenDetail"), "whiteText", 3);
+            Root<Camera>("Main Camera").gameObject.tag = "MainCamera"; // finger-of-gold coins fly from the tap through it
             // The decorations have no page button and no street transition: None in the scene (a destroyed object reads as null).
             foreach (var decor in Find<PropsPresenter>().decors)
             {

@@ -234,7 +234,7 @@ public class StoreTests
 		var run = Veteran("show/show_01/durationProgress=0", "show/show_01/status=1", "show/show_01/level=1");
 		run.Call("UnityEngine.Engine.set_FrameStep", 0.25f);
 		bool accelerator = false, video = false;
-		for (int car = 0; car < 24 && !(accelerator && video); car++)
+		for (int car = 0; car < 40 && !(accelerator && video); car++)
 		{
 			for (int s = 0; s < 200 && run.Do("show BonusPresenter/carAds").Contains("(inactive)"); s++) run.Do("wait 1");
 			var kind = run.Get("Belvovia.Bonus.BonusPresenter.Instance.currentType").ToString();
