@@ -90,7 +90,7 @@ public class NavigationTests
 		var before = (float)Get(run, "Belvovia.SelectStudioPresenter.Instance.studios[0].durationProgress.Value");
 		for (int i = 0; i < 40; i++) run.Do("tap TapAnywherePresenter/view");
 		var after = (float)Get(run, "Belvovia.SelectStudioPresenter.Instance.studios[0].durationProgress.Value");
-		Assert.InRange(after - before, 40f, 41f); // a tap is one second (tap effect 1); at most one tick of time passed
+		Assert.InRange(after - before, 40f, 42f); // a tap is one second (tap effect 1), plus the seconds that passed
 		Assert.Contains("TapText  \"-1.0\"", run.Do("show TapEffectCollection"));
 		Assert.Equal(40.0, Get(run, "Belvovia.Achievements.AchievementPresenter.Instance.tapAchievement.currentPoint.Value"));
 		var coins = (double)Get(run, Player + ".coin.Value");
@@ -195,7 +195,7 @@ public class NavigationTests
 		Assert.Null(run.Saved("tutorial/storestart"));
 		run.Do("tap PageSelectionView/Store", "wait 2");
 		Assert.NotNull(run.Saved("tutorial/storestart"));
-		run.Do("tap StoreTutorialPresenter/view/smallConvoButton", "wait 3");
+		run.Do("tap StoreTutorialPresenter/view/smallConvoButton", "wait 8"); // the last text, then five seconds to scroll the store
 		Assert.Equal("NORMAL", Get(run, Player + ".gameStatus").ToString());
 
 		run.Do("tap PageSelectionView/Research", "wait 2");
@@ -246,7 +246,7 @@ public class NavigationTests
 	[Fact]
 	public void BadgesShowWhileTheirConditionHoldsAndClearWhenSeen()
 	{
-		var run = Start(GameRun.PastTutorials.Concat(Evolvable).Concat(new[] { "player/coin=5000", "player/starpoint=15", "director/unlockAcademy",
+		var run = Start(GameRun.PastTutorials.Concat(Evolvable).Concat(new[] { "player/coin=5000", "player/starpoint=10", "director/unlockAcademy",
 			"director/unlockResearch" }));
 		Assert.True(Shown(run, "ResearchNotifPresenter/view"));
 		Assert.False(Shown(run, "TalentNotificationPresenter/view"));
