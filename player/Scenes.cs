@@ -388,6 +388,10 @@ namespace Player
             var prominenceTutor = Find<ProminenceTutorialPresenter>().view;
             prominenceTutor.trophyView = trophyTable; // the golden-ticket details are copied from the trophy table
             prominenceTutor.whiteText = Children<Text>(Inactive<Transform>(prominenceTutor, "goldenDetail"), "whiteText", 3);
+            var prestigePopUp = Find<PrestigePopUpPresenter>().view;
+            prominenceTutor.claimGoldenTicketBtn = prestigePopUp.claimBtn ??= Child<Button>(prestigePopUp, "claimBtn");
+            prominenceTutor.exchangeTrophyBtn = trophyTable.BuyBtn ??= Child<Button>(trophyTable, "BuyBtn");
+            prominenceTutor.claimTrophyBtn = trophyPopUp.view.Confirm ??= Child<Button>(trophyPopUp.view, "Confirm");
             Root<Camera>("Main Camera").gameObject.tag = "MainCamera"; // finger-of-gold coins fly from the tap through it
             // The decorations have no page button and no street transition: None in the scene (a destroyed object reads as null).
             foreach (var decor in Find<PropsPresenter>().decors)

@@ -64,21 +64,25 @@ public class NavigationTests
 		Assert.Equal("TVShowTablePresenter", Current(run));
 		run.Do("key escape", "wait 1");
 		Assert.Equal("LeavePresenter", Current(run));
-		Assert.Contains("Do you really want to leave?", run.Do("show LeavePresenter/view"));
+		Assert.True(Shown(run, "LeavePresenter/view"));
 		run.Do("key escape", "wait 1");
 		Assert.Equal("TVShowTablePresenter", Current(run));
 	}
 
 	[Fact]
-	public void ALockedPageIsRefusedUntilItsUnlockKeyExists()
+	public void ALockedPageIsRefusedUntilItsUnlockKeyExistsAndAnyPageDuringATutorial()
 	{
-		var run = Start(GameRun.PastTutorials.Append("director/unlockStore"));
+		var run = Start(PastTutorialsBut("tutorial/researchstart").Concat(new[] { "director/unlockStore", "director/unlockResearch" }));
 		run.Do("tap PageSelectionView/Trophy", "wait 2");
 		Assert.Equal(3, Get(run, Fsm + ".buildingNumber.Value"));
 		Assert.Equal("SelectStudioPresenter", Current(run));
 		run.Do("tap PageSelectionView/Store", "wait 2");
 		Assert.Equal(4, Get(run, Fsm + ".buildingNumber.Value"));
 		Assert.Equal("StoreTablePresenter", Current(run));
+		run.Do("tap PageSelectionView/Research", "wait 2"); // the Research Factory tutorial holds the player there
+		run.Do("tap PageSelectionView/Studio", "wait 2");
+		Assert.Equal(1, Get(run, Fsm + ".buildingNumber.Value"));
+		Assert.Equal("ResearchTablePresenter", Current(run));
 	}
 
 	// J33: a 300-second movie (director level 30) tapped 40 times, with all three fingers of gold bought (20%, 60 coins).
@@ -185,6 +189,31 @@ public class NavigationTests
 		Assert.Equal("TUTORIALSECONDEVOLVE", Get(run, Player + ".gameStatus").ToString());
 	}
 
+	// The second movie, with a Stunt Double in an Action movie: the skip tutorial gives the gems for the skip, the launch starts the
+	// matching tutorial, whose claim sends the player to train the talent.
+	[Fact]
+	public void TheSecondMovieRunsTheSkipAndMatchingTutorials()
+	{
+		var run = Start(PastTutorialsBut("tutorial/skipmovie", "tutorial/firstmatch", "tutorial/secondtraining").Concat(new[] { "player/moviecount=1",
+			"talent/0/G2U_ID=talent_001", "talent/0/name=Ann", "talent/0/level=10", "talent/openedTalent/talent_001", "director/unlockAcademy" }));
+		MakeMovie(run);
+		Assert.NotNull(run.Saved("tutorial/skipmovie"));
+		var gems = Get(run, "Belvovia.SelectStudioPresenter.Instance.studios[0].gemToSkip.Value");
+		run.Do("tap SkipMovieTutorialPresenter/view/smallConvoPanelBtn", "wait 3");
+		Assert.Equal(Convert.ToDouble(gems), Get(run, Player + ".gem.Value"));
+		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/skipGemBtn_progress", "wait 1", "tap BuyConfirmationPresenter/view/yesBtn", "wait 2");
+		Assert.Equal(0.0, Get(run, Player + ".gem.Value"));
+
+		Assert.Null(run.Saved("tutorial/firstmatch"));
+		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/finishBtn_finish", "wait 5");
+		Assert.Contains("TUTORIAL:START:FirstMatching", run.Output);
+		run.Do("tap FirstMatchingTutorialPresenter/view/smallConvoButton", "wait 2", "tap FirstMatchingTutorialPresenter/view/smallConvoButton", "wait 2");
+		Assert.NotNull(run.Saved("tutorial/firstmatch"));
+		run.Do("tap LaunchingPresenter/view/claimBtn", "wait 3", "tap FirstMatchingTutorialPresenter/view/pageSelectionBtn", "wait 2");
+		Assert.Equal("TalentTablePresenter", Current(run));
+		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
+	}
+
 	// Store, Research Factory, Trophy House and TV show: each tutorial starts on the building's first visit and saves its key.
 	[Fact]
 	public void BuildingTutorialsStartOnTheFirstVisitAndSaveTheirKeys()
@@ -219,6 +248,25 @@ public class NavigationTests
 		Assert.DoesNotContain("[Error]", run.Output);
 	}
 
+	// The golden-ticket tutorial: from the first prominence's reward to the Trophy House, through a trophy exchange to its claim.
+	[Fact]
+	public void TheFirstProminenceLeadsThroughTheGoldenTicketTutorialToATrophy()
+	{
+		var run = Start(PastTutorialsBut("tutorial/goldenticket").Concat(new[] { "player/directorLevel=25", "player/totaldirector=25", "director/unlockTrophy" }));
+		run.Do("tap PageSelectionView/Trophy", "wait 2", "tap TrophyTablePresenter/view/prestigeBtn", "wait 2", "tap PrestigePresenter/view/prestigeBtn", "wait 40");
+		Assert.Equal("PrestigePopUpPresenter", Current(run));
+		Assert.NotNull(run.Saved("tutorial/goldenticket"));
+		run.Do("wait 3", "tap PrestigePopUpPresenter/view/claimBtn", "wait 3", "tap ProminenceTutorialPresenter/view/pageSelectionBtn", "wait 3");
+		Assert.Equal("TrophyTablePresenter", Current(run));
+		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
+		run.Do("tap TrophyTablePresenter/view/BuyBtn", "wait 2", "swipe Trophy/animView/SwipeBtn", "wait 8");
+		Assert.Equal("NORMAL", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal(true, Get(run, "Belvovia.ProminenceTutorialPresenter.Instance.BuyTrophyDone"));
+		run.Do("tap TrophyPopUpPresenter/view/Confirm", "wait 3");
+		Assert.Contains("TUTORIAL:FINISH:GoldenTicket", run.Output);
+		Assert.Equal("TrophyTablePresenter", Current(run));
+	}
+
 	// J42 (and the Decoration tutorial): level 10 brings the bush, which stays after a restart; the fountain waits for level 24.
 	[Fact]
 	public void ADecorationOpensWithItsDirectorLevelAndStaysAfterARestart()
@@ -229,7 +277,7 @@ public class NavigationTests
 		MakeMovie(run);
 		FinishAndClaim(run, 60);
 		Assert.Equal(10, Get(run, Player + ".directorLevel.Value"));
-		Assert.Contains("Keep making movies", run.Do("show DecorationTutorialPresenter"));
+		Assert.Contains("TUTORIAL:START:Decoration", run.Output);
 		run.Do("tap DirectorPopUpPresenter/view/Okay", "wait 3");
 		Assert.NotNull(run.Saved("tutorial/decoration"));
 		Assert.Equal("dir_08", run.Saved("director/unlockdir_08"));
