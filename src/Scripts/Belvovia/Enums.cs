@@ -2,7 +2,7 @@ namespace Belvovia
 {
     // Saved as int ("talent/<n>/status", "show/<id>/status", "studio/<n>/status"): the first values keep their numbers.
     // The last ones are only tested for.
-    public enum TalentStatus { EMPTY, HIRED, EVOLVING, FINISHEVOLVING, AVAILABLE, LOCKED = EMPTY }
+    public enum TalentStatus { EMPTY, HIRED, EVOLVING, FINISHEVOLVING, AVAILABLE = EMPTY, LOCKED = EMPTY }
     public enum ShowStatus { LOCKED, UNLOCKED, EVOLVING, FINISHEVOLVING, UNPURCHASED = UNLOCKED }
     public enum StudioStatus { START, PROGRESS, FINISH, LOCKED_ADS, WAIT = START, ON = 5 }
 
