@@ -27,7 +27,7 @@ namespace Player
                 case "show": if (rest.Length == 0) ShowAll(); else { string p = Token(ref rest); Show(Find(p), p, true); } break;
                 case "tap": Press(Token(ref rest), 0, false); break;
                 case "hold": Press(Token(ref rest), Number(rest), false); break;
-                case "swipe": Press(Token(ref rest), 0, true); break;
+                case "swipe": Press(Token(ref rest), 0, true, rest); break;
                 case "type":
                     {
                         string p = Token(ref rest);
@@ -147,18 +147,23 @@ namespace Player
                 try { call(h); } catch (Exception e) { Debug.LogError(e.ToString()); }
         }
 
-        // A finger on the object: down, (held for seconds, or moved upward over a few frames), up, click, exit.
-        static void Press(string path, float seconds, bool swipe)
+        // A finger on the object: down, (held for seconds, or moved up, left or right over a few frames: a drag), up,
+        // click, exit.
+        static void Press(string path, float seconds, bool swipe, string direction = "")
         {
             var go = Active(path);
             var at = new Vector3(540, swipe ? 400 : 960, 0);
+            int dx = direction == "left" ? -200 : direction == "right" ? 200 : direction is "" or "up" ? 0 : throw new CommandError("unknown direction: " + direction);
             Input.SetMousePosition(at);
-            var data = new PointerEventData { pressPosition = at };
+            var data = new PointerEventData { pressPosition = at, position = at };
+            var dragged = swipe ? Handler<IBeginDragHandler>(go) : null;
             var pressed = Handler<IPointerDownHandler>(go);
             if (pressed) Send<IPointerDownHandler>(pressed, h => h.OnPointerDown(data));
             else pressed = Handler<IPointerClickHandler>(go);
-            if (!pressed) Engine.Out.WriteLine("nothing takes the press: " + path);
-            if (swipe) for (int i = 1; i <= 5; i++) { Engine.Frame(); Input.SetMousePosition(at + new Vector3(0, 200 * i, 0)); }
+            if (!pressed && !dragged) Engine.Out.WriteLine("nothing takes the press: " + path);
+            if (dragged) Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(data));
+            for (int i = 1; swipe && i <= 5; i++) { Engine.Frame(); Input.SetMousePosition(data.position = new Vector3(at.x + dx * i, at.y + (dx == 0 ? 200 * i : 0), 0)); }
+            if (dragged) Send<IEndDragHandler>(dragged, h => h.OnEndDrag(data));
             else if (seconds > 0) Engine.Run(seconds);
             if (pressed)
             {

@@ -42,6 +42,8 @@ public class NavigationTests
 		var run = Start(GameRun.PastTutorials.Concat(new[] { "player/coin=5000", "director/unlockTrophy", "director/unlockResearch", "director/unlockAcademy",
 			"director/unlockStore", "director/unlockTV Show" }));
 		Assert.Equal("SelectStudioPresenter", Current(run));
+		run.Do("swipe BuildingScrollSnapRect left", "wait 2");
+		Assert.Equal("StoreTablePresenter", Current(run));
 		var pages = new[] { ("Trophy", "TrophyTablePresenter"), ("Research", "ResearchTablePresenter"), ("Academy", "TalentTablePresenter"),
 			("Studio", "SelectStudioPresenter"), ("Store", "StoreTablePresenter"), ("TV Show", "TVShowTablePresenter") };
 		for (int i = 0; i < pages.Length; i++)

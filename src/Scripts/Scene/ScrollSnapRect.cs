@@ -1,15 +1,17 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Belvovia
 {
-  // Pages a horizontal ScrollRect: one page per building, lerps to the page asked for, moves the page selection along
-  // and calls DoneLerping once it is there.
-  public class ScrollSnapRect : MonoBehaviour
+  // Pages a horizontal ScrollRect: one page per building, lerps to the page asked for (or the next one a swipe points
+  // to), moves the page selection along and calls DoneLerping once it is there.
+  public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
   {
     public int startingPage = 3;
     public float decelerationRate = 10f;
+    public float fastSwipeThresholdDistance = 100f;
     // The pages, by the names their unlock keys use ("director/unlock" + name).
     public string[] buildingName = { "Trophy", "Research", "Academy", "Studio", "Store", "TV Show" };
 
@@ -19,6 +21,7 @@ namespace Belvovia
 
     bool _lerp;
     float _lerpTo;
+    Vector2 _dragStart;
 
     int LastPage { get { return buildingName.Length - 1; } }
 
@@ -50,6 +53,18 @@ namespace Belvovia
       _currentPage = Mathf.Clamp(aPageIndex, 0, LastPage);
       _lerpTo = (float)_currentPage / LastPage;
       _lerp = true;
+    }
+
+    public void OnBeginDrag(PointerEventData aEventData)
+    {
+      _lerp = false;
+      _dragStart = aEventData.position;
+    }
+
+    public void OnEndDrag(PointerEventData aEventData)
+    {
+      float moved = _dragStart.x - aEventData.position.x;
+      LerpToPage(Math.Abs(moved) < fastSwipeThresholdDistance ? _currentPage : _currentPage + Math.Sign(moved));
     }
 
     protected virtual void DoneLerping()
