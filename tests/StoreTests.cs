@@ -186,6 +186,10 @@ public class StoreTests
 		run.Do("wait 10", "tap PageSelectionView/Store", "wait 1");
 		Assert.InRange(System.Convert.ToSingle(run.Get("Belvovia.StoreTablePresenter.Instance.bundle.expiryProgress.Value")) - before, 10, 12);
 		Assert.Contains("01d 23h 59m", run.Do("show " + List + "BundleItemView(Clone)/discountTimer"));
+		run.Do("tap PageSelectionView/Research", "wait 1", "tap PageSelectionView/Store", "wait 1", "tap PageSelectionView/Research", "wait 1");
+		before = System.Convert.ToSingle(run.Get("Belvovia.StoreTablePresenter.Instance.bundle.expiryProgress.Value"));
+		run.Do("wait 10");
+		Assert.InRange(System.Convert.ToSingle(run.Get("Belvovia.StoreTablePresenter.Instance.bundle.expiryProgress.Value")) - before, 9, 11);
 
 		Earlier(run, "bundle/pack_00/finishexpiry", 2 * 24 * 3600);
 		var again = Restart(run);

@@ -196,7 +196,6 @@ namespace Belvovia.PopUp
 				}
 				else if (unlock.RewardType == RewardTypes.TICKET)
 				{
-					PrestigePopUpPresenter.Instance.GoldenTicketInstantiate(unlock.amount);
 					bonus.AppearCurrencies(RewardCategoryTypes.TICKET, ItemTypes.LEVELUP, unlock.level, unlock.amount, view.Okay.transform.position);
 				}
 

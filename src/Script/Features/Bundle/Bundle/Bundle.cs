@@ -79,6 +79,7 @@ namespace Belvovia
 
             model = bundle;
             disposable.Clear();
+            TimeManager.onTickE -= Progressing;
 
             if (Persistence.Exists(bundleBoughtKey))
             {
