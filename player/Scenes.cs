@@ -233,6 +233,8 @@ namespace Player
             foreach (var t in new[] { typeof(ResearchFactoryTutorialPresenter), typeof(SecondSlotTalentTutorialPresenter), typeof(SkipMovieTutorialPresenter), typeof(StoreTutorialPresenter), typeof(TvShowTutorialPresenter) })
                 Convo(View(Find(t)), small);
             Convo(Convo(View(Find<FirstMatchingTutorialPresenter>()), small), "smallConvoTextPopUp nameTextPopUp smallConvoAnimPopUp handNextPopUp iconPopUp");
+            var tvShowTutorial = Find<TvShowTutorialPresenter>().view;
+            tvShowTutorial.showitem = Child<ShowItemView>(Inactive<Transform>(tvShowTutorial, "showItemHolder"), "showitem"); // the masked show item, in its own holder
 
             // Enter name: the big conversation (its panel is the button that moves it on) and the name panel, whose
             // input field shows its text in the Text the presenter reads.
