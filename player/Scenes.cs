@@ -141,11 +141,7 @@ namespace Player
 
             // The six building pages, in FSM page order, and their page-selection buttons.
             string[] pages = { "Trophy", "Research", "Academy", "Studio", "Store", "TV Show" };
-            var pageSelection = Root<PageSelectionView>();
-            pageSelection.buttons = pages.Select(n => Child<Button>(pageSelection, n)).ToArray();
-            pageSelection.images = pageSelection.buttons.Select(b => b.image).ToArray();
-            pageSelection.indicator = pageSelection.buttons.Select(b => Child<Image>(b, "indicator").gameObject).ToArray();
-            pageSelection.dots = pageSelection.buttons.Select(b => Child<Image>(b, "dot")).ToArray();
+            PageSelection(Root<PageSelectionView>(), pages);
             Find<TapAnywherePresenter>().building = new BuildingPresenter[] { Find<TrophyPresenter>(), Find<ResearchPresenter>(), Find<AcademyPresenter>(), Find<StudioPresenter>(), Find<StorePresenter>(), Find<TVShowPresenter>() };
             var props = Find<PropsPresenter>();
             props.decors = new[] { "Bush Decoration", "Fountain Decoration" }.Select(n => Child<PropsView>(props, n)).ToArray();
@@ -233,7 +229,7 @@ namespace Player
             foreach (var t in new[] { typeof(ResearchFactoryTutorialPresenter), typeof(SecondSlotTalentTutorialPresenter), typeof(SkipMovieTutorialPresenter), typeof(StoreTutorialPresenter), typeof(TvShowTutorialPresenter) })
                 Convo(View(Find(t)), small);
             Convo(Convo(View(Find<FirstMatchingTutorialPresenter>()), small), "smallConvoTextPopUp nameTextPopUp smallConvoAnimPopUp handNextPopUp iconPopUp");
-            var tvShowTutorial = Find<TvShowTutorialPresenter>().view;
+            var tvShowTutorial = (TvShowTutorialView)View(Find<TvShowTutorialPresenter>());
             tvShowTutorial.showitem = Child<ShowItemView>(Inactive<Transform>(tvShowTutorial, "showItemHolder"), "showitem"); // the masked show item, in its own holder
 
             // Enter name: the big conversation (its panel is the button that moves it on) and the name panel, whose
@@ -341,7 +337,7 @@ namespace Player
                 typeof(Belvovia.PopUp.EvolvePresenter), typeof(DirectorPopUpPresenter) })
             {
                 var presenter = Find(t);
-                var view = (Component)t.GetField("view").GetValue(presenter) ?? View(presenter);
+                var view = View(presenter);
                 view.GetType().GetField("popupContent").SetValue(view, Children<Transform>(view, "popupContent", 4).Select(c => c.gameObject).ToArray());
             }
             launching.claimBtn = launching.popupContent[3].AddComponent<Button>(); // the launching pop-up's last piece is its claim button
@@ -376,9 +372,9 @@ namespace Player
             evolveTutor.SickAssEvoPopUp = Child<Image>(evolveTutor, "SickAssEvoPopUp").transform; // the two career pop-ups are images
             evolveTutor.WarmBoyEvoPopUp = Child<Image>(evolveTutor, "WarmBoyEvoPopUp").transform;
             Find<FirstMatchingTutorialPresenter>().view.claimBtn = launching.claimBtn;
-            var castView = Find<SelectCastPresenter>().view ?? (SelectCastView)View(Find<SelectCastPresenter>());
+            var castView = (SelectCastView)View(Find<SelectCastPresenter>());
             Find<SecondSlotTalentTutorialPresenter>().view.nextMovieBtn = castView.nextBtn ??= Child<Button>(castView, "nextBtn");
-            var researchTable = Find<ResearchTablePresenter>().view ?? (ResearchTableView)View(Find<ResearchTablePresenter>());
+            var researchTable = (ResearchTableView)View(Find<ResearchTablePresenter>());
             var researchPopUp = Find<ResearchPopUpPresenter>().view;
             var researchTutor = Find<ResearchFactoryTutorialPresenter>().view;
             researchTutor.lootBoxButton = researchTable.buyBtn ??= Child<Button>(researchTable, "buyBtn");
@@ -405,14 +401,7 @@ namespace Player
             }
             // The page tutorials show their own copy of the page selection over the mask, hidden until then.
             foreach (var t in new[] { typeof(UpgradeTalentTutorialPresenter), typeof(EvolveTutorialPresenter), typeof(FirstMatchingTutorialPresenter), typeof(ProminenceTutorialPresenter) })
-            {
-                var copy = Inactive<PageSelectionView>(Find(t), "pageSelectionTutorial");
-                copy.buttons = pages.Select(n => Child<Button>(copy, n)).ToArray();
-                copy.images = copy.buttons.Select(b => b.image).ToArray();
-                copy.indicator = copy.buttons.Select(b => Child<Image>(b, "indicator").gameObject).ToArray();
-                copy.dots = copy.buttons.Select(b => Child<Image>(b, "dot")).ToArray();
-                t.GetField("pageSelectionTutorial").SetValue(Find(t), copy);
-            }
+                t.GetField("pageSelectionTutorial").SetValue(Find(t), PageSelection(Inactive<PageSelectionView>(Find(t), "pageSelectionTutorial"), pages));
 
             var topUI = Find<TopUIPresenter>();
             topUI.target = new[] { "ticket", "coin", "gem", "star" }.Select(n => Child<TopUITarget>(topUI, n)).ToArray();
@@ -446,12 +435,23 @@ namespace Player
 
         static int Rows(TextAsset table) => Newtonsoft.Json.Linq.JArray.Parse(table.text).Count;
 
-        // The presenter's view, created so that the builder can fill its arrays.
+        // The presenter's view, created (once) so that the builder can fill its arrays.
         static Component View(Component presenter)
         {
             var field = presenter.GetType().GetField("view");
+            if (field.GetValue(presenter) is Component existing) return existing;
             var view = Child(presenter, "view", field.FieldType);
             field.SetValue(presenter, view);
+            return view;
+        }
+
+        // A page selection: a button per building page, each with its indicator and dot.
+        static PageSelectionView PageSelection(PageSelectionView view, string[] pages)
+        {
+            view.buttons = pages.Select(n => Child<Button>(view, n)).ToArray();
+            view.images = view.buttons.Select(b => b.image).ToArray();
+            view.indicator = view.buttons.Select(b => Child<Image>(b, "indicator").gameObject).ToArray();
+            view.dots = view.buttons.Select(b => Child<Image>(b, "dot")).ToArray();
             return view;
         }
 
