@@ -6,8 +6,6 @@ public class CloudTests
 {
 	const string Studio = "SelectStudioPresenter/view/itemViewList/StudioItemView";
 
-	static GameRun Veteran(params string[] keys) => new GameRun(GameRun.Seed(GameRun.PastTutorials.Concat(keys).ToArray()));
-
 	static void MakeMovie(GameRun run) => run.Do("tap " + Studio + "/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
 		"tap SelectCastPresenter/view/itemViewList/CastItemView(Clone)/chooseBtn_available", "wait 1", "tap SelectCastPresenter/view/nextBtn", "wait 1", "tap MakingMoviePresenter/view/nextBtn", "wait 2");
 
@@ -27,7 +25,7 @@ public class CloudTests
 	// A player past the tutorials with revenue 5000 starts a movie: the save goes up to the Parse user.
 	static GameRun Uploaded()
 	{
-		var run = Veteran("player/revenue=5000", "player/totalexp=10", "player/coin=777");
+		var run = GameRun.Veteran("player/revenue=5000", "player/totalexp=10", "player/coin=777");
 		run.Do("wait 20");
 		MakeMovie(run);
 		return run;
@@ -67,7 +65,7 @@ public class CloudTests
 	[Fact]
 	public void TheSplashSignsInAndTheProfilePanelLogsOutAndInWhileTheParseUserStays()
 	{
-		var run = Veteran();
+		var run = GameRun.Veteran();
 		run.Do("wait 20");
 		Assert.Equal("True", run.Saved("player/loginAttempt"));
 		var user = (string)run.Get("Parse.ParseUser.CurrentUser.ObjectId");
@@ -102,7 +100,7 @@ public class CloudTests
 	[Fact]
 	public void PauseSchedulesTheRemindersAndTheMovieInProgressAndResumeCancelsThem()
 	{
-		var run = Veteran();
+		var run = GameRun.Veteran();
 		Assert.Contains("[OneSignal] started for app", run.Do("wait 20"));
 		MakeMovie(run);
 		run.Do("pause");
@@ -119,7 +117,7 @@ public class CloudTests
 	[Fact]
 	public void WithNotificationsOffPauseSchedulesNothing()
 	{
-		var run = Veteran("Setting/Notification=False");
+		var run = GameRun.Veteran("Setting/Notification=False");
 		run.Do("wait 20", "pause");
 		Assert.Equal(0, run.Get("LocalNotification.Scheduled.Count"));
 	}
@@ -127,7 +125,7 @@ public class CloudTests
 	[Fact]
 	public void AnalyticsGetsStartLoadingProgressionAndResourceEventsAndKeepsTheFirstTimeProgress()
 	{
-		var run = Veteran("player/exp=99");
+		var run = GameRun.Veteran("player/exp=99");
 		var start = run.Do("wait 20");
 		foreach (var e in new[] { "design: START_GAME", "design: TUTORIAL:FirstStart", "design: FINISH_LOADING", "design: LOADING_TIME", "design: TUTORIAL:FirstLoading" })
 			Assert.Contains("[GameAnalytics] " + e, start);
@@ -149,7 +147,7 @@ public class CloudTests
 	[Fact]
 	public void ConsentAtTheSplashMoreGamesInSettingsAndInterstitialsAfterTheirCoolDowns()
 	{
-		var run = Veteran();
+		var run = GameRun.Veteran();
 		Assert.Contains("[APCP] consent asked", run.Do("wait 20"));
 		string Close(string open, string panel) => run.Do("tap TopUIPresenter/primaryView/" + open, "wait 1", "tap " + panel + "/backgroundView/button", "wait 1");
 		Assert.DoesNotContain("[APCP] interstitial", Close("encyclopediaBtn", "EncyclopediaPanelPresenter"));

@@ -47,6 +47,12 @@ public sealed class GameRun
 		"tutorial/evolvefinish", "tutorial/evolvesecondstart", "tutorial/evolvesecondfinish", "tutorial/tvshowstart", "tutorial/storestart",
 		"tutorial/researchstart", "tutorial/prominencetutorial", "tutorial/goldenticket", "tutorial/decoration" };
 
+	/// A veteran (past every tutorial) with these saved keys besides, not started yet.
+	public static GameRun Veteran(params string[] keys) => new GameRun(Seed(PastTutorials.Concat(keys).ToArray()));
+
+	/// The FSM's current state, by its type's name (null when the stack is empty).
+	public string Current => Get("Belvovia.FSM.Instance.current")?.GetType().Name;
+
 	/// A fresh data folder holding these saved keys ("key=value", or "key" for True), as the game saves them.
 	public static string Seed(params string[] entries)
 	{

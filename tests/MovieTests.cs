@@ -7,9 +7,9 @@ public class MovieTests
 	const string Casts = "SelectCastPresenter/view/itemViewList/CastItemView(Clone)";
 
 	// A veteran with three hired talents: a Hollywood Icon, a Movie Star and an Action Star (affinity 3, 3, 3 for Action).
-	static GameRun Veteran(params string[] keys) => new GameRun(GameRun.Seed(GameRun.PastTutorials.Concat(new[] {
+	static GameRun Veteran(params string[] keys) => GameRun.Veteran(new[] {
 		"talent/0/G2U_ID=talent_010", "talent/0/name=Ann", "talent/0/level=1", "talent/1/G2U_ID=talent_009", "talent/1/name=Bob",
-		"talent/1/level=1", "talent/2/G2U_ID=talent_005", "talent/2/name=Cy", "talent/2/level=1" }).Concat(keys).ToArray()));
+		"talent/1/level=1", "talent/2/G2U_ID=talent_005", "talent/2/name=Cy", "talent/2/level=1" }.Concat(keys).ToArray());
 
 	static string Item(int studio) => Studios + (studio == 0 ? "" : "[" + studio + "]");
 

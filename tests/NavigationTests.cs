@@ -17,7 +17,6 @@ public class NavigationTests
 		return run;
 	}
 
-	static string Current(GameRun run) => run.Get(Fsm + ".current").GetType().Name;
 	static object Get(GameRun run, string path) => run.Get(path);
 	static bool Shown(GameRun run, string path) => !run.Do("show " + path).Contains("(inactive)");
 
@@ -41,16 +40,16 @@ public class NavigationTests
 	{
 		var run = Start(GameRun.PastTutorials.Concat(new[] { "player/coin=5000", "director/unlockTrophy", "director/unlockResearch", "director/unlockAcademy",
 			"director/unlockStore", "director/unlockTV Show" }));
-		Assert.Equal("SelectStudioPresenter", Current(run));
+		Assert.Equal("SelectStudioPresenter", run.Current);
 		run.Do("swipe BuildingScrollSnapRect left", "wait 2");
-		Assert.Equal("StoreTablePresenter", Current(run));
+		Assert.Equal("StoreTablePresenter", run.Current);
 		var pages = new[] { ("Trophy", "TrophyTablePresenter"), ("Research", "ResearchTablePresenter"), ("Academy", "TalentTablePresenter"),
 			("Studio", "SelectStudioPresenter"), ("Store", "StoreTablePresenter"), ("TV Show", "TVShowTablePresenter") };
 		for (int i = 0; i < pages.Length; i++)
 		{
 			run.Do($"tap \"PageSelectionView/{pages[i].Item1}\"", "wait 2");
 			Assert.Equal(i, Get(run, Fsm + ".buildingNumber.Value"));
-			Assert.Equal(pages[i].Item2, Current(run));
+			Assert.Equal(pages[i].Item2, run.Current);
 		}
 		Assert.Equal(true, Get(run, Fsm + ".isMenuSection.Value"));
 		run.Do("tap CloseMenuIcon/button");
@@ -61,14 +60,14 @@ public class NavigationTests
 		run.Do("key escape");
 		Assert.Equal(false, Get(run, Fsm + ".isMenuSection.Value"));
 		run.Do("tap TopUIPresenter/primaryView/settingBtn", "wait 1");
-		Assert.Equal("SettingPanelPresenter", Current(run));
+		Assert.Equal("SettingPanelPresenter", run.Current);
 		run.Do("key escape", "wait 1");
-		Assert.Equal("TVShowTablePresenter", Current(run));
+		Assert.Equal("TVShowTablePresenter", run.Current);
 		run.Do("key escape", "wait 1");
-		Assert.Equal("LeavePresenter", Current(run));
+		Assert.Equal("LeavePresenter", run.Current);
 		Assert.True(Shown(run, "LeavePresenter/view"));
 		run.Do("key escape", "wait 1");
-		Assert.Equal("TVShowTablePresenter", Current(run));
+		Assert.Equal("TVShowTablePresenter", run.Current);
 	}
 
 	[Fact]
@@ -77,14 +76,14 @@ public class NavigationTests
 		var run = Start(PastTutorialsBut("tutorial/researchstart").Concat(new[] { "director/unlockStore", "director/unlockResearch" }));
 		run.Do("tap PageSelectionView/Trophy", "wait 2");
 		Assert.Equal(3, Get(run, Fsm + ".buildingNumber.Value"));
-		Assert.Equal("SelectStudioPresenter", Current(run));
+		Assert.Equal("SelectStudioPresenter", run.Current);
 		run.Do("tap PageSelectionView/Store", "wait 2");
 		Assert.Equal(4, Get(run, Fsm + ".buildingNumber.Value"));
-		Assert.Equal("StoreTablePresenter", Current(run));
+		Assert.Equal("StoreTablePresenter", run.Current);
 		run.Do("tap PageSelectionView/Research", "wait 2"); // the Research Factory tutorial holds the player there
 		run.Do("tap PageSelectionView/Studio", "wait 2");
 		Assert.Equal(1, Get(run, Fsm + ".buildingNumber.Value"));
-		Assert.Equal("ResearchTablePresenter", Current(run));
+		Assert.Equal("ResearchTablePresenter", run.Current);
 	}
 
 	// J33: a 300-second movie (director level 30) tapped 40 times, with all three fingers of gold bought (20%, 60 coins).
@@ -138,7 +137,7 @@ public class NavigationTests
 
 		Assert.Null(run.Saved("tutorial/upgradetalentstartkey"));
 		run.Do("tap DirectorPopUpPresenter/view/Okay", "wait 2", "tap UpgradeTalentTutorialPresenter/view/pageSelectionBtn", "wait 2");
-		Assert.Equal("TalentTablePresenter", Current(run));
+		Assert.Equal("TalentTablePresenter", run.Current);
 		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
 		for (int i = 0; i < 3; i++) run.Do("tap UpgradeTalentTutorialPresenter/view/smallConvoButton", "wait 2");
 		run.Do("wait 1");
@@ -180,7 +179,7 @@ public class NavigationTests
 		run.Do("tap DirectorPopUpPresenter/view/Okay", "wait 3");
 		Assert.Contains("TUTORIAL:START:HireSecond", run.Output);
 		run.Do("tap UpgradeTalentTutorialPresenter/view/pageSelectionBtn", "wait 2");
-		Assert.Equal("TalentTablePresenter", Current(run));
+		Assert.Equal("TalentTablePresenter", run.Current);
 		run.Do($"tap {Talent}[1]/empty/hireBtn_empty", "wait 3");
 		Assert.Equal("HIRED", Get(run, "Belvovia.TalentTablePresenter.Instance.talents[1].status.Value").ToString());
 		Assert.Equal(1100.0, Get(run, Player + ".coin.Value")); // topped up to World.tutorialEvolveBonus
@@ -212,7 +211,7 @@ public class NavigationTests
 		run.Do("tap FirstMatchingTutorialPresenter/view/smallConvoButton", "wait 2", "tap FirstMatchingTutorialPresenter/view/smallConvoButton", "wait 2");
 		Assert.NotNull(run.Saved("tutorial/firstmatch"));
 		run.Do("tap LaunchingPresenter/view/claimBtn", "wait 3", "tap FirstMatchingTutorialPresenter/view/pageSelectionBtn", "wait 2");
-		Assert.Equal("TalentTablePresenter", Current(run));
+		Assert.Equal("TalentTablePresenter", run.Current);
 		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
 	}
 
@@ -233,7 +232,7 @@ public class NavigationTests
 		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
 		for (int i = 0; i < 3; i++) run.Do("tap ResearchFactoryTutorialPresenter/view/smallConvoPanelBtn", "wait 3");
 		run.Do("tap ResearchTablePresenter/view/buyBtn", "wait 2", "swipe Booster/animView/SwipeBtn", "wait 6");
-		Assert.Equal("ResearchPopUpPresenter", Current(run));
+		Assert.Equal("ResearchPopUpPresenter", run.Current);
 		Assert.NotNull(run.Saved("tutorial/researchstart"));
 		for (int i = 0; i < 3; i++) run.Do("tap ResearchPopUpPresenter/view/claimBtn", "wait 2");
 		run.Do("tap ResearchFactoryTutorialPresenter/view/smallConvoPanelBtn", "wait 2");
@@ -256,17 +255,17 @@ public class NavigationTests
 	{
 		var run = Start(PastTutorialsBut("tutorial/goldenticket").Concat(new[] { "player/directorLevel=25", "player/totaldirector=25", "director/unlockTrophy" }));
 		run.Do("tap PageSelectionView/Trophy", "wait 2", "tap TrophyTablePresenter/view/prestigeBtn", "wait 2", "tap PrestigePresenter/view/prestigeBtn", "wait 40");
-		Assert.Equal("PrestigePopUpPresenter", Current(run));
+		Assert.Equal("PrestigePopUpPresenter", run.Current);
 		Assert.NotNull(run.Saved("tutorial/goldenticket"));
 		run.Do("wait 3", "tap PrestigePopUpPresenter/view/claimBtn", "wait 3", "tap ProminenceTutorialPresenter/view/pageSelectionBtn", "wait 3");
-		Assert.Equal("TrophyTablePresenter", Current(run));
+		Assert.Equal("TrophyTablePresenter", run.Current);
 		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
 		run.Do("tap TrophyTablePresenter/view/BuyBtn", "wait 2", "swipe Trophy/animView/SwipeBtn", "wait 8");
 		Assert.Equal("NORMAL", Get(run, Player + ".gameStatus").ToString());
 		Assert.Equal(true, Get(run, "Belvovia.ProminenceTutorialPresenter.Instance.BuyTrophyDone"));
 		run.Do("tap TrophyPopUpPresenter/view/Confirm", "wait 3");
 		Assert.Contains("TUTORIAL:FINISH:GoldenTicket", run.Output);
-		Assert.Equal("TrophyTablePresenter", Current(run));
+		Assert.Equal("TrophyTablePresenter", run.Current);
 	}
 
 	// J42 (and the Decoration tutorial): level 10 brings the bush, which stays after a restart; the fountain waits for level 24.

@@ -5,9 +5,6 @@ public class PanelTests
 {
 	const string Top = "TopUIPresenter/primaryView/", Profile = "ProfilePanelPresenter/view/", Settings = "SettingPanelPresenter/view/", Options = "DebuggerMenu/options/";
 
-	static GameRun Veteran(params string[] keys) => new GameRun(GameRun.Seed(GameRun.PastTutorials.Concat(keys).ToArray()));
-
-	static string Current(GameRun run) => run.Get("Belvovia.FSM.Instance.current")?.GetType().Name;
 
 	// Studio 1, the first genre and the first free talent; the finished movie's launch claimed.
 	static void MakeMovie(GameRun run) => run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/makeAMovieBtn_start", "wait 1",
@@ -19,11 +16,11 @@ public class PanelTests
 	[Fact]
 	public void ProfileShowsRevenueLevelCvWithItsUnlockNoteAndAchievements()
 	{
-		var run = Veteran("player/revenue=500", "player/directorLevel=2", "player/totaldirector=2", "director/notifdir_00=1");
+		var run = GameRun.Veteran("player/revenue=500", "player/directorLevel=2", "player/totaldirector=2", "director/notifdir_00=1");
 		run.Do("wait 20");
 		Assert.Equal("CVNotifPresenter/view\n", run.Do("show CVNotifPresenter/view"));
 		run.Do("tap " + Top + "profileBtn", "wait 1");
-		Assert.Equal("ProfilePanelPresenter", Current(run));
+		Assert.Equal("ProfilePanelPresenter", run.Current);
 		var panel = run.Do("show ProfilePanelPresenter/view");
 		Assert.Contains("Revenue  \"500\"", panel);
 		Assert.Contains("CurrentLevel  \"2\"", panel);
@@ -41,14 +38,14 @@ public class PanelTests
 		run.Do("tap AchievementPresenter/view/previousBtn", "wait 1");
 
 		run.Do("tap " + Profile + "previousBtn", "wait 1");
-		Assert.Equal("SelectStudioPresenter", Current(run));
+		Assert.Equal("SelectStudioPresenter", run.Current);
 		Assert.DoesNotContain("[Error]", run.Output);
 	}
 
 	[Fact]
 	public void SettingSwitchesAreSavedAppliedAndKeptAfterARestart()
 	{
-		var run = Veteran();
+		var run = GameRun.Veteran();
 		run.Do("wait 20", "tap " + Top + "settingBtn", "wait 1", "tap " + Settings + "sfxSetting", "tap " + Settings + "bgmSetting", "tap " + Settings + "notifBtn");
 		Assert.Equal("False", run.Saved("Setting/SFX"));
 		Assert.Equal("False", run.Saved("Setting/BGM"));
@@ -74,21 +71,21 @@ public class PanelTests
 	[Fact]
 	public void RestoreOpensTheErrorPopUpAndOkayClosesIt()
 	{
-		var run = Veteran();
+		var run = GameRun.Veteran();
 		run.Do("wait 20", "tap " + Top + "settingBtn", "wait 1", "tap " + Settings + "restorePurchase", "wait 1");
-		Assert.Equal("ErrorPopUpPresenter", Current(run));
+		Assert.Equal("ErrorPopUpPresenter", run.Current);
 		Assert.Contains("infoText  \"Something went wrong. Please try again.\"", run.Do("show ErrorPopUpPresenter/view"));
 		run.Do("tap ErrorPopUpPresenter/view/OkayButton", "wait 1");
 		Assert.Contains("(inactive)", run.Do("show ErrorPopUpPresenter/view"));
-		Assert.Null(Current(run));
+		Assert.Null(run.Current);
 	}
 
 	[Fact]
 	public void EncyclopediaListsTalentsUpToTheHighestTierAndOpensADiscoveredOnesProfile()
 	{
-		var run = Veteran("talent/openedTalent/talent_000", "talent/openedTalent/talent_001");
+		var run = GameRun.Veteran("talent/openedTalent/talent_000", "talent/openedTalent/talent_001");
 		run.Do("wait 20", "tap " + Top + "encyclopediaBtn", "wait 1");
-		Assert.Equal("EncyclopediaPanelPresenter", Current(run));
+		Assert.Equal("EncyclopediaPanelPresenter", run.Current);
 		Assert.Equal(11, run.Get("Belvovia.EncyclopediaPanelPresenter.Instance.castList.Count"));
 		var cast = run.Do("show EncyclopediaPanelPresenter/view/encyclopediaCast");
 		Assert.Contains("CastTier[1]/EncyclopediaCastView(Clone)/iconImage  [button]", cast);
@@ -108,7 +105,7 @@ public class PanelTests
 	[Fact]
 	public void RateUsAtTheFifthMovieOpensTheStoreAndSavesTheAnswer()
 	{
-		var run = Veteran("player/moviecount=4");
+		var run = GameRun.Veteran("player/moviecount=4");
 		run.Do("wait 20");
 		MakeMovie(run);
 		Assert.Contains("RateUsPresenter/view/RateUs  [button]", run.Do("show RateUsPresenter"));
@@ -120,14 +117,14 @@ public class PanelTests
 	[Fact]
 	public void LaterLeavesRateUsToBeAskedAgainAnAnsweredOneIsNot()
 	{
-		var later = Veteran("player/moviecount=9");
+		var later = GameRun.Veteran("player/moviecount=9");
 		later.Do("wait 20");
 		MakeMovie(later);
 		later.Do("tap RateUsPresenter/view/laterButton");
 		Assert.Contains("(inactive)", later.Do("show RateUsPresenter/view"));
 		Assert.Null(later.Saved("player/rateus"));
 
-		var answered = Veteran("player/moviecount=9", "player/rateus");
+		var answered = GameRun.Veteran("player/moviecount=9", "player/rateus");
 		answered.Do("wait 20");
 		MakeMovie(answered);
 		Assert.Equal(10, answered.Get("Belvovia.PlayerPersistence.Instance.movieCount.Value"));
@@ -137,11 +134,11 @@ public class PanelTests
 	[Fact]
 	public void BackOnTheMainPageAsksToLeaveAndLeaveQuits()
 	{
-		var run = Veteran();
+		var run = GameRun.Veteran();
 		run.Do("wait 20", "key escape", "wait 1");
-		Assert.Equal("LeavePresenter", Current(run));
+		Assert.Equal("LeavePresenter", run.Current);
 		run.Do("tap LeavePresenter/view/noBtn", "wait 1");
-		Assert.Equal("SelectStudioPresenter", Current(run));
+		Assert.Equal("SelectStudioPresenter", run.Current);
 		run.Do("key escape", "wait 1", "tap LeavePresenter/view/yesBtn");
 		Assert.Equal(true, run.Get("UnityEngine.Engine.QuitRequested"));
 	}

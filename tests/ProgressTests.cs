@@ -8,11 +8,8 @@ public class ProgressTests
 	const string Table = "TrophyTablePresenter/view/";
 	const string Achievements = "AchievementPresenter/view/itemViewList/AchievementItemView(Clone)";
 
-	static GameRun Veteran(params string[] keys) => new GameRun(GameRun.Seed(GameRun.PastTutorials.Concat(keys).ToArray()));
-
 	static double Num(GameRun run, string path) => Convert.ToDouble(run.Get(path), CultureInfo.InvariantCulture);
 
-	static string Current(GameRun run) => run.Get("Belvovia.FSM.Instance.current").GetType().Name;
 
 	// Morning News on air: 25 coins (and exp) every 5 seconds.
 	static readonly string[] OnAir = { "show/show_01/durationProgress=0", "show/show_01/level=1", "show/show_01/status=1" };
@@ -23,7 +20,7 @@ public class ProgressTests
 	[Fact]
 	public void TrophyExchangeSwipedAndConfirmedCountsTheTrophyAndSurvivesARestart()
 	{
-		var run = Veteran(AtTrophyHouse.Concat(Enumerable.Range(0, 6).Select(i => $"trophy/trophy_0{i}=1")).ToArray());
+		var run = GameRun.Veteran(AtTrophyHouse.Concat(Enumerable.Range(0, 6).Select(i => $"trophy/trophy_0{i}=1")).ToArray());
 		run.Do("wait 20", "tap PageSelectionView/Trophy", "wait 3");
 		Assert.Contains("(inactive)", run.Do("show Trophy/animView"));
 		run.Do("tap " + Table + "BuyBtn", "wait 1");
@@ -32,10 +29,10 @@ public class ProgressTests
 		Assert.DoesNotContain("(inactive)", run.Do("show Trophy/animView"));
 
 		run.Do("swipe Trophy/animView/SwipeBtn", "wait 8");
-		Assert.Equal("TrophyPopUpPresenter", Current(run));
+		Assert.Equal("TrophyPopUpPresenter", run.Current);
 		Assert.Contains((string)run.Get("Belvovia.TrophyTablePresenter.Instance.trophy.modelTemp.itemName"), run.Do("show TrophyPopUpPresenter/view/AwardTxt"));
 		run.Do("tap TrophyPopUpPresenter/view/Confirm", "wait 3");
-		Assert.Equal("TrophyTablePresenter", Current(run));
+		Assert.Equal("TrophyTablePresenter", run.Current);
 		Assert.Equal("2", run.Saved("trophy/" + id));
 		Assert.Equal("7", run.Saved("player/trophycount"));
 		Assert.Equal("15", run.Saved("trophy/cost"));
@@ -54,13 +51,13 @@ public class ProgressTests
 	[Fact]
 	public void RerollDrawsAgainForGemsAndTheExchangeNeedsTickets()
 	{
-		var run = Veteran("player/directorLevel=12", "player/totaldirector=12", "player/goldentTicket=15", "player/gem=25");
+		var run = GameRun.Veteran("player/directorLevel=12", "player/totaldirector=12", "player/goldentTicket=15", "player/gem=25");
 		run.Do("wait 20", "tap PageSelectionView/Trophy", "wait 3", "tap " + Table + "BuyBtn", "wait 1", "swipe Trophy/animView/SwipeBtn", "wait 8");
 		run.Do("tap TrophyPopUpPresenter/view/Reroll", "wait 1");
 		Assert.Equal(5, Num(run, P + "gem.Value"));
 		Assert.DoesNotContain("(inactive)", run.Do("show Trophy/animView"));
 		run.Do("swipe Trophy/animView/SwipeBtn", "wait 8");
-		Assert.Equal("TrophyPopUpPresenter", Current(run));
+		Assert.Equal("TrophyPopUpPresenter", run.Current);
 
 		run.Do("tap TrophyPopUpPresenter/view/Confirm", "wait 3");
 		Assert.Contains("BuyBtn  [button off]", run.Do("show " + Table + "BuyBtn"));
@@ -72,7 +69,7 @@ public class ProgressTests
 	[Fact]
 	public void AnExchangeLeftBeforeTheSwipeIsAwardedAtTheNextStart()
 	{
-		var run = Veteran(AtTrophyHouse);
+		var run = GameRun.Veteran(AtTrophyHouse);
 		run.Do("wait 20", "tap PageSelectionView/Trophy", "wait 3", "tap " + Table + "BuyBtn", "wait 1");
 		var id = run.Saved("temp/trophy");
 
@@ -90,12 +87,12 @@ public class ProgressTests
 	[Fact]
 	public void ProminenceResetsTheCareerKeepsTheCollectionAndPaysCoinsAndTickets()
 	{
-		var run = Veteran(AtTrophyHouse.Concat(OnAir).Concat(new[] { "player/coin=99999", "player/exp=500", "player/starpoint=7", "trophy/trophy_00=1",
+		var run = GameRun.Veteran(AtTrophyHouse.Concat(OnAir).Concat(new[] { "player/coin=99999", "player/exp=500", "player/starpoint=7", "trophy/trophy_00=1",
 			"research/booster_01=1", "talent/0/G2U_ID=talent_000", "talent/0/name=Ann", "talent/0/level=5", "talent/1/G2U_ID=talent_001", "talent/1/name=Bob", "talent/1/level=3" }).ToArray());
 		run.Do("wait 20");
 		Assert.Equal(3, run.Get("Belvovia.TalentTablePresenter.Instance.talents.Count"));
 		run.Do("tap PageSelectionView/Trophy", "wait 3", "tap " + Table + "prestigeBtn", "wait 2", "tap PrestigePresenter/view/prestigeBtn", "wait 20");
-		Assert.Equal("PrestigePopUpPresenter", Current(run));
+		Assert.Equal("PrestigePopUpPresenter", run.Current);
 		Assert.Equal(1, run.Get(P + "directorLevel.Value"));
 		Assert.Equal(0, Num(run, P + "exp.Value"));
 		Assert.Equal(0, Num(run, P + "coin.Value"));
@@ -122,7 +119,7 @@ public class ProgressTests
 	[Fact]
 	public void ShowIncomeLevelsTheDirectorUpAndTheLevelsUnlockStaysAfterARestart()
 	{
-		var run = Veteran(OnAir.Concat(new[] { "player/directorLevel=5", "player/totaldirector=5", "player/exp=3830", "player/starpoint=0" }).ToArray());
+		var run = GameRun.Veteran(OnAir.Concat(new[] { "player/directorLevel=5", "player/totaldirector=5", "player/exp=3830", "player/starpoint=0" }).ToArray());
 		run.Do("wait 30");
 		Assert.Equal(6, run.Get(P + "directorLevel.Value"));
 		Assert.Equal(1000 * Math.Pow(1.4, 5), Num(run, P + "currentTotalExp.Value"), 6);
@@ -134,20 +131,20 @@ public class ProgressTests
 		Assert.Equal(5, Num(run, P + "starPoint.Value"));
 		Assert.NotNull(run.Saved("director/unlockStore"));
 		run.Do("tap PageSelectionView/Store", "wait 3");
-		Assert.Equal("StoreTablePresenter", Current(run));
+		Assert.Equal("StoreTablePresenter", run.Current);
 
 		var again = new GameRun(run.DataDir);
 		again.Do("wait 20", "tap PageSelectionView/Store", "wait 3");
 		Assert.Equal(6, again.Get(P + "directorLevel.Value"));
 		Assert.Equal(5, Num(again, P + "starPoint.Value"));
-		Assert.Equal("StoreTablePresenter", Current(again));
+		Assert.Equal("StoreTablePresenter", again.Current);
 	}
 
 	// Quit while the level-7 pop-up (20 gems) is still open: the reward waits in temp/gem for the next start.
 	[Fact]
 	public void ALevelRewardLeftOnThePopUpIsPaidAtTheNextStart()
 	{
-		var run = Veteran(OnAir.Concat(new[] { "player/directorLevel=6", "player/totaldirector=6", "player/exp=5370", "player/gem=0" }).ToArray());
+		var run = GameRun.Veteran(OnAir.Concat(new[] { "player/directorLevel=6", "player/totaldirector=6", "player/exp=5370", "player/gem=0" }).ToArray());
 		run.Do("wait 30");
 		Assert.Equal(7, run.Get(P + "directorLevel.Value"));
 		Assert.Equal("20", run.Saved("temp/gem"));
@@ -163,7 +160,7 @@ public class ProgressTests
 	[Fact]
 	public void OfflineRevenuePassingTwoRequirementsOffersBothRewardsAndNoMore()
 	{
-		var run = Veteran("player/directorLevel=5", "player/totaldirector=5", "player/gem=0", "player/revenue=500", "Achievement/ach_08/CurrentPoint=500",
+		var run = GameRun.Veteran("player/directorLevel=5", "player/totaldirector=5", "player/gem=0", "player/revenue=500", "Achievement/ach_08/CurrentPoint=500",
 			"show/show_01/durationProgress=0", "show/show_01/level=3", "show/show_01/status=1",
 			"player/lastlogin=" + DateTime.UtcNow.AddHours(-3).ToString(CultureInfo.InvariantCulture));
 		run.Do("wait 20", "tap CircleOfflinePresenter/view/ClaimButton", "wait 2", "tap OfflineCoinPresenter/view/ClaimButton", "wait 20");
@@ -202,15 +199,15 @@ public class ProgressTests
 		Assert.Equal(153, Num(run, P + "gem.Value"));
 		Assert.Equal("mentor_00", run.Saved("Mentor/0/id"));
 		Assert.NotNull(run.Saved("compensate/finish"));
-		Assert.Equal("CompensationPopupPresenter", Current(run));
+		Assert.Equal("CompensationPopupPresenter", run.Current);
 		Assert.Contains("150 gems", run.Do("show CompensationPopupPresenter/view/gemNumber"));
 		run.Do("tap CompensationPopupPresenter/view/OkayButton", "wait 1");
-		Assert.NotEqual("CompensationPopupPresenter", Current(run));
+		Assert.NotEqual("CompensationPopupPresenter", run.Current);
 
 		var again = new GameRun(run.DataDir);
 		again.Do("wait 20");
 		Assert.Contains("Step GoToGame", again.Output);
 		Assert.Equal(153, Num(again, P + "gem.Value"));
-		Assert.NotEqual("CompensationPopupPresenter", Current(again));
+		Assert.NotEqual("CompensationPopupPresenter", again.Current);
 	}
 }

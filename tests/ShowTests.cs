@@ -8,7 +8,7 @@ public class ShowTests
 	const string Show = "Belvovia.TVShowTablePresenter.Instance.shows";
 
 	static GameRun Veteran(params string[] keys) =>
-		new GameRun(GameRun.Seed(GameRun.PastTutorials.Concat(new[] { "director/unlockTV Show", "player/directorLevel=5" }).Concat(keys).ToArray()));
+		GameRun.Veteran(new[] { "director/unlockTV Show", "player/directorLevel=5" }.Concat(keys).ToArray());
 
 	// Morning News (5 coins a second a level) unlocked at level 10, its first milestone; the last login some time ago.
 	static string[] AtMilestone(double hoursAgo) => new[] { "show/show_01/durationProgress=0", "show/show_01/level=10", "show/show_01/status=1",

@@ -10,7 +10,7 @@ public class StoreTests
 	// A veteran at director level 12 (store and research unlocked), started.
 	static GameRun Veteran(params string[] keys)
 	{
-		var run = new GameRun(GameRun.Seed(GameRun.PastTutorials.Concat(new[] { "player/directorLevel=12", "player/totaldirector=12" }).Concat(keys).ToArray()));
+		var run = GameRun.Veteran(new[] { "player/directorLevel=12", "player/totaldirector=12" }.Concat(keys).ToArray());
 		run.Do("wait 20");
 		return run;
 	}
@@ -23,7 +23,6 @@ public class StoreTests
 	}
 
 	static double Player(GameRun run, string field) => System.Convert.ToDouble(run.Get("Belvovia.PlayerPersistence.Instance." + field + ".Value"));
-	static string Current(GameRun run) => run.Get("Belvovia.FSM.Instance.current").GetType().Name;
 	static void PayNextPurchase(GameRun run) => run.Call("IAPAgent.SetPurchaseResult", run.Get("IAPCode.OK"));
 	static int Perks(GameRun run, string type) => ((System.Collections.IEnumerable)run.Get("Belvovia.PerkPersistence.Instance.savedPerk")).Cast<object>()
 		.Count(p => p.GetType().GetField("type").GetValue(p).ToString() == type);
@@ -56,13 +55,13 @@ public class StoreTests
 		Assert.Contains("buyBtn  [button off]", run.Do("show ResearchTablePresenter/view/buyBtn"));
 
 		run.Do("swipe Booster/animView/SwipeBtn", "wait 6");
-		Assert.Equal("ResearchPopUpPresenter", Current(run));
+		Assert.Equal("ResearchPopUpPresenter", run.Current);
 		Assert.Contains("boosterName", run.Do("show ResearchPopUpPresenter/view/boosterName"));
 		Assert.Equal("1", run.Saved("Achievement/ach_03/CurrentPoint"));
 		run.Do("tap ResearchPopUpPresenter/view/claimBtn", "wait 1", "tap ResearchPopUpPresenter/view/claimBtn", "wait 1", "tap ResearchPopUpPresenter/view/claimBtn", "wait 1");
-		Assert.Equal("ResearchTablePresenter", Current(run));
+		Assert.Equal("ResearchTablePresenter", run.Current);
 		run.Do("tap ResearchTablePresenter/view/itemViewList/ResearchItemView(Clone)/profileBtn", "wait 1");
-		Assert.Equal("ResearchProfilePresenter", Current(run));
+		Assert.Equal("ResearchProfilePresenter", run.Current);
 
 		var again = Restart(run);
 		Assert.Equal(3, ((System.Collections.ICollection)again.Get("Belvovia.PerkPersistence.Instance.savedBooster")).Count);
@@ -78,14 +77,14 @@ public class StoreTests
 		run.Do("tap PageSelectionView/Research", "wait 1");
 		Assert.Contains("buyBtn  [button off]", run.Do("show ResearchTablePresenter/view/buyBtn"));
 		run.Do("tap ResearchTablePresenter/view/buyGemBtn", "wait 1");
-		Assert.Equal("BuyConfirmationPresenter", Current(run));
+		Assert.Equal("BuyConfirmationPresenter", run.Current);
 		run.Do("tap BuyConfirmationPresenter/view/yesBtn", "wait 1");
 		Assert.Equal(0, Player(run, "gem"));
 		Assert.Equal("3", run.Saved("player/TotalBooster"));
 		Assert.Contains("buyGemBtn  [button off]", run.Do("show ResearchTablePresenter/view/buyGemBtn"));
 
 		run.Do("swipe Booster/animView/SwipeBtn", "wait 3", "tap Booster/animView/finishAnimBtn", "wait 0.5");
-		Assert.Equal("ResearchPopUpPresenter", Current(run));
+		Assert.Equal("ResearchPopUpPresenter", run.Current);
 		Assert.Contains("animView  (inactive)", run.Do("show Booster/animView"));
 	}
 
@@ -98,9 +97,9 @@ public class StoreTests
 		foreach (var name in new[] { "Coin Pouch", "Finger of Time", "Finger of Gold I", "Booster Box" })
 		{
 			run.Do("tap " + Item(run, name) + "/buyBtn", "wait 1");
-			Assert.Equal("BuyConfirmationPresenter", Current(run));
+			Assert.Equal("BuyConfirmationPresenter", run.Current);
 			run.Do("tap BuyConfirmationPresenter/view/yesBtn", "wait 1");
-			Assert.Equal("StoreTablePresenter", Current(run));
+			Assert.Equal("StoreTablePresenter", run.Current);
 		}
 		Assert.Equal(1800, Player(run, "coin"));
 		Assert.Equal("True", run.Saved("store/fingeroftime"));
@@ -117,7 +116,7 @@ public class StoreTests
 		var gold2 = Item(run, "Finger of Gold II");
 		Assert.Contains("buyBtn  [button off]", run.Do("show " + gold2 + "/buyBtn"));
 		run.Do("tap " + gold2 + "/buyBtn", "wait 1");
-		Assert.Equal("StoreTablePresenter", Current(run));
+		Assert.Equal("StoreTablePresenter", run.Current);
 		Assert.Equal(85, Player(run, "gem"));
 
 		var again = Restart(run);
@@ -139,13 +138,13 @@ public class StoreTests
 		foreach (var name in new[] { "Bag of Gems", "Agent Mentor" })
 		{
 			Assert.Contains("not paid", run.Do("tap " + Item(run, name) + "/buyBtn", "wait 1"));
-			Assert.Equal("ErrorPopUpPresenter", Current(run));
+			Assert.Equal("ErrorPopUpPresenter", run.Current);
 			run.Do("tap ErrorPopUpPresenter/view/OkayButton", "wait 1");
 		}
 		run.Do("tap Bundle/circleView/Claim", "wait 1");
-		Assert.Equal("BundlePopUpPresenter", Current(run));
+		Assert.Equal("BundlePopUpPresenter", run.Current);
 		Assert.Contains("ixreria.belvovia.pack_01 not paid", run.Do("tap BundlePopUpPresenter/view/ClaimButton", "wait 1"));
-		Assert.Equal("ErrorPopUpPresenter", Current(run));
+		Assert.Equal("ErrorPopUpPresenter", run.Current);
 		Assert.Equal(0, Player(run, "gem"));
 		Assert.Null(run.Saved("Mentor/0/id"));
 		Assert.Equal("False", run.Saved("bundle/pack_00/bought"));
@@ -161,7 +160,7 @@ public class StoreTests
 		PayNextPurchase(run);
 		run.Do("tap " + Item(run, "Bag of Gems") + "/buyBtn", "wait 1");
 		Assert.Equal(330, Player(run, "gem"));
-		Assert.Equal("StoreTablePresenter", Current(run));
+		Assert.Equal("StoreTablePresenter", run.Current);
 
 		run.Do("tap Bundle/circleView/Claim", "wait 1");
 		Assert.Contains("USD 4.99", run.Do("show BundlePopUpPresenter/view/costTxt"));
@@ -209,7 +208,7 @@ public class StoreTests
 		run.Do("tap " + Item(run, "Agent Mentor") + "/buyBtn", "wait 1");
 		Assert.Equal("mentor_01", run.Saved("Mentor/0/id"));
 		run.Do("tap MentorPresenter/Mentor/claim/ClaimBtn", "wait 1");
-		Assert.Equal("MentorClaimPopUpPresenter", Current(run));
+		Assert.Equal("MentorClaimPopUpPresenter", run.Current);
 		run.Do("tap MentorClaimPopUpPresenter/view/ClaimBtn", "wait 1");
 		Assert.Equal(20, Player(run, "gem"));
 		Assert.Contains("Timer  \"03 : 59 :", run.Do("show MentorPresenter/Mentor/mentorParent/timer/Timer"));
@@ -227,7 +226,7 @@ public class StoreTests
 		Assert.Null(expired.Saved("Mentor/0/id"));
 		Assert.Contains("mentorParent  (inactive)", expired.Do("show MentorPresenter/Mentor/mentorParent"));
 		Assert.Contains("ixreria.belvovia.mentor_01 not paid", expired.Do("tap MentorExpiryPopUpPresenter/view/OkayBtn", "wait 1"));
-		Assert.Equal("ErrorPopUpPresenter", Current(expired));
+		Assert.Equal("ErrorPopUpPresenter", expired.Current);
 	}
 
 	// J19: cars pass at random after the Store unlock; one kind gives free rewards at once (coins, or with a show on air
@@ -254,7 +253,7 @@ public class StoreTests
 			else
 			{
 				video = true;
-				Assert.Equal("WatchAdsPresenter", Current(run));
+				Assert.Equal("WatchAdsPresenter", run.Current);
 				var title = (string)run.Get("Belvovia.Bonus.BonusPresenter.Instance.BonusTitle");
 				Assert.Contains("rewarded video Bonus_Car watched", run.Do("tap WatchAdsPresenter/view/yesBtn", "wait 1"));
 				Assert.True(Player(run, "coin") > coin || Player(run, "gem") == gem + 5);
@@ -272,7 +271,7 @@ public class StoreTests
 		var run = Veteran();
 		Assert.Equal("LOCKED_ADS", run.Get("Belvovia.SelectStudioPresenter.Instance.studios[2].status.Value").ToString());
 		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView[2]/unlockBtn_lockedAds", "wait 1");
-		Assert.Equal("WatchAdsPresenter", Current(run));
+		Assert.Equal("WatchAdsPresenter", run.Current);
 		Assert.Contains("WATCH_VIDEO:Studio_Unlock:True", run.Do("tap WatchAdsPresenter/view/yesBtn", "wait 1"));
 		Assert.Equal("START", run.Get("Belvovia.SelectStudioPresenter.Instance.studios[2].status.Value").ToString());
 		Assert.Contains("Loading  (inactive)", run.Do("show LoadingPopUpPresenter/Loading"));
