@@ -5,7 +5,6 @@ public class PanelTests
 {
 	const string Top = "TopUIPresenter/primaryView/", Profile = "ProfilePanelPresenter/view/", Settings = "SettingPanelPresenter/view/", Options = "DebuggerMenu/options/";
 
-
 	// Studio 1, the first genre and the first free talent; the finished movie's launch claimed.
 	static void MakeMovie(GameRun run) => run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/makeAMovieBtn_start", "wait 1",
 		"tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",

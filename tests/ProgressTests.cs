@@ -10,7 +10,6 @@ public class ProgressTests
 
 	static double Num(GameRun run, string path) => Convert.ToDouble(run.Get(path), CultureInfo.InvariantCulture);
 
-
 	// Morning News on air: 25 coins (and exp) every 5 seconds.
 	static readonly string[] OnAir = { "show/show_01/durationProgress=0", "show/show_01/level=1", "show/show_01/status=1" };
 
