@@ -52,6 +52,8 @@ public class ProgressTests
 	{
 		var run = GameRun.Veteran("player/directorLevel=12", "player/totaldirector=12", "player/goldentTicket=15", "player/gem=25");
 		run.Do("wait 20", "tap PageSelectionView/Trophy", "wait 3", "tap " + Table + "BuyBtn", "wait 1", "swipe Trophy/animView/SwipeBtn", "wait 8");
+		var perk = (double)run.Get("Belvovia.Database.Trophies[" + run.Saved("temp/trophy")[^1] + "].perkAmount");
+		Assert.Contains($"+{Math.Round((perk - 1) * 100)}% ", run.Do("show TrophyPopUpPresenter/view/InfoTxt")); // +10%, +15%, +20%: no floating-point digits
 		run.Do("tap TrophyPopUpPresenter/view/Reroll", "wait 1");
 		Assert.Equal(5, Num(run, P + "gem.Value"));
 		Assert.DoesNotContain("(inactive)", run.Do("show Trophy/animView"));

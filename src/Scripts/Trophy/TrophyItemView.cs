@@ -31,11 +31,11 @@ namespace Belvovia
 
             if (percent > 0)
             {
-                percentValue = "+" + percent + "%";
+                percentValue = "+" + percent.ToString("G15") + "%";
             }
             else
             {
-                percentValue = percent + "%";
+                percentValue = percent.ToString("G15") + "%";
             }
 
             descTxt.text = string.Format(LocalizationManager.GetTermTranslation("Abilities/" + trophyModel.perkType), percentValue);

@@ -30,11 +30,11 @@ namespace Belvovia
 
                 if (percent > 0)
                 {
-                    percentValue = "+" + percent + "%";
+                    percentValue = "+" + percent.ToString("G15") + "%";
                 }
                 else
                 {
-                    percentValue = percent + "%";
+                    percentValue = percent.ToString("G15") + "%";
                 }
 
                 descTxt.text = string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities/" + perkType), percentValue);

@@ -202,7 +202,7 @@ namespace Belvovia.Bonus
 					{
 						string bonusId = "bonus_04";
 						BonusTitle = LocalizationManager.GetTermTranslation("Bonus Car Name/" + bonusId);
-						InfoBonus = string.Format(LocalizationManager.GetTermTranslation("Bonus Car Abilities/" + bonusId), "+" + (((Database.BonusCar.showProductionBonus - 1) / 1) * 100) + "%");
+						InfoBonus = string.Format(LocalizationManager.GetTermTranslation("Bonus Car Abilities/" + bonusId), "+" + (((Database.BonusCar.showProductionBonus - 1) / 1) * 100).ToString("G15") + "%");
 
 						box.Begin(car.transform.localPosition.x - 2.5f * car.transform.localScale.x, currentType, () =>
 						{
@@ -297,7 +297,7 @@ namespace Belvovia.Bonus
 				}
 			}
 			TvShowCutEffect.SetActive(true);
-			toastPresenter.ShowSkill(LocalizationManager.GetTermTranslation("Bonus Car Name/" + bonusId), string.Format(LocalizationManager.GetTermTranslation("Bonus Car Abilities/" + bonusId), "+" + (((Database.BonusCar.showProductionBonus - 1) / 1) * 100) + "%", Database.BonusCar.showProductionSecond), tvShowCutProgress.Value, Database.BonusCar.showProductionSecond, "Icon/Bonus/" + bonusId, RandomBonus);
+			toastPresenter.ShowSkill(LocalizationManager.GetTermTranslation("Bonus Car Name/" + bonusId), string.Format(LocalizationManager.GetTermTranslation("Bonus Car Abilities/" + bonusId), "+" + (((Database.BonusCar.showProductionBonus - 1) / 1) * 100).ToString("G15") + "%", Database.BonusCar.showProductionSecond), tvShowCutProgress.Value, Database.BonusCar.showProductionSecond, "Icon/Bonus/" + bonusId, RandomBonus);
 		}
 
 		IEnumerator<float> delayTapBonus()
@@ -374,7 +374,7 @@ namespace Belvovia.Bonus
 				{
 					string bonusId = "bonus_05";
 					BonusTitle = LocalizationManager.GetTermTranslation("Bonus Car Name/" + bonusId);
-					InfoBonus = string.Format(LocalizationManager.GetTermTranslation("Bonus Car Abilities/" + bonusId), "-" + (Database.BonusCar.videoCutMovieBonus * 100) + "%");
+					InfoBonus = string.Format(LocalizationManager.GetTermTranslation("Bonus Car Abilities/" + bonusId), "-" + (Database.BonusCar.videoCutMovieBonus * 100).ToString("G7") + "%");
 					RandomBonus = "MovieCut";
 					bonusIcon = Utility.GetIcon("Icon/Bonus/" + bonusId);
 					WatchAdsPresenter.Instance.skipAds = true;
@@ -439,7 +439,7 @@ namespace Belvovia.Bonus
 				DirectorsCutEffect.gameObject.SetActive(true);
 				SoundEffect.Instance.PlaySound(DirectorCutSound);
 				DirectorsCutEffect.state.SetAnimation(0, "animation", false);
-				toastPresenter.Show(LocalizationManager.GetTermTranslation("Bonus Car Name/" + bonusId), string.Format(LocalizationManager.GetTermTranslation("Bonus Car Abilities/" + bonusId), "-" + (Database.BonusCar.videoCutMovieBonus * 100) + "%"), "Icon/Bonus/" + bonusId);
+				toastPresenter.Show(LocalizationManager.GetTermTranslation("Bonus Car Name/" + bonusId), string.Format(LocalizationManager.GetTermTranslation("Bonus Car Abilities/" + bonusId), "-" + (Database.BonusCar.videoCutMovieBonus * 100).ToString("G7") + "%"), "Icon/Bonus/" + bonusId);
 			}
 			else if (RandomBonus == "FreeGem")
 			{

@@ -29,11 +29,11 @@ namespace Belvovia.PopUp
             string percentage;
             if (modelPercentageAmount > 0)
             {
-                percentage = "+" + modelPercentageAmount + "%";
+                percentage = "+" + modelPercentageAmount.ToString("G15") + "%";
             }
             else
             {
-                percentage = modelPercentageAmount + "%";
+                percentage = modelPercentageAmount.ToString("G15") + "%";
             }
 
             if (model.perkTargetID == string.Empty || model.perkType == PerkType.ALL_INCOME || model.perkTargetID == "all")

@@ -59,7 +59,7 @@ namespace Belvovia.PopUp
                 modelPercentageAmount = (trophy.perkAmount - 1) * 100;
             }
 
-            string percentage = "+" + modelPercentageAmount + "%";
+            string percentage = "+" + modelPercentageAmount.ToString("G15") + "%";
             InfoTxt.text = string.Format(LocalizationManager.GetTermTranslation("Abilities Trophy/" + trophy.perkType), percentage);
             rerollCost.text = (Utility.ToAbbreviation(Database.Trophies[0].rerollCost)).ToString();
             gameObject.SetActive(true);

@@ -62,11 +62,11 @@ namespace Belvovia
             string bonusValue = "";
             if (perkAmount > 0)
             {
-                bonusValue = "+" + perkAmount + "%";
+                bonusValue = "+" + perkAmount.ToString("G15") + "%";
             }
             else
             {
-                bonusValue = perkAmount + "%";
+                bonusValue = perkAmount.ToString("G15") + "%";
             }
 
             if (perk.targetID[showOrder] == "all" || perk.perkTypes[showOrder] == PerkType.ALL_INCOME || perk.targetID[showOrder] == "none")

@@ -110,11 +110,11 @@ namespace Belvovia
             var perkComc = "";
             if(newPerk > 0)
             {
-                perkComc = "+" + newPerk + "%";
+                perkComc = "+" + newPerk.ToString("G15") + "%";
             }
             else
             {
-                perkComc = newPerk + "%";
+                perkComc = newPerk.ToString("G15") + "%";
             }
 
             if(model.tier > 0)

@@ -28,7 +28,7 @@ namespace Belvovia.PopUp
             cancelButtonTxt.text = LocalizationManager.GetTermTranslation ("UI/POPUP_BUNDLE_CONSIDERBUTTON_INFO");
             endInTitle.text = LocalizationManager.GetTermTranslation ("UI/POPUP_BUNDLE_ENDIN");
             discountTitle.text = LocalizationManager.GetTermTranslation ("UI/POPUP_BUNDLE_DISCOUNTBUTTON_INFO");
-            discountAmountTxt.text = string.Format (LocalizationManager.GetTermTranslation("UI/POPUP_BUNDLE_DISCOUNTAMOUNT"), Database.Bundle [0].priceDiscount*100);
+            discountAmountTxt.text = string.Format (LocalizationManager.GetTermTranslation("UI/POPUP_BUNDLE_DISCOUNTAMOUNT"), (Database.Bundle [0].priceDiscount*100).ToString("G15"));
             transform.localScale = new Vector3 (0.5f, 0.5f, 0.5f);
             gameObject.SetActive(false);
         }

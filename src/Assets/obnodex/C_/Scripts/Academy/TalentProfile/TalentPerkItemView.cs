@@ -74,11 +74,11 @@ namespace Belvovia
 			string increment;
 			if (value > 0)
 			{
-				increment = "+" + value + "%";
+				increment = "+" + value.ToString("G15") + "%";
 			}
 			else
 			{
-				increment = value + "%";
+				increment = value.ToString("G15") + "%";
 			}
 
 			if (milestone.perkTypes == PerkType.TALENT_YIELD)
