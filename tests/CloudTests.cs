@@ -35,17 +35,21 @@ public class CloudTests
 	public void MakingAMovieUploadsTheSaveAndASecondInstallTakesItFromTheCloudComparison()
 	{
 		var first = Uploaded();
+		first.Do("wait 25", "tap " + Studio + "/finishBtn_finish", "wait 2", "tap LaunchingPresenter/view/claimBtn", "wait 3");
+		MakeMovie(first); // uploads again, after the claim took the movie's coins and exp out of the save
 		var save = JObject.Parse((string)ParseUser(first.DataDir)["SaveData"]);
 		Assert.Equal("Tester", (string)save["player/name"]);
 		Assert.Equal("1", (string)save["studio/0/status"]);
+		Assert.Null(save["temp/coin"]);
+		Assert.Null(save["temp/exp"]);
 
 		var second = SecondInstall(first.DataDir);
 		const string Menu = "SplashScreenManager/DebugCloudSaveComparisonMenu/";
 		Assert.Contains("\"The cloud save is ahead of the device.\"", second.Do("show " + Menu + "infoTxt"));
 		second.Do("tap " + Menu + "useCloudBtn", "wait 16");
-		Assert.Equal("5000", second.Saved("player/revenue"));
+		Assert.Equal(first.Saved("player/revenue"), second.Saved("player/revenue"));
 		Assert.Equal("Tester", second.Get("Belvovia.PlayerPersistence.Instance.name.Value"));
-		Assert.Equal(777d, second.Get("Belvovia.PlayerPersistence.Instance.coin.Value"));
+		Assert.Equal(first.Get("Belvovia.PlayerPersistence.Instance.coin.Value"), second.Get("Belvovia.PlayerPersistence.Instance.coin.Value"));
 		Assert.Contains("StoryPanel  (inactive)", second.Do("show StoryPanel"));
 	}
 
@@ -137,7 +141,10 @@ public class CloudTests
 		foreach (var e in new[] { "resource: Source | COIN | 44 | STUDIO | STUDIO0", "progression: Complete | TOTAl_REVENUE | 44", "progression: Complete | DIRECTOR_LEVEL | 2" })
 			Assert.Contains("[GameAnalytics] " + e, claim);
 		Assert.Contains("\"totalCoin\":44.0", run.Saved("Analytics/TrackProgression"));
-		Assert.Contains("[GameAnalytics] design: COIN:GAIN | 44", run.Do("pause"));
+		MakeMovie(run);
+		var paused = run.Do("pause");
+		Assert.Contains("[GameAnalytics] design: COIN:GAIN | 44", paused);
+		Assert.Contains("[GameAnalytics] design: MOVIECOUNT | 2", paused);
 
 		var again = new GameRun(run.DataDir).Do("wait 20");
 		Assert.Contains("design: START_GAME", again);

@@ -129,6 +129,35 @@ public class StoreTests
 		Assert.Equal(1, Perks(again, "FINGER_OF_GOLD"));
 	}
 
+	// J16: Finish Movies ends every movie filming for its 10 gems, each paying on claim; with none filming it still takes them and closes.
+	[Fact]
+	public void FinishMoviesEndsEveryMovieFilmingAndEachPaysItsIncome()
+	{
+		var run = Veteran("player/gem=20", "talent/0/G2U_ID=talent_010", "talent/0/name=Ann", "talent/0/level=1", "talent/1/G2U_ID=talent_009", "talent/1/name=Bob", "talent/1/level=1");
+		const string Studio = "SelectStudioPresenter/view/itemViewList/StudioItemView";
+		for (int i = 0; i < 2; i++)
+			run.Do($"tap {Studio}[{i}]/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
+				$"tap SelectCastPresenter/view/itemViewList/CastItemView(Clone)[{i}]/chooseBtn_available", "tap SelectCastPresenter/view/nextBtn", "wait 1", "tap MakingMoviePresenter/view/nextBtn", "wait 1");
+		string Buy()
+		{
+			run.Do("tap PageSelectionView/Store", "wait 1");
+			run.Do("tap " + Item(run, "Finish Movies") + "/buyBtn", "wait 1", "tap BuyConfirmationPresenter/view/yesBtn", "wait 1");
+			return run.Current;
+		}
+		Assert.Equal("StoreTablePresenter", Buy());
+		Assert.Equal(10, Player(run, "gem"));
+		run.Do("tap PageSelectionView/Studio", "wait 1");
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.Equal("FINISH", run.Get($"Belvovia.SelectStudioPresenter.Instance.studios[{i}].status.Value").ToString());
+			double coin = Player(run, "coin");
+			run.Do($"tap {Studio}[{i}]/finishBtn_finish", "wait 10", "tap LaunchingPresenter/view/claimBtn", "wait 2");
+			Assert.True(Player(run, "coin") > coin);
+		}
+		Assert.Equal("StoreTablePresenter", Buy()); // nothing filming: the gems go all the same
+		Assert.Equal(0, Player(run, "gem"));
+	}
+
 	// J17: the billing stand-in answers unpaid: the error pop-up, and no gems, mentor or bundle.
 	[Fact]
 	public void UnpaidPurchasesShowTheErrorPopUpAndGrantNothing()

@@ -140,6 +140,7 @@ namespace Belvovia
 		{
 			string fileName = AppendVersion (identifier);
 			ES2.Delete (fileName);
+			userData.Remove (identifier);
 		}
 
 		public bool Exists(string identifier)

@@ -247,6 +247,8 @@ public class Store : MonoBehaviour, IBuyable {
 
                     break;
                 case StoreTypes.FINISH_MOVIE:
+                    prize.FinishAllMovie();
+                    ExitPopUp();
                     break;
                 
                 case StoreTypes.COIN_FROM_GEM_0:

@@ -30,6 +30,7 @@ namespace Belvovia
             GlobalGameEvent.onProminenceE += OnProminence;
             GlobalGameEvent.onCompensationE += OnCompensatePlayer;
             GlobalGameEvent.onProgressionTrigger += OnProgressionTrigger;
+            GlobalGameEvent.onSendCloudMakeMovieE += OnCreateMovie;
 
             if (!isStart)
                 OnStartGame(System.DateTime.Now.Second);
@@ -54,6 +55,7 @@ namespace Belvovia
             GlobalGameEvent.onProminenceE -= OnProminence;
             GlobalGameEvent.onCompensationE -= OnCompensatePlayer;
             GlobalGameEvent.onProgressionTrigger -= OnProgressionTrigger;
+            GlobalGameEvent.onSendCloudMakeMovieE -= OnCreateMovie;
         }
 
         private void SetUserProgressionData()
@@ -198,6 +200,11 @@ namespace Belvovia
         {
             userData.OnAddPrestigeOrder();
             GameAnalytics.NewDesignEvent("PRESTIGE:" + userData.prestigeOrder, currentLevel);
+        }
+
+        void OnCreateMovie()
+        {
+            userData.OnCreateMovie();
         }
 
         void OnSendUserProgression()
