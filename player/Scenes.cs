@@ -304,6 +304,13 @@ namespace Player
             booster.animView.gameObject.SetActive(false); // the lootbox opening shows only while a box opens
             var researchProfile = (ResearchProfileView)View(Find<ResearchProfilePresenter>());
             researchProfile.RarityColor = Children<Image>(researchProfile, "RarityColor", 4);
+            // A line per perk a booster carries, in the booster profile and in the pop-up (beside its level-up mark).
+            int perks = Newtonsoft.Json.Linq.JArray.Parse(database.boosterText.text)[0]["Boosters"].Count();
+            researchProfile.boostersText = Children<Text>(researchProfile, "boostersText", perks);
+            var researchPopUp = (ResearchPopUpView)View(Find<ResearchPopUpPresenter>());
+            var perkLines = Children<Transform>(researchPopUp, "perk", perks);
+            researchPopUp.upgradedBoosterTxt = perkLines.Select(line => Child<Text>(line, "upgradedBoosterTxt")).ToArray();
+            researchPopUp.upgradedBooster = perkLines.Select(line => Child<Transform>(line, "upgradedBooster").gameObject).ToArray();
             var bundlePopUp = (BundlePopUpView)View(Find<BundlePopUpPresenter>());
             bundlePopUp.bundleRewardsTitle = Children<Text>(bundlePopUp, "bundleRewardsTitle", 2);
             bundlePopUp.bundleRewardsInfo = Children<Text>(bundlePopUp, "bundleRewardsInfo", 2);
@@ -375,7 +382,6 @@ namespace Player
             var castView = (SelectCastView)View(Find<SelectCastPresenter>());
             Find<SecondSlotTalentTutorialPresenter>().view.nextMovieBtn = castView.nextBtn ??= Child<Button>(castView, "nextBtn");
             var researchTable = (ResearchTableView)View(Find<ResearchTablePresenter>());
-            var researchPopUp = Find<ResearchPopUpPresenter>().view;
             var researchTutor = Find<ResearchFactoryTutorialPresenter>().view;
             researchTutor.lootBoxButton = researchTable.buyBtn ??= Child<Button>(researchTable, "buyBtn");
             researchTutor.claimBtn = researchPopUp.claimBtn ??= Child<Button>(researchPopUp, "claimBtn");

@@ -23,6 +23,8 @@ public class StoreTests
 	}
 
 	static double Player(GameRun run, string field) => System.Convert.ToDouble(run.Get("Belvovia.PlayerPersistence.Instance." + field + ".Value"));
+	// A perk's figure as the research screens write it: +5% for 1.05, -5% for 0.95.
+	static string Percent(GameRun run, string amount) => $"{(System.Convert.ToDouble(run.Get("Belvovia." + amount)) - 1) * 100:+0;-0}%";
 	static void PayNextPurchase(GameRun run) => run.Call("IAPAgent.SetPurchaseResult", run.Get("IAPCode.OK"));
 	static int Perks(GameRun run, string type) => ((System.Collections.IEnumerable)run.Get("Belvovia.PerkPersistence.Instance.savedPerk")).Cast<object>()
 		.Count(p => p.GetType().GetField("type").GetValue(p).ToString() == type);
@@ -58,10 +60,15 @@ public class StoreTests
 		Assert.Equal("ResearchPopUpPresenter", run.Current);
 		Assert.Contains("boosterName", run.Do("show ResearchPopUpPresenter/view/boosterName"));
 		Assert.Equal("1", run.Saved("Achievement/ach_03/CurrentPoint"));
-		run.Do("tap ResearchPopUpPresenter/view/claimBtn", "wait 1", "tap ResearchPopUpPresenter/view/claimBtn", "wait 1", "tap ResearchPopUpPresenter/view/claimBtn", "wait 1");
+		for (int i = 0; i < 3; i++) // each booster's second perk, then the next booster
+		{
+			Assert.Contains($"upgradedBoosterTxt  \"{Percent(run, $"Booster.Instance.boosterArray[{i}].boostersAmount[1]")}", run.Do("show ResearchPopUpPresenter/view/perk[1]"));
+			run.Do("tap ResearchPopUpPresenter/view/claimBtn", "wait 1");
+		}
 		Assert.Equal("ResearchTablePresenter", run.Current);
 		run.Do("tap ResearchTablePresenter/view/itemViewList/ResearchItemView(Clone)/profileBtn", "wait 1");
 		Assert.Equal("ResearchProfilePresenter", run.Current);
+		Assert.Contains($"boostersText  \"{Percent(run, "ResearchProfilePresenter.Instance.booster.boostersAmount[0]")}", run.Do("show ResearchProfilePresenter/view/boostersText"));
 
 		var again = Restart(run);
 		Assert.Equal(3, ((System.Collections.ICollection)again.Get("Belvovia.PerkPersistence.Instance.savedBooster")).Count);
