@@ -162,6 +162,28 @@ namespace Player
             Children<Effect>(Find<TalentLevelUpEffectCollection>(), "Effect", 5);
             Find<MakeMovieTutorialPresenter>().studio = studios[0];
 
+            // The studio card: each state's widgets under the group that state shows, the studio's number in each group,
+            // the skip tutorial's hand hidden until the tutorial points with it.
+            foreach (var item in studioItems)
+            {
+                foreach (var (group, names) in new[] { ("start", "titleTxt_start makeAMovieTitleText featuringLength studioTutorialBonus makeAMovieBtn_start"),
+                    ("progress", "titleTxt_progress iconImg_progress progressTimeTxt_progress progressBar_progress progressLine"
+                        + " skipAdBtn_progress progressSkipAdsTitle adSkipText skipGemBtn_progress gemSkipText"),
+                    ("finish", "finishMovieTitleText iconImg_finish finishBtn_finish"),
+                    ("lockedAds", "titleTxt_lockedAds lockedAdsStudioInfo unlockBtn_lockedAds lockedAdsSkipAdsTitle watchAdsBtnTitleText watchAdsBtnInfoText"
+                        + " unlockPermanent unlockPermanentBtnText unlockStudioCost"),
+                    ("lockedLevel", "lockedTextTitle lockedLevelTxt_lockedLevel") })
+                {
+                    var parent = Child<Transform>(item, group);
+                    typeof(StudioItemView).GetField(group).SetValue(item, parent.gameObject);
+                    foreach (var f in names.Split(' ').Select(typeof(StudioItemView).GetField)) f.SetValue(item, Child(parent, f.Name, f.FieldType));
+                }
+                item.studioNumber = new[] { item.start, item.progress, item.finish, item.lockedAds, item.lockedLevel }.Select(g => Child<Text>(g.transform, "studioNumber")).ToArray();
+                item.featuringImg_progress = Children<Image>(item.progress.transform, "featuringImg_progress", 3);
+                item.Handskip = Inactive<Transform>(item.progress.transform, "Handskip").gameObject;
+                item.colorText = new[] { Color.white, Color.white, Color.white };
+            }
+
             // Buildings: spots (three per studio, four elsewhere); the others' view managers, each with its coloured
             // building (the presenter's view) and the grey prefab shown while the building is locked.
             foreach (var building in new BuildingPresenter[] { Find<TrophyPresenter>(), Find<ResearchPresenter>(), Find<AcademyPresenter>(), Find<StudioPresenter>(), Find<TVShowPresenter>(), Find<StorePresenter>() })
@@ -290,11 +312,6 @@ namespace Player
             launching.potatoIconSprite = Enumerable.Range(0, 3).Select(_ => new Sprite()).ToArray();
             launching.genreFont = Enumerable.Range(0, Rows(database.genreText)).Select(_ => new Font()).ToArray();
             launching.defaultColor = new[] { Color.white, Color.white, Color.white };
-            foreach (var item in studioItems)
-            {
-                item.featuringImg_progress = Children<Image>(item, "featuringImg_progress", 3);
-                item.colorText = new[] { Color.white, Color.white, Color.white };
-            }
             var booster = Find<Booster>();
             booster.RarityColor = new[] { Color.white, Color.white, Color.white, Color.white };
             booster.animView = Child<LootboxOpeningView>(booster, "animView");

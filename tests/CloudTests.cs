@@ -6,7 +6,7 @@ public class CloudTests
 {
 	const string Studio = "SelectStudioPresenter/view/itemViewList/StudioItemView";
 
-	static void MakeMovie(GameRun run) => run.Do("tap " + Studio + "/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
+	static void MakeMovie(GameRun run) => run.Do("tap " + Studio + "/start/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
 		"tap SelectCastPresenter/view/itemViewList/CastItemView(Clone)/chooseBtn_available", "wait 1", "tap SelectCastPresenter/view/nextBtn", "wait 1", "tap MakingMoviePresenter/view/nextBtn", "wait 2");
 
 	static JObject ParseUser(string dataDir) => (JObject)JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "parse-server", "_User.json"))).Properties().Single().Value;
@@ -133,7 +133,7 @@ public class CloudTests
 		Assert.Equal("True", run.Saved("Analytics/Progress_FirstStart"));
 
 		MakeMovie(run);
-		var claim = run.Do("wait 25", "tap " + Studio + "/finishBtn_finish", "wait 2", "tap LaunchingPresenter/view/claimBtn", "wait 3");
+		var claim = run.Do("wait 25", "tap " + Studio + "/finish/finishBtn_finish", "wait 2", "tap LaunchingPresenter/view/claimBtn", "wait 3");
 		foreach (var e in new[] { "resource: Source | COIN | 44 | STUDIO | STUDIO0", "progression: Complete | TOTAl_REVENUE | 44", "progression: Complete | DIRECTOR_LEVEL | 2" })
 			Assert.Contains("[GameAnalytics] " + e, claim);
 		Assert.Contains("\"totalCoin\":44.0", run.Saved("Analytics/TrackProgression"));

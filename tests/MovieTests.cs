@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 // J04 make a movie, J05 speed it up or skip it, J06 unlock studios 2 and 3: on the studio page, as a player drives it.
@@ -16,7 +17,7 @@ public class MovieTests
 	// Studio page: the studio's make-a-movie button, a genre (0 Action, 1 Drama, 2 Romance), the cast by list position, make.
 	static void MakeMovie(GameRun run, int studio, int genre, params int[] cast)
 	{
-		run.Do("tap " + Item(studio) + "/makeAMovieBtn_start", "wait 1", $"tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)[{genre}]/chooseBtn", "wait 1");
+		run.Do("tap " + Item(studio) + "/start/makeAMovieBtn_start", "wait 1", $"tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)[{genre}]/chooseBtn", "wait 1");
 		foreach (var c in cast) run.Do($"tap {Casts}[{c}]/chooseBtn_available");
 		run.Do("tap SelectCastPresenter/view/nextBtn", "wait 1", "tap MakingMoviePresenter/view/nextBtn", "wait 1");
 	}
@@ -24,10 +25,18 @@ public class MovieTests
 	// The finished movie's Launching pop-up, shown to its end, then claimed.
 	static string FinishAndClaim(GameRun run, int studio)
 	{
-		run.Do("tap " + Item(studio) + "/finishBtn_finish", "wait 10");
+		run.Do("tap " + Item(studio) + "/finish/finishBtn_finish", "wait 10");
 		var shown = run.Do("show LaunchingPresenter/view");
 		run.Do("tap LaunchingPresenter/view/claimBtn", "wait 2");
 		return shown;
+	}
+
+	// What a studio card shows: the groups that are on (start, progress, finish, lockedAds) and the studio's number.
+	static string Card(GameRun run, int studio)
+	{
+		var shown = run.Do("show " + Item(studio));
+		var groups = Regex.Matches(shown, @"^\S*StudioItemView(?:\[\d\])?/(\w+)/", RegexOptions.Multiline).Select(m => m.Groups[1].Value).Distinct();
+		return string.Join(" ", groups) + " " + Regex.Match(shown, @"studioNumber  ""(\d)""").Groups[1].Value;
 	}
 
 	static string Status(GameRun run, int studio) => run.Get($"Belvovia.SelectStudioPresenter.Instance.studios[{studio}].status.Value").ToString();
@@ -40,14 +49,17 @@ public class MovieTests
 	{
 		var run = Veteran("player/directorLevel=12", "player/totaldirector=12");
 		run.Do("wait 20");
+		Assert.Equal("start 1", Card(run, 0));
 		MakeMovie(run, 0, 0, 0, 1, 2);
 		Assert.Equal("PROGRESS", Status(run, 0));
+		Assert.Equal("progress 1", Card(run, 0));
 		Assert.Equal(20 * MathF.Pow(1.1f, 11), (float)run.Get("Belvovia.SelectStudioPresenter.Instance.studios[0].durationTime.Value"), 2);
 		Assert.Equal("Ann", run.Get("Belvovia.SelectStudioPresenter.Instance.studios[0].featuring.Value[0].name.Value"));
 		run.Do("wait 50");
 		Assert.Equal("PROGRESS", Status(run, 0));
 		run.Do("wait 10");
 		Assert.Equal("FINISH", Status(run, 0));
+		Assert.Equal("finish 1", Card(run, 0));
 
 		var shown = FinishAndClaim(run, 0);
 		Assert.Contains("matchMeterTitleTxt  \"Masterpiece! Match 9/10\"", shown);
@@ -70,7 +82,7 @@ public class MovieTests
 	public void ACastIsNeededAndRateUsComesAtEveryFifthMovieUpToTwenty()
 	{
 		var run = Veteran("player/moviecount=4", "player/directorLevel=3", "player/totaldirector=3");
-		run.Do("wait 20", "tap " + Item(0) + "/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)[2]/chooseBtn", "wait 1");
+		run.Do("wait 20", "tap " + Item(0) + "/start/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)[2]/chooseBtn", "wait 1");
 		run.Do("tap SelectCastPresenter/view/nextBtn", "wait 1");
 		Assert.Same(run.Get("Belvovia.SelectCastPresenter.Instance"), run.Get("Belvovia.FSM.Instance.current"));
 		run.Do("tap " + Casts + "[0]/chooseBtn_available", "tap " + Casts + "[2]/chooseBtn_available", "tap " + Casts + "[1]/chooseBtn_available");
@@ -129,8 +141,8 @@ public class MovieTests
 		run.Do("tap TapAnywherePresenter/view", "tap TapAnywherePresenter/view", "tap TapAnywherePresenter/view");
 		Assert.InRange(Progress(run, 0) - before, 3f, 3.2f);
 
-		Assert.Contains("gemSkipText  \"1\"", run.Do("show " + Item(0) + "/gemSkipText"));
-		run.Do("tap " + Item(0) + "/skipGemBtn_progress", "wait 1");
+		Assert.Contains("gemSkipText  \"1\"", run.Do("show " + Item(0) + "/progress/gemSkipText"));
+		run.Do("tap " + Item(0) + "/progress/skipGemBtn_progress", "wait 1");
 		Assert.Contains("costTxt  \"1\"", run.Do("show BuyConfirmationPresenter/view"));
 		run.Do("tap BuyConfirmationPresenter/view/yesBtn", "wait 1");
 		Assert.Equal("FINISH", Status(run, 0));
@@ -145,7 +157,7 @@ public class MovieTests
 		var run = Veteran("player/directorLevel=12", "player/totaldirector=12");
 		run.Do("wait 20");
 		MakeMovie(run, 0, 0, 0);
-		run.Do("tap " + Item(0) + "/skipGemBtn_progress", "wait 1");
+		run.Do("tap " + Item(0) + "/progress/skipGemBtn_progress", "wait 1");
 		Assert.Contains("(inactive)", run.Do("show BuyConfirmationPresenter/view"));
 		Assert.Equal("PROGRESS", Status(run, 0));
 
@@ -156,7 +168,7 @@ public class MovieTests
 		run.Do("wait 0.5");
 		Assert.InRange(Progress(run, 0) - before, time / 2, time / 2 + 1);
 
-		run.Do("tap " + Item(0) + "/skipAdBtn_progress", "wait 2");
+		run.Do("tap " + Item(0) + "/progress/skipAdBtn_progress", "wait 2");
 		Assert.Contains("WATCH_VIDEO:Skip_Movie:True", run.Output);
 		Assert.Equal("FINISH", Status(run, 0));
 		Assert.DoesNotContain("[Error]", run.Output);
@@ -169,6 +181,7 @@ public class MovieTests
 		var run = Veteran("player/directorLevel=7", "player/totaldirector=7", "player/exp=7500");
 		run.Do("wait 20");
 		Assert.Equal("LOCKED_ADS", Status(run, 1));
+		Assert.Equal("lockedAds 2", Card(run, 1));
 		MakeMovie(run, 0, 0, 0);
 		run.Do("wait 40");
 		FinishAndClaim(run, 0);
@@ -183,7 +196,7 @@ public class MovieTests
 	public void AnAdOpensALockedStudioForOneMovie()
 	{
 		var run = Veteran();
-		run.Do("wait 20", "tap " + Item(1) + "/unlockBtn_lockedAds", "wait 1");
+		run.Do("wait 20", "tap " + Item(1) + "/lockedAds/unlockBtn_lockedAds", "wait 1");
 		Assert.Contains("titleText  \"Sponsored studio\"", run.Do("show WatchAdsPresenter/view"));
 		run.Do("tap WatchAdsPresenter/view/yesBtn", "wait 2");
 		Assert.Contains("WATCH_VIDEO:Studio_Unlock:True", run.Output);
@@ -201,11 +214,11 @@ public class MovieTests
 	public void BuyingAStudioIsRefusedWhenShortAndLastsAfterARestart()
 	{
 		var run = Veteran("player/coin=9999", "player/gem=200");
-		run.Do("wait 20", "tap " + Item(1) + "/unlockPermanent", "wait 1");
+		run.Do("wait 20", "tap " + Item(1) + "/lockedAds/unlockPermanent", "wait 1");
 		Assert.Equal("LOCKED_ADS", Status(run, 1));
 		Assert.Equal(9999, Number(run, "Belvovia.PlayerPersistence.Instance.coin.Value"));
 
-		run.Do("tap " + Item(2) + "/unlockPermanent", "wait 1");
+		run.Do("tap " + Item(2) + "/lockedAds/unlockPermanent", "wait 1");
 		Assert.Contains("costTxt  \"200\"", run.Do("show BuyConfirmationPresenter/view"));
 		run.Do("tap BuyConfirmationPresenter/view/yesBtn", "wait 1");
 		Assert.Equal("START", Status(run, 2));

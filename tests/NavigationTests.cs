@@ -26,12 +26,12 @@ public class NavigationTests
 		"talent/0/evolvingleftover=False" };
 
 	// Studio 1, Action, the first cast, make: the movie runs.
-	static void MakeMovie(GameRun run) => run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/makeAMovieBtn_start", "wait 1",
+	static void MakeMovie(GameRun run) => run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/start/makeAMovieBtn_start", "wait 1",
 		"tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
 		"tap SelectCastPresenter/view/itemViewList/CastItemView(Clone)/chooseBtn_available", "tap SelectCastPresenter/view/nextBtn", "wait 1",
 		"tap MakingMoviePresenter/view/nextBtn", "wait 1");
 
-	static void FinishAndClaim(GameRun run, float seconds) => run.Do("wait " + seconds, "tap SelectStudioPresenter/view/itemViewList/StudioItemView/finishBtn_finish",
+	static void FinishAndClaim(GameRun run, float seconds) => run.Do("wait " + seconds, "tap SelectStudioPresenter/view/itemViewList/StudioItemView/finish/finishBtn_finish",
 		"wait 5", "tap LaunchingPresenter/view/claimBtn", "wait 3");
 
 	// J03
@@ -202,11 +202,11 @@ public class NavigationTests
 		var gems = Get(run, "Belvovia.SelectStudioPresenter.Instance.studios[0].gemToSkip.Value");
 		run.Do("tap SkipMovieTutorialPresenter/view/smallConvoPanelBtn", "wait 3");
 		Assert.Equal(Convert.ToDouble(gems), Get(run, Player + ".gem.Value"));
-		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/skipGemBtn_progress", "wait 1", "tap BuyConfirmationPresenter/view/yesBtn", "wait 2");
+		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/progress/skipGemBtn_progress", "wait 1", "tap BuyConfirmationPresenter/view/yesBtn", "wait 2");
 		Assert.Equal(0.0, Get(run, Player + ".gem.Value"));
 
 		Assert.Null(run.Saved("tutorial/firstmatch"));
-		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/finishBtn_finish", "wait 5");
+		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/finish/finishBtn_finish", "wait 5");
 		Assert.Contains("TUTORIAL:START:FirstMatching", run.Output);
 		run.Do("tap FirstMatchingTutorialPresenter/view/smallConvoButton", "wait 2", "tap FirstMatchingTutorialPresenter/view/smallConvoButton", "wait 2");
 		Assert.NotNull(run.Saved("tutorial/firstmatch"));

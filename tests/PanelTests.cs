@@ -6,10 +6,10 @@ public class PanelTests
 	const string Top = "TopUIPresenter/primaryView/", Profile = "ProfilePanelPresenter/view/", Settings = "SettingPanelPresenter/view/", Options = "DebuggerMenu/options/";
 
 	// Studio 1, the first genre and the first free talent; the finished movie's launch claimed.
-	static void MakeMovie(GameRun run) => run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/makeAMovieBtn_start", "wait 1",
+	static void MakeMovie(GameRun run) => run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/start/makeAMovieBtn_start", "wait 1",
 		"tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
 		"tap SelectCastPresenter/view/itemViewList/CastItemView(Clone)/chooseBtn_available", "wait 1", "tap SelectCastPresenter/view/nextBtn", "wait 2",
-		"tap MakingMoviePresenter/view/nextBtn", "wait 25", "tap SelectStudioPresenter/view/itemViewList/StudioItemView/finishBtn_finish", "wait 13",
+		"tap MakingMoviePresenter/view/nextBtn", "wait 25", "tap SelectStudioPresenter/view/itemViewList/StudioItemView/finish/finishBtn_finish", "wait 13",
 		"tap LaunchingPresenter/view/claimBtn", "wait 1");
 
 	[Fact]

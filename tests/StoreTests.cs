@@ -277,7 +277,7 @@ public class StoreTests
 	{
 		var run = Veteran();
 		Assert.Equal("LOCKED_ADS", run.Get("Belvovia.SelectStudioPresenter.Instance.studios[2].status.Value").ToString());
-		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView[2]/unlockBtn_lockedAds", "wait 1");
+		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView[2]/lockedAds/unlockBtn_lockedAds", "wait 1");
 		Assert.Equal("WatchAdsPresenter", run.Current);
 		Assert.Contains("WATCH_VIDEO:Studio_Unlock:True", run.Do("tap WatchAdsPresenter/view/yesBtn", "wait 1"));
 		Assert.Equal("START", run.Get("Belvovia.SelectStudioPresenter.Instance.studios[2].status.Value").ToString());
