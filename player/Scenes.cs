@@ -328,6 +328,11 @@ namespace Player
             var perkLines = Children<Transform>(researchPopUp, "perk", perks);
             researchPopUp.upgradedBoosterTxt = perkLines.Select(line => Child<Text>(line, "upgradedBoosterTxt")).ToArray();
             researchPopUp.upgradedBooster = perkLines.Select(line => Child<Transform>(line, "upgradedBooster").gameObject).ToArray();
+            // The level-up pop-up's level bar: the level reached and the two before it (the presenter reads a level per slot,
+            // from two rows before the level's row: more slots would read past the last level).
+            var directorPopUp = (DirectorPopUpView)View(Find<DirectorPopUpPresenter>());
+            directorPopUp.Icon = Children<Image>(directorPopUp, "Icon", 3);
+            directorPopUp.levelAnim = directorPopUp.Icon.Select(icon => Child<Text>(icon, "levelAnim")).ToArray();
             var bundlePopUp = (BundlePopUpView)View(Find<BundlePopUpPresenter>());
             bundlePopUp.bundleRewardsTitle = Children<Text>(bundlePopUp, "bundleRewardsTitle", 2);
             bundlePopUp.bundleRewardsInfo = Children<Text>(bundlePopUp, "bundleRewardsInfo", 2);
@@ -388,7 +393,6 @@ namespace Player
             var makeMovieTutor = Find<MakeMovieTutorialPresenter>().view;
             makeMovieTutor.makeMovieBtn = makingMovieView.nextBtn ??= Child<Button>(makingMovieView, "nextBtn");
             makeMovieTutor.claimBtn = launching.claimBtn;
-            var directorPopUp = Find<DirectorPopUpPresenter>().view;
             Find<UpgradeTalentTutorialPresenter>().view.levelUpBtn = ((DecorationTutorialView)View(Find<DecorationTutorialPresenter>())).levelUpBtn = directorPopUp.Okay ??= Child<Button>(directorPopUp, "Okay");
             var evolveView = Find<Belvovia.PopUp.EvolvePresenter>().view;
             var evolveTutor = Find<EvolveTutorialPresenter>().view;

@@ -124,6 +124,9 @@ public class ProgressTests
 		Assert.Equal(1000 * Math.Pow(1.4, 5), Num(run, P + "currentTotalExp.Value"), 6);
 		Assert.Contains("\"6\"", run.Do("show DirectorPopUpPresenter/view/Level"));
 		Assert.Contains("Store unlocked", run.Do("show DirectorPopUpPresenter/view/Title"));
+		var bar = run.Do("show DirectorPopUpPresenter/view"); // the level bar: levels 4, 5, 6 (rows 2-4 of the table)
+		Assert.Contains("Icon/levelAnim  \"4\"", bar);
+		Assert.Contains("Icon[2]/levelAnim  \"6\"", bar);
 		Assert.Equal("6", run.Saved("Achievement/ach_02/CurrentPoint"));
 
 		run.Do("tap DirectorPopUpPresenter/view/Okay", "wait 2");
