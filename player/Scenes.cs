@@ -37,12 +37,21 @@ namespace Player
                 go.AddComponent<SkeletonGraphic>();
             });
             Engine.RegisterPrefab("Effect/Studio/", go => go.AddComponent<SkeletonAnimation>());
-            // An achievement item has a reward circle per requirement, filled once that reward is claimed.
+            // An achievement item has a reward circle per requirement, filled once that reward is claimed; its complete mark
+            // shows once the last requirement is met, its progress bar until then.
             Engine.RegisterPrefab("Item View/AchievementItemView", go =>
             {
                 var view = go.AddComponent<AchievementItemView>();
                 view.circle = Children<Animator>(view, "circle", 5);
                 view.fillCircle = Children<Transform>(view, "fillCircle", 5).Select(t => t.gameObject).ToArray();
+                var complete = Child<Transform>(view, "complete");
+                view.completeAchievement = new[] { complete.gameObject };
+                view.completeTxt = Child<Text>(complete, "completeTxt");
+                var progress = Child<Transform>(view, "progress");
+                view.IncompleteAchievement = new[] { progress.gameObject };
+                view.BarImage = Child<Image>(progress, "BarImage");
+                view.BarLine = Child<Image>(progress, "BarLine");
+                view.progressTxt = Child<Text>(progress, "progressTxt");
             });
             // The TV show item: each status's widgets under its group (unlocked, locked, progress, launching), the upgrade
             // button held to repeat, the unlocked icon animated.

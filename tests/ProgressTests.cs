@@ -159,16 +159,21 @@ public class ProgressTests
 	}
 
 	// Back after three hours: the offline coins take the revenue past two of Tycoon's requirements (1000, 100000) at once.
+	// Career Ladder, complete, shows its complete mark instead of its progress.
 	[Fact]
 	public void OfflineRevenuePassingTwoRequirementsOffersBothRewardsAndNoMore()
 	{
 		var run = GameRun.Veteran("player/directorLevel=5", "player/totaldirector=5", "player/gem=0", "player/revenue=500", "Achievement/ach_08/CurrentPoint=500",
+			"Achievement/ach_02/Complete=True", "Achievement/ach_02/RequirementKey=5",
 			"show/show_01/durationProgress=0", "show/show_01/level=3", "show/show_01/status=1",
 			"player/lastlogin=" + DateTime.UtcNow.AddHours(-3).ToString(CultureInfo.InvariantCulture));
 		run.Do("wait 20", "tap CircleOfflinePresenter/view/ClaimButton", "wait 2", "tap OfflineCoinPresenter/view/ClaimButton", "wait 20");
 		run.Do("tap TopUIPresenter/primaryView/profileBtn", "wait 2", "tap ProfilePanelPresenter/view/achievementButton", "wait 2");
 		Assert.Contains("achievement_revenue_2", run.Output);
 		Assert.DoesNotContain("achievement_revenue_3", run.Output);
+		Assert.DoesNotContain("(inactive)", run.Do($"show {Achievements}[2]/complete"));
+		Assert.Contains("(inactive)", run.Do($"show {Achievements}[2]/progress"));
+		Assert.Contains("(inactive)", run.Do($"show {Achievements}[8]/complete"));
 
 		run.Do($"tap {Achievements}[8]/ClaimBtn", "wait 4");
 		Assert.Equal(5, Num(run, P + "gem.Value"));
