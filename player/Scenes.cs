@@ -481,12 +481,14 @@ namespace Player
             return view;
         }
 
-        // A page selection: a button per building page, each with its indicator and dot.
+        // A page selection: a button per building page, each with its indicator and dot; only the starting page's
+        // indicator is on (page changes move it on).
         static PageSelectionView PageSelection(PageSelectionView view, string[] pages)
         {
+            int start = Find<BuildingScrollSnapRect>().startingPage;
             view.buttons = pages.Select(n => Child<Button>(view, n)).ToArray();
             view.images = view.buttons.Select(b => b.image).ToArray();
-            view.indicator = view.buttons.Select(b => Child<Image>(b, "indicator").gameObject).ToArray();
+            view.indicator = view.buttons.Select((b, i) => (i == start ? Child<Image>(b, "indicator") : Inactive<Image>(b, "indicator")).gameObject).ToArray();
             view.dots = view.buttons.Select(b => Child<Image>(b, "dot")).ToArray();
             return view;
         }

@@ -40,16 +40,20 @@ public class NavigationTests
 	{
 		var run = Start(GameRun.PastTutorials.Concat(new[] { "player/coin=5000", "director/unlockTrophy", "director/unlockResearch", "director/unlockAcademy",
 			"director/unlockStore", "director/unlockTV Show" }));
-		Assert.Equal("SelectStudioPresenter", run.Current);
-		run.Do("swipe BuildingScrollSnapRect left", "wait 2");
-		Assert.Equal("StoreTablePresenter", run.Current);
 		var pages = new[] { ("Trophy", "TrophyTablePresenter"), ("Research", "ResearchTablePresenter"), ("Academy", "TalentTablePresenter"),
 			("Studio", "SelectStudioPresenter"), ("Store", "StoreTablePresenter"), ("TV Show", "TVShowTablePresenter") };
+		string IndicatorsOn() => string.Join(" ", pages.Select(p => p.Item1).Where(p => Shown(run, $"\"PageSelectionView/{p}/indicator\"")));
+		Assert.Equal("SelectStudioPresenter", run.Current);
+		Assert.Equal("Studio", IndicatorsOn());
+		run.Do("swipe BuildingScrollSnapRect left", "wait 2");
+		Assert.Equal("StoreTablePresenter", run.Current);
+		Assert.Equal("Store", IndicatorsOn());
 		for (int i = 0; i < pages.Length; i++)
 		{
 			run.Do($"tap \"PageSelectionView/{pages[i].Item1}\"", "wait 2");
 			Assert.Equal(i, Get(run, Fsm + ".buildingNumber.Value"));
 			Assert.Equal(pages[i].Item2, run.Current);
+			Assert.Equal(pages[i].Item1, IndicatorsOn());
 		}
 		Assert.Equal(true, Get(run, Fsm + ".isMenuSection.Value"));
 		run.Do("tap CloseMenuIcon/button");
