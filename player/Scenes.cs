@@ -37,12 +37,21 @@ namespace Player
                 go.AddComponent<SkeletonGraphic>();
             });
             Engine.RegisterPrefab("Effect/Studio/", go => go.AddComponent<SkeletonAnimation>());
-            // An achievement item has a reward circle per requirement, filled once that reward is claimed.
+            // An achievement item has a reward circle per requirement, filled once that reward is claimed; its complete mark
+            // shows once the last requirement is met, its progress bar until then.
             Engine.RegisterPrefab("Item View/AchievementItemView", go =>
             {
                 var view = go.AddComponent<AchievementItemView>();
                 view.circle = Children<Animator>(view, "circle", 5);
                 view.fillCircle = Children<Transform>(view, "fillCircle", 5).Select(t => t.gameObject).ToArray();
+                var complete = Child<Transform>(view, "complete");
+                view.completeAchievement = new[] { complete.gameObject };
+                view.completeTxt = Child<Text>(complete, "completeTxt");
+                var progress = Child<Transform>(view, "progress");
+                view.IncompleteAchievement = new[] { progress.gameObject };
+                view.BarImage = Child<Image>(progress, "BarImage");
+                view.BarLine = Child<Image>(progress, "BarLine");
+                view.progressTxt = Child<Text>(progress, "progressTxt");
             });
             // The TV show item: each status's widgets under its group (unlocked, locked, progress, launching), the upgrade
             // button held to repeat, the unlocked icon animated.
@@ -161,6 +170,28 @@ namespace Player
             Children<Effect>(tapEffects, "Effect", 10);
             Children<Effect>(Find<TalentLevelUpEffectCollection>(), "Effect", 5);
             Find<MakeMovieTutorialPresenter>().studio = studios[0];
+
+            // The studio card: each state's widgets under the group that state shows, the studio's number in each group,
+            // the skip tutorial's hand hidden until the tutorial points with it.
+            foreach (var item in studioItems)
+            {
+                foreach (var (group, names) in new[] { ("start", "titleTxt_start makeAMovieTitleText featuringLength studioTutorialBonus makeAMovieBtn_start"),
+                    ("progress", "titleTxt_progress iconImg_progress progressTimeTxt_progress progressBar_progress progressLine"
+                        + " skipAdBtn_progress progressSkipAdsTitle adSkipText skipGemBtn_progress gemSkipText"),
+                    ("finish", "finishMovieTitleText iconImg_finish finishBtn_finish"),
+                    ("lockedAds", "titleTxt_lockedAds lockedAdsStudioInfo unlockBtn_lockedAds lockedAdsSkipAdsTitle watchAdsBtnTitleText watchAdsBtnInfoText"
+                        + " unlockPermanent unlockPermanentBtnText unlockStudioCost"),
+                    ("lockedLevel", "lockedTextTitle lockedLevelTxt_lockedLevel") })
+                {
+                    var parent = Child<Transform>(item, group);
+                    typeof(StudioItemView).GetField(group).SetValue(item, parent.gameObject);
+                    foreach (var f in names.Split(' ').Select(typeof(StudioItemView).GetField)) f.SetValue(item, Child(parent, f.Name, f.FieldType));
+                }
+                item.studioNumber = new[] { item.start, item.progress, item.finish, item.lockedAds, item.lockedLevel }.Select(g => Child<Text>(g.transform, "studioNumber")).ToArray();
+                item.featuringImg_progress = Children<Image>(item.progress.transform, "featuringImg_progress", 3);
+                item.Handskip = Inactive<Transform>(item.progress.transform, "Handskip").gameObject;
+                item.colorText = new[] { Color.white, Color.white, Color.white };
+            }
 
             // Buildings: spots (three per studio, four elsewhere); the others' view managers, each with its coloured
             // building (the presenter's view) and the grey prefab shown while the building is locked.
@@ -290,11 +321,6 @@ namespace Player
             launching.potatoIconSprite = Enumerable.Range(0, 3).Select(_ => new Sprite()).ToArray();
             launching.genreFont = Enumerable.Range(0, Rows(database.genreText)).Select(_ => new Font()).ToArray();
             launching.defaultColor = new[] { Color.white, Color.white, Color.white };
-            foreach (var item in studioItems)
-            {
-                item.featuringImg_progress = Children<Image>(item, "featuringImg_progress", 3);
-                item.colorText = new[] { Color.white, Color.white, Color.white };
-            }
             var booster = Find<Booster>();
             booster.RarityColor = new[] { Color.white, Color.white, Color.white, Color.white };
             booster.animView = Child<LootboxOpeningView>(booster, "animView");
@@ -304,6 +330,18 @@ namespace Player
             booster.animView.gameObject.SetActive(false); // the lootbox opening shows only while a box opens
             var researchProfile = (ResearchProfileView)View(Find<ResearchProfilePresenter>());
             researchProfile.RarityColor = Children<Image>(researchProfile, "RarityColor", 4);
+            // A line per perk a booster carries, in the booster profile and in the pop-up (beside its level-up mark).
+            int perks = Newtonsoft.Json.Linq.JArray.Parse(database.boosterText.text)[0]["Boosters"].Count();
+            researchProfile.boostersText = Children<Text>(researchProfile, "boostersText", perks);
+            var researchPopUp = (ResearchPopUpView)View(Find<ResearchPopUpPresenter>());
+            var perkLines = Children<Transform>(researchPopUp, "perk", perks);
+            researchPopUp.upgradedBoosterTxt = perkLines.Select(line => Child<Text>(line, "upgradedBoosterTxt")).ToArray();
+            researchPopUp.upgradedBooster = perkLines.Select(line => Child<Transform>(line, "upgradedBooster").gameObject).ToArray();
+            // The level-up pop-up's level bar: the level reached and the two before it (the presenter reads a level per slot,
+            // from two rows before the level's row: more slots would read past the last level).
+            var directorPopUp = (DirectorPopUpView)View(Find<DirectorPopUpPresenter>());
+            directorPopUp.Icon = Children<Image>(directorPopUp, "Icon", 3);
+            directorPopUp.levelAnim = directorPopUp.Icon.Select(icon => Child<Text>(icon, "levelAnim")).ToArray();
             var bundlePopUp = (BundlePopUpView)View(Find<BundlePopUpPresenter>());
             bundlePopUp.bundleRewardsTitle = Children<Text>(bundlePopUp, "bundleRewardsTitle", 2);
             bundlePopUp.bundleRewardsInfo = Children<Text>(bundlePopUp, "bundleRewardsInfo", 2);
@@ -364,7 +402,6 @@ namespace Player
             var makeMovieTutor = Find<MakeMovieTutorialPresenter>().view;
             makeMovieTutor.makeMovieBtn = makingMovieView.nextBtn ??= Child<Button>(makingMovieView, "nextBtn");
             makeMovieTutor.claimBtn = launching.claimBtn;
-            var directorPopUp = Find<DirectorPopUpPresenter>().view;
             Find<UpgradeTalentTutorialPresenter>().view.levelUpBtn = ((DecorationTutorialView)View(Find<DecorationTutorialPresenter>())).levelUpBtn = directorPopUp.Okay ??= Child<Button>(directorPopUp, "Okay");
             var evolveView = Find<Belvovia.PopUp.EvolvePresenter>().view;
             var evolveTutor = Find<EvolveTutorialPresenter>().view;
@@ -375,7 +412,6 @@ namespace Player
             var castView = (SelectCastView)View(Find<SelectCastPresenter>());
             Find<SecondSlotTalentTutorialPresenter>().view.nextMovieBtn = castView.nextBtn ??= Child<Button>(castView, "nextBtn");
             var researchTable = (ResearchTableView)View(Find<ResearchTablePresenter>());
-            var researchPopUp = Find<ResearchPopUpPresenter>().view;
             var researchTutor = Find<ResearchFactoryTutorialPresenter>().view;
             researchTutor.lootBoxButton = researchTable.buyBtn ??= Child<Button>(researchTable, "buyBtn");
             researchTutor.claimBtn = researchPopUp.claimBtn ??= Child<Button>(researchPopUp, "claimBtn");
@@ -445,12 +481,14 @@ namespace Player
             return view;
         }
 
-        // A page selection: a button per building page, each with its indicator and dot.
+        // A page selection: a button per building page, each with its indicator and dot; only the starting page's
+        // indicator is on (page changes move it on).
         static PageSelectionView PageSelection(PageSelectionView view, string[] pages)
         {
+            int start = Find<BuildingScrollSnapRect>().startingPage;
             view.buttons = pages.Select(n => Child<Button>(view, n)).ToArray();
             view.images = view.buttons.Select(b => b.image).ToArray();
-            view.indicator = view.buttons.Select(b => Child<Image>(b, "indicator").gameObject).ToArray();
+            view.indicator = view.buttons.Select((b, i) => (i == start ? Child<Image>(b, "indicator") : Inactive<Image>(b, "indicator")).gameObject).ToArray();
             view.dots = view.buttons.Select(b => Child<Image>(b, "dot")).ToArray();
             return view;
         }
