@@ -35,7 +35,7 @@ public class CloudTests
 	public void MakingAMovieUploadsTheSaveAndASecondInstallTakesItFromTheCloudComparison()
 	{
 		var first = Uploaded();
-		first.Do("wait 25", "tap " + Studio + "/finishBtn_finish", "wait 2", "tap LaunchingPresenter/view/claimBtn", "wait 3");
+		first.Do("wait 25", "tap " + Studio + "/finish/finishBtn_finish", "wait 2", "tap LaunchingPresenter/view/claimBtn", "wait 3");
 		MakeMovie(first); // uploads again, after the claim took the movie's coins and exp out of the save
 		var save = JObject.Parse((string)ParseUser(first.DataDir)["SaveData"]);
 		Assert.Equal("Tester", (string)save["player/name"]);

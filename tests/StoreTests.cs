@@ -143,7 +143,7 @@ public class StoreTests
 		var run = Veteran("player/gem=20", "talent/0/G2U_ID=talent_010", "talent/0/name=Ann", "talent/0/level=1", "talent/1/G2U_ID=talent_009", "talent/1/name=Bob", "talent/1/level=1");
 		const string Studio = "SelectStudioPresenter/view/itemViewList/StudioItemView";
 		for (int i = 0; i < 2; i++)
-			run.Do($"tap {Studio}[{i}]/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
+			run.Do($"tap {Studio}[{i}]/start/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
 				$"tap SelectCastPresenter/view/itemViewList/CastItemView(Clone)[{i}]/chooseBtn_available", "tap SelectCastPresenter/view/nextBtn", "wait 1", "tap MakingMoviePresenter/view/nextBtn", "wait 1");
 		string Buy()
 		{
@@ -156,9 +156,9 @@ public class StoreTests
 		run.Do("tap PageSelectionView/Studio", "wait 1");
 		for (int i = 0; i < 2; i++)
 		{
-			Assert.Equal("FINISH", run.Get($"Belvovia.SelectStudioPresenter.Instance.studios[{i}].status.Value").ToString());
+			Assert.Contains("finish/finishBtn_finish  [button]", run.Do($"show {Studio}[{i}]"));
 			double coin = Player(run, "coin");
-			run.Do($"tap {Studio}[{i}]/finishBtn_finish", "wait 10", "tap LaunchingPresenter/view/claimBtn", "wait 2");
+			run.Do($"tap {Studio}[{i}]/finish/finishBtn_finish", "wait 10", "tap LaunchingPresenter/view/claimBtn", "wait 2");
 			Assert.True(Player(run, "coin") > coin);
 		}
 		Assert.Equal("StoreTablePresenter", Buy()); // nothing filming: the gems go all the same
