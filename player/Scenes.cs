@@ -196,9 +196,12 @@ namespace Player
             encyclopedia.profileViewRect = Child<RectTransform>(encyclopediaView, "profileViewRect");
             encyclopedia.CastTier = Children<Transform>(encyclopedia.encyclopediaCast, "CastTier", 4);
             encyclopedia.EncylopediaCastView = Prefab(typeof(EncyclopediaCastView)).gameObject;
-            // The profile panel: its CV and achievement tabs are the presenters' views; the CV list lies in the CV view,
-            // each CV item shows its level, icon and name in the locked, unlocked or next-level state.
+            // The profile panel: its Google Play button has the image that the login state colours; its CV and achievement
+            // tabs are the presenters' views; the CV list lies in the CV view, each CV item shows its level, icon and name in
+            // the locked, unlocked or next-level state.
             var profilePanel = Find<ProfilePanelPresenter>();
+            var profileView = (ProfilePanelView)View(profilePanel);
+            profileView.googlePlayBtn = Child<Image>(profileView, "googlePlayBtn").gameObject.AddComponent<Button>();
             var profileDetail = Find<ProfileDetailPresenter>();
             profilePanel.profile = (ProfileDetailView)View(profileDetail);
             profilePanel.achievement = (AchievementView)View(Find<AchievementPresenter>());

@@ -65,22 +65,33 @@ public class CloudTests
 	[Fact]
 	public void TheSplashSignsInAndTheProfilePanelLogsOutAndInWhileTheParseUserStays()
 	{
+		const string Profile = "ProfilePanelPresenter/view/";
 		var run = GameRun.Veteran();
 		run.Do("wait 20");
 		Assert.Equal("True", run.Saved("player/loginAttempt"));
 		var user = (string)run.Get("Parse.ParseUser.CurrentUser.ObjectId");
 		Assert.Equal("local-player", (string)ParseUser(run.DataDir)["authData"]["gpgames"]["id"]);
 
-		run.Do("tap TopUIPresenter/primaryView/profileBtn", "wait 1", "tap ProfilePanelPresenter/view/googlePlayBtn", "wait 1");
+		run.Do("tap TopUIPresenter/primaryView/profileBtn", "wait 1");
+		Assert.Contains("\"Connected\"", run.Do("show " + Profile + "googlePlayLoginStatusText"));
+		run.Do("tap " + Profile + "googlePlayBtn", "wait 1");
 		Assert.Equal("False", run.Saved("player/loginAttempt"));
 		Assert.Contains("[GameAgent] signed out", run.Output);
-		run.Do("tap ProfilePanelPresenter/view/googlePlayBtn", "wait 2");
-		Assert.Equal("True", run.Saved("player/loginAttempt"));
-		Assert.Equal("local-player", run.Get("Belvovia.GameServiceManager.Instance.playerModel.id"));
+		Assert.Contains("\"Log in\"", run.Do("show " + Profile + "googlePlayBtnText"));
 
+		// The next start does not sign in until the player logs in again from the profile.
 		var again = new GameRun(run.DataDir);
-		Assert.Contains("Parse is already connected.", again.Do("wait 20"));
+		var start = again.Do("wait 20");
+		Assert.Contains("Not Eligible for Login GS.", start);
+		Assert.Contains("Parse is already connected.", start);
 		Assert.Equal(user, again.Get("Parse.ParseUser.CurrentUser.ObjectId"));
+		again.Do("tap TopUIPresenter/primaryView/profileBtn", "wait 1");
+		Assert.Contains("\"Disconnected\"", again.Do("show " + Profile + "googlePlayLoginStatusText"));
+		again.Do("tap " + Profile + "googlePlayBtn", "wait 2");
+		Assert.Equal("True", again.Saved("player/loginAttempt"));
+		Assert.Equal("local-player", again.Get("Belvovia.GameServiceManager.Instance.playerModel.id"));
+		Assert.Contains("\"Log out\"", again.Do("show " + Profile + "googlePlayBtnText"));
+		Assert.DoesNotContain("[Error]", run.Output + again.Output);
 	}
 
 	// A Parse user already on the device (signed up anonymously on the Parse demo screen) gets the game-service id linked.

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's runtime services: Time, Debug, Application, Input, Screen, SystemInfo, the yield
+// Stand-in for UnityEngine's runtime services: Time, Debug, Application (on Android, the platform the game is built for), Input, Screen, SystemInfo, the yield
 // instructions (Coroutine, WaitForSeconds, ...), AsyncOperation, the inspector attributes and the small enums.
 using System;
 using System.Collections;
@@ -36,7 +36,7 @@ namespace UnityEngine
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.DataPath); return Engine.DataPath; } }
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string version => "1.0.0";
-        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
+        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
