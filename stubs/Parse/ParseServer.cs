@@ -1,7 +1,9 @@
 // Stand-in for the Parse server behind the Parse SDK: an in-process server keeping its classes (_User, _Session),
 // config and cloud functions as JSON files in a folder: env PARSE_SERVER_DIR, else <data folder>/parse-server.
 // Files: _User.json and _Session.json ({objectId or token: record}), config.json ({key: value}, read by ParseConfig;
-// seeded on first use with the game's RemoteConfig: this build's version as the live one, so no forced update).
+// seeded on first use with the game's RemoteConfig: this build's version as the live one, so no forced update), and
+// clock.json (the engine's world clock's lead). Every time it tells (getServerTime, created/updated times, session
+// expiry) is the engine's world clock.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -81,11 +83,11 @@ namespace Parse
             {
                 if (objectId != null) throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "Object not found.");
                 objectId = NewId();
-                record = new JObject { ["createdAt"] = Now(DateTime.UtcNow) };
+                record = new JObject { ["createdAt"] = Now(Engine.WorldClock) };
                 table[objectId] = record;
             }
             foreach (var field in fields.Properties()) record[field.Name] = field.Value;
-            record["updatedAt"] = Now(DateTime.UtcNow);
+            record["updatedAt"] = Now(Engine.WorldClock);
             Write(className, table);
             Debug.Log("[Parse] saved " + className + " " + objectId);
             return objectId;
@@ -101,7 +103,7 @@ namespace Parse
         {
             var token = "r:" + Guid.NewGuid().ToString("N");
             var sessions = Read("_Session");
-            sessions[token] = new JObject { ["user"] = userId, ["createdAt"] = Now(DateTime.UtcNow), ["expiresAt"] = Now(DateTime.UtcNow.AddYears(1)) };
+            sessions[token] = new JObject { ["user"] = userId, ["createdAt"] = Now(Engine.WorldClock), ["expiresAt"] = Now(Engine.WorldClock.AddYears(1)) };
             Write("_Session", sessions);
             Debug.Log("[Parse] new session for user " + userId);
             return token;
@@ -111,7 +113,7 @@ namespace Parse
         internal static string SessionUser(string token)
         {
             var session = token == null ? null : Read("_Session")[token] as JObject;
-            if (session == null || DateTime.Parse((string)session["expiresAt"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal) < DateTime.UtcNow)
+            if (session == null || DateTime.Parse((string)session["expiresAt"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal) < Engine.WorldClock)
                 throw new ParseException(ParseException.ErrorCode.InvalidSessionToken, "Invalid session token");
             return (string)session["user"];
         }
@@ -128,12 +130,12 @@ namespace Parse
             switch (name)
             {
                 case "getServerTime":
-                    return Now(DateTime.UtcNow);
+                    return Now(Engine.WorldClock);
                 case "extendSessionToken":
                     var token = ParseUser.CurrentUser?.SessionToken;
                     SessionUser(token);
                     var sessions = Read("_Session");
-                    var expires = DateTime.UtcNow.AddYears(1);
+                    var expires = Engine.WorldClock.AddYears(1);
                     sessions[token]["expiresAt"] = Now(expires);
                     Write("_Session", sessions);
                     return new Dictionary<string, object> { { "status", 0L }, { "message", "Session extended until " + Now(expires) } };

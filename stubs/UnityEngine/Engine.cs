@@ -1,13 +1,15 @@
 // Stand-in for the Unity player itself (no such class in Unity): the host API that player/ drives (frames, scenes,
-// pause, data and resources folders) and the runtime behind UnityEngine's objects: registry, lifecycle messages,
-// coroutines, timers, destruction, scene loading, serialized-field filling and Instantiate.
+// pause, data and resources folders), the world clock, and the runtime behind UnityEngine's objects: registry,
+// lifecycle messages, coroutines, timers, destruction, scene loading, serialized-field filling and Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -36,20 +38,43 @@ namespace UnityEngine
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static List<Component> collecting;
         internal static int assetDepth, frameCount, phase;
+        internal static bool paused;
         internal static double now;
         static long serial;
         internal static long NextSerial() => ++serial;
         internal static void RemoveRef<T>(List<T> list, T item) { int i = list.FindIndex(e => ReferenceEquals(e, item)); if (i >= 0) list.RemoveAt(i); }
         internal static int RootIndex(GameObject go) => objects.Where(g => g.transform.m_parent is null).ToList().FindIndex(g => ReferenceEquals(g, go));
 
+        // ---- the world clock ----------------------------------------------------------------------------------------
+        // The machine's UTC time plus how far the simulated time has run ahead of it: a frame, or a wait while paused,
+        // moves it on by its simulated seconds (by the machine's, if they took longer), so it never goes back. The lead is
+        // kept in the Parse server's folder (clock.json), so the next run goes on from where this run's clock stood.
+        static double? lead;
+        static double Lead => lead ??= (double?)Parse.ParseServer.Read("clock")["lead"] ?? 0;
+        public static DateTime WorldClock => DateTime.UtcNow.AddSeconds(Lead);
+
+        static void MoveClock(double seconds, long since) => lead = Lead + Math.Max(0, seconds - Stopwatch.GetElapsedTime(since).TotalSeconds);
+        static void KeepClock() => Parse.ParseServer.Write("clock", new JObject { ["lead"] = Lead });
+
         // ---- frame loop -------------------------------------------------------------------------------------------
+        // While paused no frame runs (Time stands still); a wait moves only the world clock.
         public static void Run(float seconds)
         {
-            for (int n = (int)Math.Ceiling(seconds / FrameStep - 1e-3); n > 0 && !QuitRequested; n--) Frame();
+            if (paused) MoveClock(seconds, Stopwatch.GetTimestamp());
+            else for (int n = (int)Math.Ceiling(seconds / FrameStep - 1e-3); n > 0 && !QuitRequested; n--) NextFrame();
+            KeepClock();
         }
 
         public static void Frame()
         {
+            NextFrame();
+            KeepClock();
+        }
+
+        static void NextFrame()
+        {
+            if (paused) return;
+            long start = Stopwatch.GetTimestamp();
             frameCount++;
             phase = 0;
             now += FrameStep;
@@ -81,6 +106,7 @@ namespace UnityEngine
                 foreach (var o in q) DestroyNow(o);
             }
             Input.EndFrame();
+            MoveClock(FrameStep, start);
         }
 
         static void Guard(Action a)
@@ -92,6 +118,7 @@ namespace UnityEngine
 
         public static void SendPause(bool paused)
         {
+            Engine.paused = paused;
             foreach (var mb in behaviours.ToArray())
                 if (Live(mb)) Call(mb, paused ? Msgs(mb).OnApplicationFocus : Msgs(mb).OnApplicationPause, false);
             foreach (var mb in behaviours.ToArray())
