@@ -40,7 +40,12 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static void Quit() => Engine.QuitRequested = true;
+        // Leaving the game, as on a phone: it is paused (OnApplicationPause), then the run ends.
+        public static void Quit()
+        {
+            if (!Engine.paused) Engine.SendPause(true);
+            Engine.QuitRequested = true;
+        }
         public static void OpenURL(string url) => Engine.Out.WriteLine("OpenURL: " + url);
     }
 
