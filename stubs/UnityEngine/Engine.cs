@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -46,21 +45,21 @@ namespace UnityEngine
         internal static int RootIndex(GameObject go) => objects.Where(g => g.transform.m_parent is null).ToList().FindIndex(g => ReferenceEquals(g, go));
 
         // ---- the world clock ----------------------------------------------------------------------------------------
-        // The machine's UTC time plus how far the simulated time has run ahead of it: a frame, or a wait while paused,
-        // moves it on by its simulated seconds (by the machine's, if they took longer), so it never goes back. The lead is
-        // kept in the Parse server's folder (clock.json), so the next run goes on from where this run's clock stood.
+        // The machine's UTC time plus how far the simulated time has run ahead of it (the lead, at least 0). A frame moves
+        // it on by its simulated seconds and tells the frame's time while it runs; a wait while paused moves it on by the
+        // seconds waited; between them it runs with the machine's clock. It never goes back. The lead is kept in the Parse
+        // server's folder (clock.json), so the next run goes on from where this run's clock stood.
         static double? lead;
+        static DateTime? frameTime;
         static double Lead => lead ??= (double?)Parse.ParseServer.Read("clock")["lead"] ?? 0;
-        public static DateTime WorldClock => DateTime.UtcNow.AddSeconds(Lead);
-
-        static void MoveClock(double seconds, long since) => lead = Lead + Math.Max(0, seconds - Stopwatch.GetElapsedTime(since).TotalSeconds);
+        public static DateTime WorldClock => frameTime ?? DateTime.UtcNow.AddSeconds(Lead);
         static void KeepClock() => Parse.ParseServer.Write("clock", new JObject { ["lead"] = Lead });
 
         // ---- frame loop -------------------------------------------------------------------------------------------
         // While paused no frame runs (Time stands still); a wait moves only the world clock.
         public static void Run(float seconds)
         {
-            if (paused) MoveClock(seconds, Stopwatch.GetTimestamp());
+            if (paused) lead = Lead + seconds;
             else for (int n = (int)Math.Ceiling(seconds / FrameStep - 1e-3); n > 0 && !QuitRequested; n--) NextFrame();
             KeepClock();
         }
@@ -74,7 +73,7 @@ namespace UnityEngine
         static void NextFrame()
         {
             if (paused) return;
-            long start = Stopwatch.GetTimestamp();
+            frameTime = WorldClock.AddSeconds(FrameStep);
             frameCount++;
             phase = 0;
             now += FrameStep;
@@ -106,7 +105,8 @@ namespace UnityEngine
                 foreach (var o in q) DestroyNow(o);
             }
             Input.EndFrame();
-            MoveClock(FrameStep, start);
+            lead = Math.Max(0, (frameTime.Value - DateTime.UtcNow).TotalSeconds);
+            frameTime = null;
         }
 
         static void Guard(Action a)
