@@ -1,7 +1,8 @@
 using Xunit;
 
 // J07 hire, J08 train stats, J09 evolve/train at a milestone, J10 profile rename and rebirth: the Academy of a veteran
-// player (director level 13: the Academy is open, five slots) driven through its page.
+// player (director level 13: the Academy is open, five slots) driven through its page; a training's time and a TV show's
+// offline coins (J21) across a pause and a restart.
 public class TalentTests
 {
 	const string Talents = "Belvovia.TalentTablePresenter.Instance.talents";
@@ -21,6 +22,14 @@ public class TalentTests
 	}
 
 	static string Get(GameRun run, string path) => run.Get(path)?.ToString();
+
+	// A talent training at milestone 3 (600 s) and Morning News on air (level 10: 50 coins a second).
+	static readonly string[] Training = Talent(0, "talent_001", 74, 3).Concat(new[] { "talent/0/talentstatus=2",
+		"director/unlockTV Show", "show/show_01/durationProgress=0", "show/show_01/level=10", "show/show_01/status=1" }).ToArray();
+
+	static double Left(GameRun run) => Convert.ToDouble(run.Get(Talents + "[0].durationTime.Value")) - Convert.ToDouble(run.Get(Talents + "[0].durationProgress.Value"));
+
+	static double Offline(GameRun run) => (double)run.Get("Belvovia.PlayerPersistence.Instance.offlineIncome.Value");
 
 	static double Coins(GameRun run) => (double)run.Get("Belvovia.PlayerPersistence.Instance.coin.Value");
 
@@ -167,5 +176,45 @@ public class TalentTests
 		Assert.Contains("rebirthBtn  [button off]", run.Do("show TalentProfilePresenter/view/rebirthBtn"));
 		run.Do("tap TalentProfilePresenter/view/rebirthBtn");
 		Assert.Equal("TalentProfilePresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+	}
+
+	// A pause stops the game: a resume catches the training up by the world clock, and a paused hour pays the show's
+	// offline income for that hour.
+	[Fact]
+	public void AResumeCatchesTheTrainingUpAndOffersTheShowsIncomeForThePausedTime()
+	{
+		var run = Academy(Training);
+		Assert.Equal(600f, run.Get(Talents + "[0].durationTime.Value"));
+		var left = Left(run);
+		run.Do("wait 100", "pause", "resume", "wait 1");
+		Assert.InRange(Left(run), left - 103, left - 100);
+		Assert.Contains("progressingText  \"00 : 08 :", run.Do($"show {Item(0)}/Evolving/progressingText"));
+
+		var time = run.Get("UnityEngine.Time.time");
+		run.Do("pause", "wait 3600");
+		Assert.Equal(time, run.Get("UnityEngine.Time.time")); // no frame ran
+		Assert.Equal("EVOLVING", Get(run, Talents + "[0].status.Value"));
+		run.Do("resume", "wait 1");
+		Assert.Equal("FINISHEVOLVING", Get(run, Talents + "[0].status.Value"));
+		Assert.InRange(Offline(run), 50 * 3600, 50 * 3601);
+		run.Do("tap CircleOfflinePresenter/view/ClaimButton", "wait 0.5");
+		var popUp = run.Do("show OfflineCoinPresenter/view");
+		Assert.Contains("coinText  \"180 K\"", popUp);
+		Assert.Contains("away for 00d 01h 00m", popUp);
+	}
+
+	// Long waits, a pause between them, then a quit and a start at once: the clock goes on from where it stood.
+	[Fact]
+	public void ARestartRightAfterALongWaitGoesOnWhereTheTrainingStoodWithNoOfflineIncome()
+	{
+		var run = Academy(Training);
+		run.Do("wait 200", "pause", "resume", "wait 200");
+		var left = Left(run);
+		run.Do("quit");
+
+		var again = new GameRun(run.DataDir);
+		again.Do("wait 20");
+		Assert.Equal(0, Offline(again));
+		Assert.InRange(Left(again), left - 25, left - 10);
 	}
 }
