@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine's runtime services: Time, Debug, Application (on Android, the platform the game is built for), Input, Screen, SystemInfo, the yield
-// instructions (Coroutine, WaitForSeconds, ...), AsyncOperation, the inspector attributes and the small enums.
+// Stand-in for UnityEngine's runtime services: Time, Debug, Application (on Android, the platform the game is built
+// for), Input, Screen, SystemInfo, the yield instructions (Coroutine, WaitForSeconds, ...), AsyncOperation, the
+// inspector attributes and the small enums.
 using System;
 using System.Collections;
 using System.Collections.Generic;
