@@ -168,7 +168,7 @@ namespace Player
             if (pressed)
             {
                 Send<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
-                if (Handler<IPointerClickHandler>(go) == pressed) Send<IPointerClickHandler>(pressed, h => h.OnPointerClick(data));
+                if (!dragged && Handler<IPointerClickHandler>(go) == pressed) Send<IPointerClickHandler>(pressed, h => h.OnPointerClick(data));
             }
             for (var t = go.transform; t; t = t.parent) Send<IPointerExitHandler>(t.gameObject, h => h.OnPointerExit(data));
         }
