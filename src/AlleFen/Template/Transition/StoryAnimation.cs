@@ -92,6 +92,7 @@ namespace Belvovia.Story
 
         void skipStory()
         {
+            Timing.KillCoroutines("anim");
             Timing.RunCoroutine(changeScene(true));
             Persistence.SaveToString(true, skipStoryKey);
         }
