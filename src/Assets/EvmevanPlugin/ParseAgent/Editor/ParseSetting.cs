@@ -52,7 +52,7 @@ public class ParseSetting : ScriptableObject
                 {
                     return Instance.serverSets[i];
                 }
-                else if (Instance.serverSets[i].name == Instance.releaseServerSet)
+                else if (!Debug.isDebugBuild && Instance.serverSets[i].name == Instance.releaseServerSet)
                 {
                     return Instance.serverSets[i];
                 }
