@@ -119,7 +119,7 @@ namespace Belvovia
 
         private void DeclareDisposable()
         {
-            if (!isDeclared)
+            if (!isDeclared || disposablesLevel.IsDisposed)
             {
                 disposablesLevel = new CompositeDisposable();
                 disposablesState = new CompositeDisposable();
@@ -1243,7 +1243,7 @@ namespace Belvovia
                 }
             }
 
-            for(int i = 0; i <= milestone; i++){
+            for(int i = 0; i < milestone; i++){
                 if(level.Value >= Database.TalentMilestone[i].levelCap && i < milestone){
                     if(load){
                         SaveMilestone(Database.TalentMilestone[i]);
