@@ -101,7 +101,7 @@ namespace Belvovia
             disposableCheck.Clear();
             if (!Persistence.Exists(startTutorialKey))
             {
-                PlayerPersistence.Instance.coin.Subscribe(coin =>
+                PlayerPersistence.Instance.coin.Where(coin => coin >= talenttablePres.talents[0].EvolvePrice && talenttablePres.talents[0].isEvolvable.Value).Take(1).Subscribe(coin =>
                 {
                     if (coin >= talenttablePres.talents[0].EvolvePrice && talenttablePres.talents[0].isEvolvable.Value)
                     {
@@ -118,7 +118,7 @@ namespace Belvovia
                 if (Persistence.Exists (upgradeSecondTutorialKey)) {
                     if (!Persistence.Exists(startSecondTutorialKey))
                     {
-                        PlayerPersistence.Instance.coin.Subscribe(coin =>
+                        PlayerPersistence.Instance.coin.Where(coin => coin >= talenttablePres.talents[1].EvolvePrice && talenttablePres.talents[1].isEvolvable.Value).Take(1).Subscribe(coin =>
                             {
                                 if (coin >= talenttablePres.talents [1].EvolvePrice && talenttablePres.talents [1].isEvolvable.Value) {
                                     disposableCheck.Clear ();
