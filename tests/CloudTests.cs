@@ -137,6 +137,15 @@ public class CloudTests
 		Assert.Equal(0, run.Get("LocalNotification.Scheduled.Count"));
 	}
 
+	// Each pause adds the play time since the last save to the saved play time, which goes up with the cloud save.
+	[Fact]
+	public void ThePlayTimeSavedAtEachPauseCountsEverySecondOnce()
+	{
+		var run = GameRun.Veteran();
+		run.Do("wait 20", "pause", "resume", "wait 20", "pause");
+		Assert.Equal(Convert.ToDouble(run.Get("UnityEngine.Time.time")), double.Parse(run.Saved("player/playTime"), System.Globalization.CultureInfo.InvariantCulture), 0.5);
+	}
+
 	[Fact]
 	public void AnalyticsGetsStartLoadingProgressionAndResourceEventsAndKeepsTheFirstTimeProgress()
 	{

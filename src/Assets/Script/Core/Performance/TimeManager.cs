@@ -125,14 +125,16 @@ namespace Belvovia
         public void SavePlayTime()
         {
             float temp;
+            float elapsed = Time.time - playTime;
+            playTime = Time.time;
             if (Persistence.Exists(playTimeKey))
             {
                 temp = Utility.ObjectConversion<float>(Persistence.LoadObject(playTimeKey));
-                temp += Time.time;
+                temp += elapsed;
             }
             else
             {
-                temp = Time.time;
+                temp = elapsed;
             }
 
             Persistence.SaveToString(temp, playTimeKey);
