@@ -34,6 +34,8 @@ namespace Belvovia
 
         public void Open()
         {
+            disposable.Clear();
+            progress.Where(w => w > 0).Subscribe(w => CalculateProgressbar(w, time)).AddTo(disposable);
             TimeManager.onTickE += Progressing;
             StudioPresenter.Instance.ProgressCount.Value++;
             gameObject.SetActive(true);
