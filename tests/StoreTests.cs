@@ -279,7 +279,7 @@ public class StoreTests
 			var kind = run.Get("Belvovia.Bonus.BonusPresenter.Instance.currentType").ToString();
 			double coin = Player(run, "coin"), gem = Player(run, "gem");
 			run.Do("tap BonusPresenter/carAds/button", "wait 2");
-			if (kind == "ADS")
+			if (kind == "FREE")
 			{
 				var toast = run.Do("show ToastPresenter/view/titleTxt");
 				accelerator |= toast.Contains("\"Show Accelerator\"");

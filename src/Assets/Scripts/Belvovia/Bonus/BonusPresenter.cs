@@ -162,7 +162,7 @@ namespace Belvovia.Bonus
 
 		void AppearBox()
 		{
-			if (currentType == BonusType.ADS)
+			if (currentType == BonusType.FREE)
 			{
 				GameAnalytics.NewDesignEvent("BUTTON:BONUSCAR:BOXCLICKED");
 				bool HaveStudio = false;
