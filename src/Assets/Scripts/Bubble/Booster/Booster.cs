@@ -184,6 +184,11 @@ namespace Belvovia
                         }
                     }
 
+                if (randomBoosterRarity.Count == 0)
+                    randomBoosterRarity.AddRange(randomBoosterID.Where(w => w.rarity == rarity));
+                if (randomBoosterRarity.Count == 0)
+                    randomBoosterRarity.AddRange(randomBoosterID);
+
                 if (randomBoosterRarity.Count == 1)
                 {
                     RandRarity = 0;
