@@ -141,8 +141,8 @@ namespace Belvovia {
 
         public void CheckCast () {
             for (int i = 0; i < this.castList.Count; i++) {
-                this.castList[i].iconImage.interactable = false;
-                this.castList[i].IconSprite.material = this.grayscaleMat;
+                this.castList[i].iconImage.interactable = this.castList[i].id == "talent_000";
+                this.castList[i].IconSprite.material = this.castList[i].id == "talent_000" ? null : this.grayscaleMat;
 
                 for (int j = 0; j < talentPersistence.savedOpenedTalent.Count; j++) {
                     if (talentPersistence.savedOpenedTalent[j].G2U_ID == this.castList[i].id) {
