@@ -825,7 +825,7 @@ public class ParseAgent : MonoBehaviour {
 			return;
 		}
 
-		if (!checkIsNoUser (_callback)) {
+		if (!checkIsUserLogin (_callback)) {
 			return;
 		}
 
@@ -1135,7 +1135,7 @@ public class ParseAgent : MonoBehaviour {
 					_error = tsk.Result ["message"].ToString ();
 				} else {
 					_code = PFCode.CLOUDFUNC_ERROR;
-					_parseError = (ParseException.ErrorCode) tsk.Result ["status"];
+					_parseError = (ParseException.ErrorCode) (long) tsk.Result ["status"];
 					_error = tsk.Result ["message"].ToString ();
 				}
 			}
