@@ -99,7 +99,7 @@ namespace Belvovia
             {
                 if (i < casts.Count)
                 {
-                    if (casts.Count > talents.Count)
+                    if (i >= talents.Count)
                     {
                         casts[i].Close();
                     }
