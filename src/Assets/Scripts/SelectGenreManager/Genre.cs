@@ -42,7 +42,7 @@ namespace Belvovia
 
         void DeclareDisposable()
         {
-            if (isDeclared == false)
+            if (isDeclared == false || disposables.IsDisposed)
             {
                 disposables = new CompositeDisposable();
                 isDeclared = true;
