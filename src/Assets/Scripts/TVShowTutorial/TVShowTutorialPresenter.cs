@@ -70,7 +70,7 @@ namespace Belvovia
                             new Vector2(0, 1 + (FSM.Instance.isMenuSection.Value ? 0.25f : 0.5f)));
                     }
                 });
-            }).AddTo(disposable);
+            }).AddTo(giveCoinDisposable);
 
 
             tvPres.shows[0].level.Where(w => w == 1).Subscribe(_ => { view.upgradeTvShowTutorial(); })
@@ -78,6 +78,7 @@ namespace Belvovia
 
             tvPres.shows[0].view.unlockBtn_locked.OnClickAsObservable().Subscribe(_ =>
             {
+                giveCoinDisposable.Clear();
                 view.smallConvoButton.OnClickAsObservable().Subscribe(w =>
                 {
                     view.showitem.Unmask();
@@ -85,7 +86,7 @@ namespace Belvovia
                     {
                         view.handTvTutor.SetActive(true);
                     });
-                }).AddTo(disposable);
+                }).AddTo(giveCoinDisposable);
             }).AddTo(disposable);
 
             tvPres.shows[0].status.Where(w => w == ShowStatus.UNLOCKED).Subscribe(_ =>
