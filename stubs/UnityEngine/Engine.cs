@@ -249,15 +249,16 @@ namespace UnityEngine
             c.m_destroyed = true;
         }
 
-        internal static Object FindObjectOfType(Type type)
+        internal static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
+
+        internal static IEnumerable<Object> FindObjectsOfType(Type type)
         {
             foreach (var go in objects)
                 if (!go.m_destroyed && go.activeInHierarchy)
                 {
-                    if (type.IsInstanceOfType(go)) return go;
-                    foreach (var c in go.components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c;
+                    if (type.IsInstanceOfType(go)) yield return go;
+                    foreach (var c in go.components) if (!c.m_destroyed && type.IsInstanceOfType(c)) yield return c;
                 }
-            return null;
         }
 
         internal static void DontDestroyOnLoad(Object target)

@@ -4,19 +4,14 @@ namespace Belvovia
 {
     public class BuildingPresenterPrestige : PrestigeSystem {
 
-        BuildingPresenter buildingPresenter
-        {
-            get
-            {
-                return FindObjectOfType<BuildingPresenter>();
-            }
-        }
-
         protected override void Prestige_onPrestige()
         {
-            for (int i = 0; i < buildingPresenter.spots.Length; i++)
+            foreach (BuildingPresenter presenter in FindObjectsOfType<BuildingPresenter>())
             {
-                buildingPresenter.spots[i].character = null;
+                for (int i = 0; i < presenter.spots.Length; i++)
+                {
+                    presenter.spots[i].character = null;
+                }
             }
         }
     }
