@@ -40,6 +40,10 @@ namespace Belvovia
         {
             if (containable[(int)buildingToMove].IsFull)
             {
+                if (!HasFreeBuilding((int)buildingToMove))
+                {
+                    return;
+                }
                 int buildinFrom;
                 do
                 {
@@ -51,8 +55,24 @@ namespace Belvovia
             containable[(int)buildingToMove].PutCharacter(character);
         }
 
+        private bool HasFreeBuilding(int excluded)
+        {
+            for (int i = 0; i < containable.Length; i++)
+            {
+                if (i != (int)BuildingType.Studio && i != excluded && !containable[i].IsFull)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public void RandomMove(CharacterAnimation character, SpotView spot, BuildingType buildingFrom)
         {
+            if (!HasFreeBuilding((int)buildingFrom))
+            {
+                return;
+            }
             int buildingToMove;
             do
             {
