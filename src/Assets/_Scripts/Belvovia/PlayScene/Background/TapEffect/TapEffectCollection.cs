@@ -56,6 +56,10 @@ namespace Belvovia {
         }
         #endregion
 
+        void OnDestroy() {
+            TapAnywherePresenter.onTapE -= Play;
+        }
+
         void CheckStatus(int order, StudioStatus status) {
             if (status == StudioStatus.PROGRESS) {
                 isStudioProgress[order] = true;
