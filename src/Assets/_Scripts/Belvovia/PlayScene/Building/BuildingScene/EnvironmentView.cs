@@ -5,6 +5,7 @@ using UniRx;
 namespace Belvovia {
     public class EnvironmentView : MonoBehaviour {
         private CompositeDisposable disposables;
+        private bool started;
         private Tween tweenMove;
         private Tween tweenScaleX;
         private Tween tweenScaleY;
@@ -15,6 +16,7 @@ namespace Belvovia {
 
         private void OnEnable() {
             disposables = new CompositeDisposable();
+            if (started) Start();
 
             for (int i = 0; i < objectNeedsToBeActivated.Length; i++) {
                 objectNeedsToBeActivated[i].SetActive(true);
@@ -26,6 +28,7 @@ namespace Belvovia {
         }
 
         private void Start() {
+            started = true;
             FSM.Instance.isMenuSection
                 .Where(x => x == true)
                 .Subscribe(_ => OpenMenu())
