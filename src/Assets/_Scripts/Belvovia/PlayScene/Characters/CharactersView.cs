@@ -4,12 +4,14 @@ using UniRx;
 namespace Belvovia {
     public class CharactersView : UnityEngine.MonoBehaviour {
         private CompositeDisposable disposables;
+        private bool started;
         private Tween tweenMove;
         private Tween tweenScaleX;
         private Tween tweenScaleY;
 
         private void OnEnable() {
             disposables = new CompositeDisposable();
+            if (started) Start();
         }
 
         private void OnDisable() {
@@ -17,6 +19,7 @@ namespace Belvovia {
         }
 
         private void Start() {
+            started = true;
             FSM.Instance.isMenuSection
                 .Where(x => x == true)
                 .Subscribe(_ => OpenMenu())
