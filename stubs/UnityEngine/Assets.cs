@@ -32,7 +32,7 @@ namespace UnityEngine
     public sealed class Font : Object { }
     public sealed class AudioClip : Object { public float length => 1f; }
     public sealed class AnimationClip : Object { public float length => 1f; }
-    public struct AnimatorClipInfo { }
+    public struct AnimatorStateInfo { public float length => 1f; }
 
     public class RuntimeAnimatorController : Object
     {
@@ -59,7 +59,7 @@ namespace UnityEngine
                 });
         }
         public void SetTrigger(string name) => Play(name);
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[state == null ? 0 : 1];
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
 
         // Stand-in only: the placeholder clip of this state carries an animation event that calls `method` when the
         // clip ends (1 s after Play), on the Animator's GameObject, or the nearest parent that has such a method.

@@ -47,7 +47,7 @@ namespace Belvovia
             idle.gameObject.SetActive(true);
             FinishRewardButton.SetActive(true);
 
-            yield return Timing.WaitForSeconds(idle.GetCurrentAnimatorClipInfo(0).Length);
+            yield return Timing.WaitForSeconds(idle.GetCurrentAnimatorStateInfo(0).length);
 
             trophyAnimation.gameObject.SetActive(false);
             idle.gameObject.SetActive(false);
