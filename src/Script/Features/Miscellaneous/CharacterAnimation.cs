@@ -112,7 +112,7 @@ namespace Belvovia
                 }
             }
 
-            Timing.RunCoroutine(ActionDelayed(spotStudio == null ? RandomDelayAnywhere() : RandomDelayStudio()));
+            Timing.RunCoroutine(ActionDelayed(spotStudio == null ? RandomDelayAnywhere() : RandomDelayStudio()), "ActionDelay");
         }
 
         IEnumerator<float> ActionDelayed(float wait)
