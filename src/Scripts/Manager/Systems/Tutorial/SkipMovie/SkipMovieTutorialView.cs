@@ -55,6 +55,8 @@ namespace Belvovia
 
 		public void SwapHand()
 		{
+			if (handSkip == null)
+				return;
 			if (handSkip.activeInHierarchy)
             {
 				handSkip.SetActive(false);
