@@ -218,6 +218,6 @@ namespace UnityEngine
 
         public static string ToJson(object obj) => obj == null ? "" : JsonConvert.SerializeObject(obj, settings);
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
-        internal static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, settings);
+        public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, settings);
     }
 }

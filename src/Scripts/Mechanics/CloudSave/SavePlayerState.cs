@@ -13,7 +13,7 @@ namespace Belvovia
 
     public class StateDataBase
     {
-        protected string Key { get; }
+        protected string Key { get; set; }
 
         public void Save()
         {
@@ -22,7 +22,7 @@ namespace Belvovia
 
         public void Load()
         {
-            JsonUtility.FromJson<StateDataBase>(Persistence.LoadFromString<string>(Key));
+            JsonUtility.FromJsonOverwrite(Persistence.LoadFromString<string>(Key), this);
         }
     }
 
