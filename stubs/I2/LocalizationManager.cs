@@ -25,8 +25,9 @@ namespace I2.Loc
             }
         }
 
-        // A missing term comes back as the term itself, so the game shows its name instead of failing.
-        public static string GetTermTranslation(string Term) =>
+        // A missing term comes back as the term itself, so the game shows its name instead of failing. English is the
+        // only language here, so overrideLanguage changes nothing.
+        public static string GetTermTranslation(string Term, string overrideLanguage = null) =>
             Term != null && Terms.TryGetValue(Term, out var text) ? text : Term;
 
         public static List<string> GetTermsList(string Category = null) =>

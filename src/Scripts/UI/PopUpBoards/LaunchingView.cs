@@ -503,19 +503,20 @@ namespace Belvovia.PopUp
                 potatoMeterImg.gameObject.SetActive(true);
             }
             string matchMeterText = LocalizationManager.GetTermTranslation("Match Meter/mm_00" + Database.MovieMatch[totalAffinity].matchTier);
+            string matchTierName = LocalizationManager.GetTermTranslation("Match Meter/mm_00" + Database.MovieMatch[totalAffinity].matchTier, overrideLanguage: "English").ToLower();
             GlobalGameEvent.OnSendPotatoProgress(matchMeterText, studio.genre.Value.name);
             matchMeterTitleTxt.text = string.Format(LocalizationManager.GetTermTranslation("UI/POPUP_LAUNCHING_MATCHMETER"), matchMeterText, totalAffinity.ToString());
             resultMatchMeter.gameObject.SetActive(true);
-            resultMatchMeter.skeleton.SetSkin(matchMeterText.ToLower());
-            if (matchMeterText.ToLower() == "masterpiece")
+            resultMatchMeter.skeleton.SetSkin(matchTierName);
+            if (matchTierName == "masterpiece")
             {
                 Achievements.AchievementPresenter.Instance.AddPoint(AchievementTypes.MASTERPIECE, 1);
             }
-            else if (matchMeterText.ToLower() == "phenomenal")
+            else if (matchTierName == "phenomenal")
             {
                 Achievements.AchievementPresenter.Instance.AddPoint(AchievementTypes.PHENOMENAL, 1);
             }
-            else if (matchMeterText.ToLower() == "spectacular")
+            else if (matchTierName == "spectacular")
             {
                 Achievements.AchievementPresenter.Instance.AddPoint(AchievementTypes.SPECTACULAR, 1);
             }
