@@ -144,12 +144,12 @@ namespace Belvovia
 				
                 if (shows[i].status.Value == ShowStatus.UNLOCKED)
                 {
-                    showTemp += shows[i].model.baseYieldPerSec * second * shows[i].level.Value;
+                    double showYield = shows[i].model.baseYieldPerSec * second * shows[i].level.Value;
 	                for (int j = 0; j < PerkPersistence.SavedPerk.Count; j++)
 	                {
 		                PerkModel perk = PerkPersistence.SavedPerk[j];
 		                if (perk.type == PerkType.ALL_INCOME)
-			                showTemp *= perk.amount;
+			                showYield *= perk.amount;
 		                else if (perk.type == PerkType.PER_SHOW)
 		                {
 			                for (int k = 0; k < perk.targetID.Length; k++)
@@ -157,12 +157,13 @@ namespace Belvovia
 				                if (perk.targetID[k] == string.Empty || perk.targetID[k] == shows[i].model.G2U_ID ||
 				                    perk.targetID[k] == "all")
 				                {
-					                showTemp *= perk.amount;
+					                showYield *= perk.amount;
 					                break;
 				                }
 			                }
 		                }
 	                }
+	                showTemp += showYield;
                 }
             }
 
