@@ -92,6 +92,12 @@ namespace Belvovia
                 .Subscribe(_ => {
                     TimeManager.onTickE -= Progressing;
                     TimeManager.onTickE += ProgressingEvolution;
+                    TimeManager.PauseEvent -= PauseMovieDuration;
+                    TimeManager.unPauseEvent -= UnPauseMovieDuration;
+                    TapAnywherePresenter.onTapE -= tapProgressing;
+                    TimeManager.PauseEvent += PauseMovieDuration;
+                    TimeManager.unPauseEvent += UnPauseMovieDuration;
+                    TapAnywherePresenter.onTapE += tapProgressing;
                 })
                 .AddTo(disposablesProgressing);
             status
@@ -99,6 +105,9 @@ namespace Belvovia
                 .Subscribe(_ => {
                     TimeManager.onTickE -= Progressing;
                     TimeManager.onTickE -= ProgressingEvolution;
+                    TimeManager.PauseEvent -= PauseMovieDuration;
+                    TimeManager.unPauseEvent -= UnPauseMovieDuration;
+                    TapAnywherePresenter.onTapE -= tapProgressing;
                 })
                 .AddTo(disposablesProgressing);
             level
@@ -124,6 +133,11 @@ namespace Belvovia
             if (status.Value == ShowStatus.UNLOCKED) {
                 TimeManager.onTickE -= Progressing;
             }
+            TimeManager.onTickE -= ProgressingEvolution;
+            TimeManager.PauseEvent -= PauseMovieDuration;
+            TimeManager.unPauseEvent -= UnPauseMovieDuration;
+            TapAnywherePresenter.onTapE -= tapProgressing;
+            isDeclared = false;
         }
 
         bool isDeclared = false;
@@ -137,6 +151,7 @@ namespace Belvovia
 				disposablesStatusView = new CompositeDisposable();
 				disposablesEvolveView = new CompositeDisposable();
 				disposablesStatusTwoView = new CompositeDisposable();
+                isDeclared = true;
             }
         }
 
@@ -217,6 +232,9 @@ namespace Belvovia
 			this.status
 				.Where(stat => stat == ShowStatus.EVOLVING)
 				.Subscribe(stat => {
+					TimeManager.PauseEvent -= PauseMovieDuration;
+					TimeManager.unPauseEvent -= UnPauseMovieDuration;
+					TapAnywherePresenter.onTapE -= tapProgressing;
 					TimeManager.PauseEvent += PauseMovieDuration;
 					TimeManager.unPauseEvent += UnPauseMovieDuration;
 					TapAnywherePresenter.onTapE += tapProgressing;
@@ -629,7 +647,7 @@ namespace Belvovia
 		}
 
 		void StartNextSeason() {
-			playerPersistence.UseCost(CostType.COIN, EvolvePrice, ItemTypes.TVSHOW, ItemID.NEXTSEASON);
+			if (!playerPersistence.UseCost(CostType.COIN, EvolvePrice, ItemTypes.TVSHOW, ItemID.NEXTSEASON)) return;
 			durationTimeEvolving.Value = Database.ShowWaiting[season.Value-1].WaitingTime;
 			durationProgressEvolving.Value = 0;
 			SaveFinishDuration();
@@ -753,7 +771,7 @@ namespace Belvovia
 
 		public void LoadPerk() {
 			perkModel.Clear ();
-			for (int i = 0; i <= milestone; i++) {
+			for (int i = 0; i < milestone; i++) {
 				if ( level.Value >= tvShowTablePresenter.showMilestoneModels[i].levelCap && i < milestone) {
 					SavePerk (tvShowTablePresenter.showMilestoneModels [i]);
 				}
