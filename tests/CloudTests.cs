@@ -1,7 +1,7 @@
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// J29 notifications, J30 cloud save, J31 game-service login and the Parse account, J34 analytics, J35 cross-promotion.
+// Notifications, cloud save, game-service login and the Parse account, analytics, cross-promotion.
 public class CloudTests
 {
 	const string Studio = "SelectStudioPresenter/view/itemViewList/StudioItemView";

@@ -1,6 +1,6 @@
 using Xunit;
 
-// J37-J41: the plug-in demo scenes as the program starts them (--scene NAME).
+// The plug-in demo scenes as the program starts them (--scene NAME).
 public class DemoTests
 {
 	const string P = "ParseDemo/", Method = "ParseDemo/m_loginMethodDropDown";
@@ -39,7 +39,7 @@ public class DemoTests
 		Assert.Contains("Sign Up Result: PF_ERRORCODE, Parse Err Code: UsernameTaken", Message(run));
 	}
 
-	// J41: ParseAgent runs on the release set of parseSettings (no debug build), and links by ParseDefinition's names.
+	// ParseAgent runs on the release set of parseSettings (no debug build), and links by ParseDefinition's names.
 	[Fact]
 	public void ParseDemoUsesTheReleaseServerSetAndLinksAndLogsInByGameServiceIds()
 	{

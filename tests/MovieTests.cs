@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-// J04 make a movie, J05 speed it up or skip it, J06 unlock studios 2 and 3: on the studio page, as a player drives it.
+// Make a movie, speed it up or skip it, unlock studios 2 and 3: on the studio page, as a player drives it.
 public class MovieTests
 {
 	const string Studios = "SelectStudioPresenter/view/itemViewList/StudioItemView";
@@ -43,7 +43,7 @@ public class MovieTests
 	static double Number(GameRun run, string path) => Convert.ToDouble(run.Get(path));
 	static float Progress(GameRun run, int studio) => (float)run.Get($"Belvovia.SelectStudioPresenter.Instance.studios[{studio}].durationProgress.Value");
 
-	// J04: three talents matching Action (3+3+3 = 9: a masterpiece, x4) for the level's time; the claim pays coins and exp.
+	// Three talents matching Action (3+3+3 = 9: a masterpiece, x4) for the level's time; the claim pays coins and exp.
 	[Fact]
 	public void AMovieRunsItsTimeAndTheLaunchingClaimPaysCoinsAndExp()
 	{
@@ -76,7 +76,7 @@ public class MovieTests
 		Assert.DoesNotContain("[Error]", run.Output);
 	}
 
-	// J04 rules: a movie needs a talent and takes no more than the unlocked slots; rate-us comes when the movie count is a
+	// Rules: a movie needs a talent and takes no more than the unlocked slots; rate-us comes when the movie count is a
 	// multiple of World.rateUsMultiplier (5) up to 20; each match tier counts.
 	[Fact]
 	public void ACastIsNeededAndRateUsComesAtEveryFifthMovieUpToTwenty()
@@ -103,7 +103,7 @@ public class MovieTests
 		Assert.Contains("(inactive)", run.Do("show RateUsPresenter/view"));
 	}
 
-	// J04 two studios at once, J06 a studio in production survives a restart (studio 2 open by director level 8).
+	// Two studios at once, a studio in production survives a restart (studio 2 open by director level 8).
 	[Fact]
 	public void TwoStudiosFilmAtOnceAndTheirMoviesSurviveARestart()
 	{
@@ -130,7 +130,7 @@ public class MovieTests
 		Assert.Equal("2", run.Saved("player/moviecount"));
 	}
 
-	// J05: each tap on the studio page films a second more; the gem skip asks through BuyConfirmation and spends the gems.
+	// Each tap on the studio page films a second more; the gem skip asks through BuyConfirmation and spends the gems.
 	[Fact]
 	public void TapsSpeedTheMovieAndTheGemSkipFinishesIt()
 	{
@@ -150,7 +150,7 @@ public class MovieTests
 		Assert.Equal("1", run.Saved("Achievement/ach_10/CurrentPoint")); // SKIP
 	}
 
-	// J05 rules: no gems, no skip; the director's cut (the bonus car's ad bonus) cuts half the time; the ad skip finishes it.
+	// Rules: no gems, no skip; the director's cut (the bonus car's ad bonus) cuts half the time; the ad skip finishes it.
 	[Fact]
 	public void WithoutGemsTheSkipIsRefusedWhileTheDirectorsCutAndTheAdSkipShortenTheMovie()
 	{
@@ -174,7 +174,7 @@ public class MovieTests
 		Assert.DoesNotContain("[Error]", run.Output);
 	}
 
-	// J06: a movie's exp takes the director from level 7 to 8; the level-up pop-up's Okay opens studio 2 for good.
+	// A movie's exp takes the director from level 7 to 8; the level-up pop-up's Okay opens studio 2 for good.
 	[Fact]
 	public void ReachingDirectorLevelEightOpensStudioTwo()
 	{
@@ -191,7 +191,7 @@ public class MovieTests
 		Assert.Equal("True", run.Saved("studio/unlockStudio2permanent"));
 	}
 
-	// J06: a locked studio's ad (WatchAds pop-up) opens it for one movie; after the claim it is locked again.
+	// A locked studio's ad (WatchAds pop-up) opens it for one movie; after the claim it is locked again.
 	[Fact]
 	public void AnAdOpensALockedStudioForOneMovie()
 	{
@@ -208,7 +208,7 @@ public class MovieTests
 		Assert.Equal("False", run.Saved("studio/unlockStudio2"));
 	}
 
-	// J06: studio 2 costs Database.Studio[0].coinPrice (10 K coins), studio 3 [1].gemPrice (200 gems, asked first);
+	// Studio 2 costs Database.Studio[0].coinPrice (10 K coins), studio 3 [1].gemPrice (200 gems, asked first);
 	// short of coins is refused; a bought studio stays open after a restart.
 	[Fact]
 	public void BuyingAStudioIsRefusedWhenShortAndLastsAfterARestart()

@@ -1,6 +1,6 @@
 using Xunit;
 
-// J03 the six building pages, J33 tap anywhere, J27 the tutorials, J42 decorations, J43 notification badges.
+// The six building pages, tap anywhere, the tutorials, decorations, notification badges.
 public class NavigationTests
 {
 	const string Fsm = "Belvovia.FSM.Instance";
@@ -34,7 +34,7 @@ public class NavigationTests
 	static void FinishAndClaim(GameRun run, float seconds) => run.Do("wait " + seconds, "tap SelectStudioPresenter/view/itemViewList/StudioItemView/finish/finishBtn_finish",
 		"wait 5", "tap LaunchingPresenter/view/claimBtn", "wait 3");
 
-	// J03
+	// The six building pages.
 	[Fact]
 	public void PageButtonsEnterEachBuildingAndItsTableAndTheBackKeyPopsPanelsThenAsksToLeave()
 	{
@@ -90,7 +90,7 @@ public class NavigationTests
 		Assert.Equal("ResearchTablePresenter", run.Current);
 	}
 
-	// J33: a 300-second movie (director level 30) tapped 40 times, with all three fingers of gold bought (20%, 60 coins).
+	// A 300-second movie (director level 30) tapped 40 times, with all three fingers of gold bought (20%, 60 coins).
 	[Fact]
 	public void TapsSpeedTheMovieShowTheTapEffectCountForTheTapAchievementAndFingerOfGoldPays()
 	{
@@ -121,7 +121,7 @@ public class NavigationTests
 		}
 	}
 
-	// J27: story skipped, the name, then the first movie's tutorial to its level-up, and the Academy tutorial with its coin top-up.
+	// Story skipped, the name, then the first movie's tutorial to its level-up, and the Academy tutorial with its coin top-up.
 	[Fact]
 	public void FromTheStartTheNameMovieAndAcademyTutorialsRunInOrderAndSaveTheirKeys()
 	{
@@ -272,7 +272,7 @@ public class NavigationTests
 		Assert.Equal("TrophyTablePresenter", run.Current);
 	}
 
-	// J42 (and the Decoration tutorial): level 10 brings the bush, which stays after a restart; the fountain waits for level 24.
+	// Decorations (and the Decoration tutorial): level 10 brings the bush, which stays after a restart; the fountain waits for level 24.
 	[Fact]
 	public void ADecorationOpensWithItsDirectorLevelAndStaysAfterARestart()
 	{
@@ -294,7 +294,7 @@ public class NavigationTests
 		Assert.False(Shown(again, Fountain));
 	}
 
-	// J43: the talent badge while an evolution waits to be seen, the encyclopedia badge for the new cast, the research badge while a
+	// The talent badge while an evolution waits to be seen, the encyclopedia badge for the new cast, the research badge while a
 	// lootbox is affordable.
 	[Fact]
 	public void BadgesShowWhileTheirConditionHoldsAndClearWhenSeen()

@@ -1,6 +1,6 @@
 using Xunit;
 
-// J23 profile (its game-service button: CloudTests), J24 settings, J25 encyclopedia side panels; J28 rate-us, error and leave pop-ups; J36 the debugger menu.
+// Profile (its game-service button: CloudTests), settings, encyclopedia side panels; rate-us, error and leave pop-ups; the debugger menu.
 public class PanelTests
 {
 	const string Top = "TopUIPresenter/primaryView/", Profile = "ProfilePanelPresenter/view/", Settings = "SettingPanelPresenter/view/", Options = "DebuggerMenu/options/";

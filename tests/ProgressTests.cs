@@ -1,7 +1,7 @@
 using System.Globalization;
 using Xunit;
 
-// J13 trophies, J14 prominence, J15 director levels, J22 achievements, J32 compensation: a veteran past the tutorials.
+// Trophies, prominence, director levels, achievements, compensation: a veteran past the tutorials.
 public class ProgressTests
 {
 	const string P = "Belvovia.PlayerPersistence.Instance.";

@@ -1,7 +1,7 @@
 using System.Globalization;
 using Xunit;
 
-// J11 the TV show building, J21 offline coins: a veteran with the TV Show page unlocked.
+// The TV show building, offline coins: a veteran with the TV Show page unlocked.
 public class ShowTests
 {
 	const string Item = "TVShowTablePresenter/view/tvShowList/itemViewList/ShowItemView(Clone)";

@@ -1,6 +1,6 @@
 using Xunit;
 
-// J01 launch and load, J02 story and name: through the splash chain as the program starts it.
+// Launch and load, story and name: through the splash chain as the program starts it.
 public class StartTests
 {
 	const string Name = "EnterNameTutorialPresenter/view/AskNamePanel/";

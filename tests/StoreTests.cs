@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// J12 research factory, J16 store, J17 in-app purchases and bundle, J18 mentor, J19 bonus car, J20 rewarded ads.
+// Research factory, store, in-app purchases and bundle, mentor, bonus car, rewarded ads.
 public class StoreTests
 {
 	const string List = "StoreTablePresenter/view/itemViewList/";
@@ -44,7 +44,7 @@ public class StoreTests
 		File.WriteAllText(file, new Newtonsoft.Json.Linq.JObject { ["type"] = "System.String", ["value"] = date.ToString(CultureInfo.CurrentCulture) }.ToString());
 	}
 
-	// J12: stars buy a lootbox; three boosters (the first box's second EPIC), perks, the opening, the pop-up, the profile, a restart.
+	// Stars buy a lootbox; three boosters (the first box's second EPIC), perks, the opening, the pop-up, the profile, a restart.
 	[Fact]
 	public void ALootboxBoughtWithStarsOpensThreeBoostersThatStayAfterARestart()
 	{
@@ -76,7 +76,7 @@ public class StoreTests
 		Assert.Equal(5, Player(again, "starPoint"));
 	}
 
-	// J12: gems buy through the confirmation; both buttons refuse when short; the opening ends early by its button.
+	// Gems buy through the confirmation; both buttons refuse when short; the opening ends early by its button.
 	[Fact]
 	public void ALootboxForGemsGoesThroughTheConfirmationAndTheOpeningEndsByItsButton()
 	{
@@ -95,7 +95,7 @@ public class StoreTests
 		Assert.Contains("animView  (inactive)", run.Do("show Booster/animView"));
 	}
 
-	// J16: each kind of store item through the confirmation, the social link once, refusal when short, a restart.
+	// Each kind of store item through the confirmation, the social link once, refusal when short, a restart.
 	[Fact]
 	public void StoreItemsSpendGemsAndGiveWhatTheirTypeGivesAndStayBoughtAfterARestart()
 	{
@@ -136,7 +136,7 @@ public class StoreTests
 		Assert.Equal(1, Perks(again, "FINGER_OF_GOLD"));
 	}
 
-	// J16: Finish Movies ends every movie filming for its 10 gems, each paying on claim; with none filming it still takes them and closes.
+	// Finish Movies ends every movie filming for its 10 gems, each paying on claim; with none filming it still takes them and closes.
 	[Fact]
 	public void FinishMoviesEndsEveryMovieFilmingAndEachPaysItsIncome()
 	{
@@ -165,7 +165,7 @@ public class StoreTests
 		Assert.Equal(0, Player(run, "gem"));
 	}
 
-	// J17: the billing stand-in answers unpaid: the error pop-up, and no gems, mentor or bundle.
+	// The billing stand-in answers unpaid: the error pop-up, and no gems, mentor or bundle.
 	[Fact]
 	public void UnpaidPurchasesShowTheErrorPopUpAndGrantNothing()
 	{
@@ -187,7 +187,7 @@ public class StoreTests
 		Assert.Null(run.Saved("player/TotalBooster"));
 	}
 
-	// J17: a test's own call pays the next purchase: gems, then the discounted bundle with its boosters and gems.
+	// A test's own call pays the next purchase: gems, then the discounted bundle with its boosters and gems.
 	[Fact]
 	public void PaidGemsAndTheDiscountedBundleAreGrantedAndTheBundleStaysBought()
 	{
@@ -212,7 +212,7 @@ public class StoreTests
 		Assert.Equal(830, Player(again, "gem"));
 	}
 
-	// J17: the discount counts down while playing and ends when its time has run out (here: two days away).
+	// The discount counts down while playing and ends when its time has run out (here: two days away).
 	[Fact]
 	public void TheBundleDiscountCountsDownAndEndsWhenItsTimeRunsOut()
 	{
@@ -234,7 +234,7 @@ public class StoreTests
 		Assert.Contains("BundleItemView(Clone)  (inactive)", again.Do("show " + List + "BundleItemView(Clone)"));
 	}
 
-	// J18: a mentor paid in the test: claimable at once, then every MentorClaim seconds, until it expires.
+	// A mentor paid in the test: claimable at once, then every MentorClaim seconds, until it expires.
 	[Fact]
 	public void AMentorIsClaimableEveryMentorClaimSecondsUntilItExpires()
 	{
@@ -265,7 +265,7 @@ public class StoreTests
 		Assert.Equal("ErrorPopUpPresenter", expired.Current);
 	}
 
-	// J19: cars pass at random after the Store unlock; one kind gives free rewards at once (coins, or with a show on air
+	// Bonus cars pass at random after the Store unlock; one kind gives free rewards at once (coins, or with a show on air
 	// the show accelerator), the other asks for a video first.
 	[Fact]
 	public void BonusCarsGiveTheirFreeRewardsOrTheRewardOfAVideo()
@@ -300,7 +300,7 @@ public class StoreTests
 		Assert.True(accelerator && video);
 	}
 
-	// J20: a sponsored studio is opened by a rewarded video through WatchAds, AdsManager and the ads stand-in.
+	// A sponsored studio is opened by a rewarded video through WatchAds, AdsManager and the ads stand-in.
 	[Fact]
 	public void AVideoOpensASponsoredStudio()
 	{

@@ -1,8 +1,8 @@
 using Xunit;
 
-// J07 hire, J08 train stats, J09 evolve/train at a milestone, J10 profile rename and rebirth: the Academy of a veteran
+// Hire, train stats, evolve/train at a milestone, profile rename and rebirth: the Academy of a veteran
 // player (director level 13: the Academy is open, five slots) driven through its page; a training's time and a TV show's
-// offline coins (J21) across a pause and a restart.
+// offline coins across a pause and a restart.
 public class TalentTests
 {
 	const string Talents = "Belvovia.TalentTablePresenter.Instance.talents";
