@@ -77,6 +77,7 @@ namespace Belvovia
         #region initialize
 
         private CompositeDisposable disposables;
+        private bool started;
 
         private static TapAnywherePresenter instance;
         public static TapAnywherePresenter Instance
@@ -95,6 +96,7 @@ namespace Belvovia
         void OnEnable()
         {
             disposables = new CompositeDisposable();
+            if (started) Start();
         }
         void OnDisable()
         {
@@ -107,6 +109,7 @@ namespace Belvovia
         // Use this for initialization
         void Start()
         {
+            started = true;
             view.button.OnClickAsObservable()
                 .Subscribe(_ => MenuTap())
                 .AddTo(disposables);
