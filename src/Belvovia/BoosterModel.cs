@@ -10,30 +10,30 @@ namespace Belvovia
         public RarityType rarity;
         [JsonProperty("Boosters")]
         public string[] _boosters;
-        PerkType[] _bst;
+        PerkType[] _boosterTypes;
         [JsonIgnore]
         public PerkType[] Boosters
         {
             get
             {
-                if (_bst == null || _bst.Length == 0)
+                if (_boosterTypes == null || _boosterTypes.Length == 0)
                 {
-                    _bst = new PerkType[_boosters.Length];
-                    for (int i = 0; i < _bst.Length; i++)
+                    _boosterTypes = new PerkType[_boosters.Length];
+                    for (int i = 0; i < _boosterTypes.Length; i++)
                     {
-                        _bst[i] = (PerkType)Enum.Parse(typeof(PerkType), _boosters[i]);
+                        _boosterTypes[i] = (PerkType)Enum.Parse(typeof(PerkType), _boosters[i]);
                     }
                 }
 
-                return _bst;
+                return _boosterTypes;
             }
             set
             {
-                _bst = value;
-                _boosters = new string[_bst.Length];
-                for (int i = 0; i < _bst.Length; i++)
+                _boosterTypes = value;
+                _boosters = new string[_boosterTypes.Length];
+                for (int i = 0; i < _boosterTypes.Length; i++)
                 {
-                    _boosters[i] = _bst[i].ToString();
+                    _boosters[i] = _boosterTypes[i].ToString();
                 }
             }
         }

@@ -6,7 +6,7 @@ using DG.Tweening;
 namespace Belvovia {
   public class CircleView : MonoBehaviour {
     public Transform itemViewList;
-    private GridLayoutGroup grup;
+    private GridLayoutGroup gridLayout;
     public Animator anim;
     public bool isExpand;
 
@@ -33,12 +33,12 @@ namespace Belvovia {
     }
 
     public void DoneExpand () {
-      grup.cellSize = new Vector2 (grup.cellSize.x, 139);
+      gridLayout.cellSize = new Vector2 (gridLayout.cellSize.x, 139);
       anim.enabled = false;
     }
 
     public void DoneLimit () {
-      grup.cellSize = new Vector2 (grup.cellSize.x, 20);
+      gridLayout.cellSize = new Vector2 (gridLayout.cellSize.x, 20);
       anim.enabled = false;
     }
   }

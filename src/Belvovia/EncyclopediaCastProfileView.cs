@@ -107,14 +107,14 @@ namespace Belvovia
             currentEvoImg.sprite = Utility.GetIcon("Icon/Talent/" + model.G2U_ID);
 
             var newPerk = (model.perkAmount - 1) / 1 * 100;
-            var perkComc = "";
+            var perkPercent = "";
             if(newPerk > 0)
             {
-                perkComc = "+" + newPerk.ToString("G15") + "%";
+                perkPercent = "+" + newPerk.ToString("G15") + "%";
             }
             else
             {
-                perkComc = newPerk.ToString("G15") + "%";
+                perkPercent = newPerk.ToString("G15") + "%";
             }
 
             if(model.tier > 0)
@@ -123,7 +123,7 @@ namespace Belvovia
                 var text = string.Empty;
                 if(model.perkTargetID[0] == string.Empty || model.perkTargetID[0] == "all" || model.perkType == PerkType.ALL_INCOME)
                 {
-                    TalentPerk.text = string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities/" + model.perkType), perkComc);
+                    TalentPerk.text = string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities/" + model.perkType), perkPercent);
                 }
                 else if(model.perkType == PerkType.TV_COST || model.perkType == PerkType.TV_REVENUE || model.perkType == PerkType.TV_TIME)
                 {
@@ -150,7 +150,7 @@ namespace Belvovia
                         text = "<color=purple>" + Array.Find(Database.TVShow.ToArray(), (TVShowModel w) => w.G2U_ID == model.perkTargetID[0]).showName.ToUpper() + "</color>";
                     }
 
-                    TalentPerk.text += string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities Single/" + model.perkType), perkComc, text) + "\n";
+                    TalentPerk.text += string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities Single/" + model.perkType), perkPercent, text) + "\n";
                 }
                 else if(model.perkType == PerkType.GENRE_MULT)
                 {
@@ -177,7 +177,7 @@ namespace Belvovia
                         text = "<color=purple>" + Array.Find(Database.Genre.ToArray(), (GenreModel w) => w.G2U_ID == model.perkTargetID[0]).genreName.ToUpper() + "</color>";
                     }
 
-                    TalentPerk.text += string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities Single/" + model.perkType), perkComc, text) + "\n";
+                    TalentPerk.text += string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities Single/" + model.perkType), perkPercent, text) + "\n";
                 }
                 else if(model.perkType == PerkType.TALENT_YIELD || model.perkType == PerkType.TALENT_COST)
                 {
@@ -204,7 +204,7 @@ namespace Belvovia
                         text = "<color=purple>" + I2.Loc.LocalizationManager.GetTermTranslation("Talent Class/" + model.perkTargetID[0]).ToUpper() + "</color>";
                     }
 
-                    TalentPerk.text += string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities Single/" + model.perkType), perkComc, text) + "\n";
+                    TalentPerk.text += string.Format(I2.Loc.LocalizationManager.GetTermTranslation("Abilities Single/" + model.perkType), perkPercent, text) + "\n";
                 }
             }
             else

@@ -39,13 +39,13 @@ namespace Belvovia
 
         public void OpenProfile()
         {
-            var sour = Array.Find(Database.SecretItems.ToArray(), w => w.G2U_ID == id);
+            var secretItem = Array.Find(Database.SecretItems.ToArray(), w => w.G2U_ID == id);
 
             EncyclopediaPanelPresenter.Instance.HiddenItemView.gameObject.SetActive(false);
             EncyclopediaPanelPresenter.Instance.view.previousBtn.gameObject.SetActive(false);
             EncyclopediaPanelPresenter.Instance.HiddenItemView.GetComponent<RectTransform>().DOAnchorPosX(829f, 0.3f);
 
-            SecretItemSidePresenter.Instance.Open(sour);
+            SecretItemSidePresenter.Instance.Open(secretItem);
         }
     }
 }

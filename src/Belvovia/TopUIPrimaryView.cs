@@ -52,13 +52,13 @@ namespace Belvovia
             tween = transform.DOLocalMoveY(2f, 0.3f);
 		 	pageSelectionBottom.gameObject.SetActive(true);
 
-			var rectTa = pageSelectionBottom.GetComponent<RectTransform>();
-			rectTa.DOAnchorPosY(15f, 0.3f);
+			var bottomRect = pageSelectionBottom.GetComponent<RectTransform>();
+			bottomRect.DOAnchorPosY(15f, 0.3f);
 			if (CanvasManager.IsIphoneX)
 			{
-			 	rectTa.DOAnchorPosY(35f, 0.3f).OnComplete(() =>
+			 	bottomRect.DOAnchorPosY(35f, 0.3f).OnComplete(() =>
 				{
-			 		pageSelectionTutorial.GetComponent<RectTransform>().anchoredPosition = rectTa.anchoredPosition;
+			 		pageSelectionTutorial.GetComponent<RectTransform>().anchoredPosition = bottomRect.anchoredPosition;
 				});
 			}
         }

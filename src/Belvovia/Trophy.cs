@@ -375,11 +375,11 @@ namespace Belvovia
 
             for (int i = 0; i < trophies.Count; i++)
             {
-                var tempr = randomStockTrophyKey + trophies[i].G2U_ID;
+                var stockKey = randomStockTrophyKey + trophies[i].G2U_ID;
 
-                if (Persistence.Exists(tempr))
+                if (Persistence.Exists(stockKey))
                 {
-                    var randomStock = Persistence.LoadFromString<int>(tempr);
+                    var randomStock = Persistence.LoadFromString<int>(stockKey);
 
                     if (randomStock <= 0)
                     {
@@ -388,7 +388,7 @@ namespace Belvovia
                 }
                 else
                 {
-                    Persistence.SaveToString<int>(trophies[i].randomizerCount, tempr);
+                    Persistence.SaveToString<int>(trophies[i].randomizerCount, stockKey);
                 }
 
                 temp.Add(i);

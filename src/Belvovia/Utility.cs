@@ -155,41 +155,41 @@ namespace Belvovia
 
             string mathString = mathNum.ToString();
 
-            string resB = mathString.Length <= 3 ? mathString : mathString.Substring(0, 3);
+            string resBeforeFormat = mathString.Length <= 3 ? mathString : mathString.Substring(0, 3);
 
-            int Exponen = mathString.Length - 1;
+            int exponent = mathString.Length - 1;
             int length = mathString.Length;
 
             if (mathString.Contains("E"))
             {
-                resB = (float.Parse(mathString.Substring(0, 4)) * 100).ToString("###").Substring(0, 3);
+                resBeforeFormat = (float.Parse(mathString.Substring(0, 4)) * 100).ToString("###").Substring(0, 3);
 
                 if (mathString.Length > 20)
                 {
-                    Exponen = int.Parse(mathString.Substring(mathString.Length - 3, 3));
+                    exponent = int.Parse(mathString.Substring(mathString.Length - 3, 3));
                 }
                 else
                 {
-                    Exponen = int.Parse(mathString.Substring(mathString.Length - 2, 2));
+                    exponent = int.Parse(mathString.Substring(mathString.Length - 2, 2));
                 }
 
-                length = Exponen + 1;
+                length = exponent + 1;
             }
 
             if (mathString.Length > 3 && length % 3 != 0)
             {
                 int width = length % 3;
-                resB = resB.Insert(width, ".");
+                resBeforeFormat = resBeforeFormat.Insert(width, ".");
             }
 
-            int val = (int)(Exponen / 3f) - 1;
+            int val = (int)(exponent / 3f) - 1;
 
             if(val >= 0)
             {
-                resB = resB + " " + abbreviationType[val];
+                resBeforeFormat = resBeforeFormat + " " + abbreviationType[val];
             }   
 
-            return resB;
+            return resBeforeFormat;
         }
 
         /// <summary>

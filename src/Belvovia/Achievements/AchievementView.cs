@@ -97,24 +97,24 @@ namespace Belvovia.Achievements
 
                 if(!Gem[i].gameObject.activeInHierarchy && Gem[i].transform.parent == Gem[i].myParent)
                 {
-                    double fuck;
+                    double gemAmount;
                     if(amount > 5)
                     {
                         if(c == myAmount)
                         {
-                            fuck = amount - (leftover * (myAmount - 1));
+                            gemAmount = amount - (leftover * (myAmount - 1));
                         }
                         else
                         {
-                            fuck = leftover;
+                            gemAmount = leftover;
                         }
                     }
                     else
                     {
-                        fuck = 1;
+                        gemAmount = 1;
                     }
 
-                    Gem[i].AnimateGem(fuck, parent, DiamondToast, id);
+                    Gem[i].AnimateGem(gemAmount, parent, DiamondToast, id);
                 }
                 else
                     continue;

@@ -16,7 +16,7 @@ namespace Belvovia.PopUp
         const string compensateTempGem = "compensate/tempGem";
 
         public Transform exclamation;
-        Sequence excSequence;
+        Sequence exclamationSequence;
         Vector3 localpos;
 
         public void Initialize()
@@ -62,17 +62,17 @@ namespace Belvovia.PopUp
             });
 
             localpos = exclamation.transform.localPosition;
-            excSequence = DOTween.Sequence();
-            excSequence.SetLoops(-1);
-            excSequence.Append(exclamation.DOLocalJump(new Vector3(localpos.x, localpos.y + 50, 0), 10, 2, 0.3f).SetEase(Ease.InOutSine));
-            excSequence.Append(exclamation.DOLocalJump(new Vector3(localpos.x, localpos.y - 50, 0), 10, 2, 0.3f).SetEase(Ease.OutSine));
+            exclamationSequence = DOTween.Sequence();
+            exclamationSequence.SetLoops(-1);
+            exclamationSequence.Append(exclamation.DOLocalJump(new Vector3(localpos.x, localpos.y + 50, 0), 10, 2, 0.3f).SetEase(Ease.InOutSine));
+            exclamationSequence.Append(exclamation.DOLocalJump(new Vector3(localpos.x, localpos.y - 50, 0), 10, 2, 0.3f).SetEase(Ease.OutSine));
         }
 
         public void Close()
         {
             gameObject.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
             gameObject.SetActive(false);
-            excSequence.Kill();
+            exclamationSequence.Kill();
             exclamation.localPosition = localpos;
         }
     }

@@ -137,26 +137,26 @@ namespace Belvovia.PopUp
 				if (secretMovieModel.talents.Length - count != castTalents.Length)
 					continue;
 
-				for (int i3 = 0; i3 < secretMovieModel.genre.Length; i3++) {
-					if (secretMovieModel.genre [i3] == studio.genre.Value.name.ToUpper () || secretMovieModel.genre [i3] == "ANY") {
-						for (int ture = 0; ture < secretMovieModel.talents.Length; ture++) {
-							if (secretMovieModel.talents [ture] == "NONE") {
-								have [ture] = true;
+				for (int genreIndex = 0; genreIndex < secretMovieModel.genre.Length; genreIndex++) {
+					if (secretMovieModel.genre [genreIndex] == studio.genre.Value.name.ToUpper () || secretMovieModel.genre [genreIndex] == "ANY") {
+						for (int talentIndex = 0; talentIndex < secretMovieModel.talents.Length; talentIndex++) {
+							if (secretMovieModel.talents [talentIndex] == "NONE") {
+								have [talentIndex] = true;
 								break;
 							} else {
-								for (int ture2 = 0; ture2 < castTalents.Length; ture2++) {
+								for (int castIndex = 0; castIndex < castTalents.Length; castIndex++) {
 
-									if (secretMovieModel.talents [ture] == castTalents [ture2].model.G2U_ID) {
-										have [ture] = true;
+									if (secretMovieModel.talents [talentIndex] == castTalents [castIndex].model.G2U_ID) {
+										have [talentIndex] = true;
 										break;
 									} else {
-										have [ture] = false;
+										have [talentIndex] = false;
 									}
 								}
 							}
 						}
 						
-					} else if (secretMovieModel.genre [i3] == "NONE") {
+					} else if (secretMovieModel.genre [genreIndex] == "NONE") {
 						break;
 					}
 				}

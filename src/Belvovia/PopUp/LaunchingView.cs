@@ -385,16 +385,16 @@ namespace Belvovia.PopUp
                     if (i > 0)
                     {
                         var tempTalent = upperTalent[i].gameObject.activeInHierarchy ? upperTalent : bottomTalent;
-                        var tempPointWIdth = (float)(fillAmount * 726.6 + 75.3);
+                        var pointX = (float)(fillAmount * 726.6 + 75.3);
                         for (int j = i - 1; j >= 0; j--)
                         {
                             if (fillAmountTemp[i] == fillAmountTemp[j] && tempTalent[j].gameObject.activeInHierarchy)
                             {
-                                tempPointWIdth = tempPointWIdth + 15;
+                                pointX = pointX + 15;
                                 tempTalent[j].rectTransform.anchoredPosition = new Vector2(tempTalent[j].rectTransform.anchoredPosition.x - 15, tempTalent[j].rectTransform.anchoredPosition.y);
                             }
                         }
-                        tempTalent[i].rectTransform.anchoredPosition = new Vector2(tempPointWIdth, tempTalent[i].rectTransform.anchoredPosition.y);
+                        tempTalent[i].rectTransform.anchoredPosition = new Vector2(pointX, tempTalent[i].rectTransform.anchoredPosition.y);
                     }
                     else
                     {
@@ -427,19 +427,19 @@ namespace Belvovia.PopUp
                         pointBar[i].gameObject.SetActive(true);
                         matchMeterImg.rectTransform.sizeDelta = new Vector2((float)(fillAmount * 735), matchMeterImg.rectTransform.sizeDelta.y);
                         pointBar[i].anchoredPosition = new Vector2((float)(fillAmount * 726.6 + 75.3), pointBar[i].anchoredPosition.y);
-                        var tempPointWIdth = (float)(fillAmount * 726.6 + 75.3);
+                        var pointX = (float)(fillAmount * 726.6 + 75.3);
                         for (int j = i - 1; j >= 0; j--)
                         {
                             if (fillAmountTemp[i] == fillAmountTemp[j])
                             {
                                 if (upperTalent[j].gameObject.activeInHierarchy)
                                 {
-                                    tempPointWIdth = tempPointWIdth + 15;
+                                    pointX = pointX + 15;
                                     upperTalent[j].rectTransform.anchoredPosition = new Vector2(upperTalent[j].rectTransform.anchoredPosition.x - 15, upperTalent[j].rectTransform.anchoredPosition.y);
                                 }
                             }
                         }
-                        upperTalent[i].rectTransform.anchoredPosition = new Vector2(tempPointWIdth, upperTalent[i].rectTransform.anchoredPosition.y);
+                        upperTalent[i].rectTransform.anchoredPosition = new Vector2(pointX, upperTalent[i].rectTransform.anchoredPosition.y);
                     }
                     Timing.RunCoroutine(skipText(true));
                     break;
@@ -827,16 +827,16 @@ namespace Belvovia.PopUp
             if (order > 0)
             {
                 var tempTalent = upperTalent[order].gameObject.activeInHierarchy ? upperTalent : bottomTalent;
-                var tempPointWIdth = (float)(fillAmount * 726.6 + 75.3);
+                var pointX = (float)(fillAmount * 726.6 + 75.3);
                 for (int i = order - 1; i >= 0; i--)
                 {
                     if (fillAmountTemp[i] == fillAmountTemp[order])
                     {
-                        tempPointWIdth = tempPointWIdth + 15;
+                        pointX = pointX + 15;
                         tempTalent[i].rectTransform.anchoredPosition = new Vector2(tempTalent[i].rectTransform.anchoredPosition.x - 15, tempTalent[i].rectTransform.anchoredPosition.y);
                     }
                 }
-                upperTalentTween = bottomtalentTween = tempTalent[order].rectTransform.DOAnchorPosX(tempPointWIdth, 1f).OnComplete(() =>
+                upperTalentTween = bottomtalentTween = tempTalent[order].rectTransform.DOAnchorPosX(pointX, 1f).OnComplete(() =>
                  {
                      SoundEffect.Instance.PlaySound((AudioClip)AudioHash[order.ToString()]);
                      potatoMeter = fillAmount * 100;
