@@ -225,9 +225,9 @@ namespace Belvovia
             GameAnalytics.NewDesignEvent("MOVIECOUNT", userData.movieCreateCount);
         }
 
-        void OnGetBooster(string rarity, string chara)
+        void OnGetBooster(string rarity, string boosterId)
         {
-            var design = "BOOSTER:" + chara + ":" + rarity;
+            var design = "BOOSTER:" + boosterId + ":" + rarity;
             GameAnalytics.NewDesignEvent(design);
         }
 

@@ -66,9 +66,9 @@ namespace Belvovia
         public static event OnUnlockTVShowHandler onUnlockTVShowE;
         public static void OnUnlockTVShow(string name, bool unlock, int level) { if (onUnlockTVShowE != null) onUnlockTVShowE(name, unlock, level); }
 
-        public delegate void OnGetBoosterHandler(string rarity, string chara);
+        public delegate void OnGetBoosterHandler(string rarity, string boosterId);
         public static event OnGetBoosterHandler onGetBoosterE;
-        public static void OnGetBooster(string rarity, string chara) { if (onGetBoosterE != null) onGetBoosterE(rarity, chara); }
+        public static void OnGetBooster(string rarity, string boosterId) { if (onGetBoosterE != null) onGetBoosterE(rarity, boosterId); }
 
         public delegate void OnProminenceHandler(int currentLevel);
         public static event OnProminenceHandler onProminenceE;

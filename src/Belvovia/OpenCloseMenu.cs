@@ -19,12 +19,12 @@ namespace Belvovia {
         
         public void InitStart(Action callback)
         {
-            OpenCloseButton.OnClickAsObservable().TakeUntilDisable(gameObject).Subscribe(_ => TapOrNot());
+            OpenCloseButton.OnClickAsObservable().TakeUntilDisable(gameObject).Subscribe(_ => ToggleMenuSection());
             if(callback != null)
                 callback();
         }
 
-        private void TapOrNot() {
+        private void ToggleMenuSection() {
             
             if(Studio == true)
             {

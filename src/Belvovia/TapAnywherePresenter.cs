@@ -33,19 +33,19 @@ namespace Belvovia
         {
             if (!Belvovia.FSM.Instance.isMenuSection.Value)
             {
-                if(this.OpenMenu())
+                if(this.CanOpenMenu())
                 {
                     Belvovia.FSM.Instance.isMenuSection.Value = !Belvovia.FSM.Instance.isMenuSection.Value;
                 }
             }
             else
             {
-                if (this.OpenMenu())
+                if (this.CanOpenMenu())
                     building[this.FSM.buildingNumber.Value].AnimBuilding();
             }
         }
 
-        bool OpenMenu()
+        bool CanOpenMenu()
         {
             if (Belvovia.FSM.Instance.buildingNumber.Value == 3)
             {

@@ -21,7 +21,7 @@ namespace Belvovia
         public CompositeDisposable disposables, disposablesView;
 
         string trophycountkey = "player/trophycount";
-        string trophycostCount = "trophy/cost";
+        string trophyCostKey = "trophy/cost";
         string previousTrophyKey = "trophy/previoustrophy";
         string randomStockTrophyKey = "trophy/RandomStock/";
 
@@ -133,9 +133,9 @@ namespace Belvovia
             itemDescription = LocalizationManager.GetTermTranslation("UI/MENU_TROPHY_TROPHYEXCHANGEDESCRIPTION");
             cost = CostType.GOLDEN_TICKET;
 
-            if (Persistence.Exists(trophycostCount))
+            if (Persistence.Exists(trophyCostKey))
             {
-                costAmount = Utility.ObjectConversion<double>(Persistence.LoadObject(trophycostCount));
+                costAmount = Utility.ObjectConversion<double>(Persistence.LoadObject(trophyCostKey));
             }
             else
             {
@@ -282,7 +282,7 @@ namespace Belvovia
             }
 
             trophyTablePresenter.costAmount = costAmount = Math.Round((float)(costAmount * Database.Trophies[0].ticketMultiplier));
-            Persistence.SaveToString<double>(costAmount, trophycostCount);
+            Persistence.SaveToString<double>(costAmount, trophyCostKey);
 
             var trophycount = 0;
 

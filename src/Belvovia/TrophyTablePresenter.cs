@@ -42,7 +42,7 @@ namespace Belvovia
 		private static TrophyTablePresenter instance;
 
         #region Presenter Initialization
-		private string trophycostCount = "trophy/cost";
+		private string trophyCostKey = "trophy/cost";
 
         public void InitStart(Action callback)
 		{
@@ -74,8 +74,8 @@ namespace Belvovia
 				DisplayNewTrophy(PerkPersistence.Instance.savedTrophy[i]);
 			}
 
-			if (Persistence.Exists (trophycostCount)) {
-				costAmount = Utility.ObjectConversion<double> (Persistence.LoadObject (trophycostCount));
+			if (Persistence.Exists (trophyCostKey)) {
+				costAmount = Utility.ObjectConversion<double> (Persistence.LoadObject (trophyCostKey));
 			} else {
 				costAmount = Database.Trophies[0].ticketCost;
 			}
