@@ -5,6 +5,7 @@ using Xunit;
 public class CloudTests
 {
 	const string Studio = "SelectStudioPresenter/view/itemViewList/StudioItemView";
+	const string Menu = "SplashScreenManager/DebugCloudSaveComparisonMenu/";
 
 	static void MakeMovie(GameRun run) => run.Do("tap " + Studio + "/start/makeAMovieBtn_start", "wait 1", "tap SelectGenrePresenter/view/itemViewList/GenreItemView(Clone)/chooseBtn", "wait 1",
 		"tap SelectCastPresenter/view/itemViewList/CastItemView(Clone)/chooseBtn_available", "wait 1", "tap SelectCastPresenter/view/nextBtn", "wait 1", "tap MakingMoviePresenter/view/nextBtn", "wait 2");
@@ -44,7 +45,6 @@ public class CloudTests
 		Assert.Null(save["temp/exp"]);
 
 		var second = SecondInstall(first.DataDir);
-		const string Menu = "SplashScreenManager/DebugCloudSaveComparisonMenu/";
 		Assert.Contains("\"The cloud save is ahead of the device.\"", second.Do("show " + Menu + "infoTxt"));
 		second.Do("tap " + Menu + "useCloudBtn", "wait 16");
 		Assert.Equal(first.Saved("player/revenue"), second.Saved("player/revenue"));
@@ -58,7 +58,6 @@ public class CloudTests
 	public void TheDeviceKeepsItsSaveWhenAheadOnTheFirstKeyThatDiffers()
 	{
 		var second = SecondInstall(Uploaded().DataDir, "player/revenue=5000", "player/totalexp=20", "player/coin=5");
-		const string Menu = "SplashScreenManager/DebugCloudSaveComparisonMenu/";
 		Assert.Contains("\"The device save is ahead of the cloud.\"", second.Do("show " + Menu + "infoTxt"));
 		Assert.Contains("Compare stop, result: -1 from player/totalexp", second.Output);
 		second.Do("tap " + Menu + "keepDeviceBtn", "wait 16");

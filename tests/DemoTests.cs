@@ -3,9 +3,9 @@ using Xunit;
 // The plug-in demo scenes as the program starts them (--scene NAME).
 public class DemoTests
 {
-	const string P = "ParseDemo/", Method = "ParseDemo/m_loginMethodDropDown";
+	const string P = "ParseDemo/", Method = P + "m_loginMethodDropDown";
 
-	static string Message(GameRun run) => run.Do("wait 0.1", "show ParseDemo/m_message");
+	static string Message(GameRun run) => run.Do("wait 0.1", "show " + P + "m_message");
 
 	static void Choose(GameRun run, string item) => run.Do("tap " + Method, "tap \"" + Method + "/Dropdown List/" + item + "\"");
 
@@ -80,7 +80,7 @@ public class DemoTests
 		run.Do("tap IAPDemo/OnQueryInventoryClicked");
 		Assert.Contains("Query Result: INITIALIZATION_INCOMPLETE", run.Do("show IAPDemo/m_uiTextMsg"));
 		run.Do("tap IAPDemo/OnInitClicked", "tap IAPDemo/OnQueryInventoryClicked");
-		run.Call("IAPAgent.SetPurchaseResult", Enum.ToObject(run.Get("IAPAgent.nextPurchase").GetType(), 0));
+		run.Call("IAPAgent.SetPurchaseResult", run.Get("IAPCode.OK"));
 		run.Do("tap IAPDemo/OnBuyItemClicked", "tap IAPDemo/OnRestoreClicked");
 		Assert.Contains("[IAP] confirmed ixreria.belvovia.gems_00", run.Output);
 		Assert.Contains("RestorePurchasesReturn Result: OK, total Product: 0", run.Do("show IAPDemo/m_uiTextMsg"));

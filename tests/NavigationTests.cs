@@ -17,7 +17,6 @@ public class NavigationTests
 		return run;
 	}
 
-	static object Get(GameRun run, string path) => run.Get(path);
 	static bool Shown(GameRun run, string path) => !run.Do("show " + path).Contains("(inactive)");
 
 	// A talent_000 at level 10 with 9 physical: it can evolve (into a Stunt Double).
@@ -51,18 +50,18 @@ public class NavigationTests
 		for (int i = 0; i < pages.Length; i++)
 		{
 			run.Do($"tap \"PageSelectionView/{pages[i].Item1}\"", "wait 2");
-			Assert.Equal(i, Get(run, Fsm + ".buildingNumber.Value"));
+			Assert.Equal(i, run.Get(Fsm + ".buildingNumber.Value"));
 			Assert.Equal(pages[i].Item2, run.Current);
 			Assert.Equal(pages[i].Item1, IndicatorsOn());
 		}
-		Assert.Equal(true, Get(run, Fsm + ".isMenuSection.Value"));
+		Assert.Equal(true, run.Get(Fsm + ".isMenuSection.Value"));
 		run.Do("tap CloseMenuIcon/button");
-		Assert.Equal(false, Get(run, Fsm + ".isMenuSection.Value"));
+		Assert.Equal(false, run.Get(Fsm + ".isMenuSection.Value"));
 		run.Do("tap OpenCloseMenu/OpenCloseButton");
-		Assert.Equal(true, Get(run, Fsm + ".isMenuSection.Value"));
+		Assert.Equal(true, run.Get(Fsm + ".isMenuSection.Value"));
 
 		run.Do("key escape");
-		Assert.Equal(false, Get(run, Fsm + ".isMenuSection.Value"));
+		Assert.Equal(false, run.Get(Fsm + ".isMenuSection.Value"));
 		run.Do("tap TopUIPresenter/primaryView/settingBtn", "wait 1");
 		Assert.Equal("SettingPanelPresenter", run.Current);
 		run.Do("key escape", "wait 1");
@@ -79,14 +78,14 @@ public class NavigationTests
 	{
 		var run = Start(PastTutorialsBut("tutorial/researchstart").Concat(new[] { "director/unlockStore", "director/unlockResearch" }));
 		run.Do("tap PageSelectionView/Trophy", "wait 2");
-		Assert.Equal(3, Get(run, Fsm + ".buildingNumber.Value"));
+		Assert.Equal(3, run.Get(Fsm + ".buildingNumber.Value"));
 		Assert.Equal("SelectStudioPresenter", run.Current);
 		run.Do("tap PageSelectionView/Store", "wait 2");
-		Assert.Equal(4, Get(run, Fsm + ".buildingNumber.Value"));
+		Assert.Equal(4, run.Get(Fsm + ".buildingNumber.Value"));
 		Assert.Equal("StoreTablePresenter", run.Current);
 		run.Do("tap PageSelectionView/Research", "wait 2"); // the Research Factory tutorial holds the player there
 		run.Do("tap PageSelectionView/Studio", "wait 2");
-		Assert.Equal(1, Get(run, Fsm + ".buildingNumber.Value"));
+		Assert.Equal(1, run.Get(Fsm + ".buildingNumber.Value"));
 		Assert.Equal("ResearchTablePresenter", run.Current);
 	}
 
@@ -96,13 +95,13 @@ public class NavigationTests
 	{
 		var run = Start(GameRun.PastTutorials.Concat(new[] { "player/directorLevel=30", "store/specialTap=7", "player/coin=1000" }));
 		MakeMovie(run);
-		var before = (float)Get(run, "Belvovia.SelectStudioPresenter.Instance.studios[0].durationProgress.Value");
+		var before = (float)run.Get("Belvovia.SelectStudioPresenter.Instance.studios[0].durationProgress.Value");
 		for (int i = 0; i < 40; i++) run.Do("tap TapAnywherePresenter/view");
-		var after = (float)Get(run, "Belvovia.SelectStudioPresenter.Instance.studios[0].durationProgress.Value");
+		var after = (float)run.Get("Belvovia.SelectStudioPresenter.Instance.studios[0].durationProgress.Value");
 		Assert.InRange(after - before, 40f, 42f); // a tap is one second (tap effect 1), plus the seconds that passed
 		Assert.Contains("TapText  \"-1.0\"", run.Do("show TapEffectCollection"));
-		Assert.Equal(40.0, Get(run, "Belvovia.Achievements.AchievementPresenter.Instance.tapAchievement.currentPoint.Value"));
-		var coins = (double)Get(run, Player + ".coin.Value");
+		Assert.Equal(40.0, run.Get("Belvovia.Achievements.AchievementPresenter.Instance.tapAchievement.currentPoint.Value"));
+		var coins = (double)run.Get(Player + ".coin.Value");
 		Assert.True(coins > 1000 && (coins - 1000) % 60 == 0, "finger-of-gold coins: " + coins);
 	}
 
@@ -114,9 +113,9 @@ public class NavigationTests
 			var keys = GameRun.PastTutorials.Concat(Evolvable).Concat(new[] { "player/coin=5000", "director/unlockAcademy" });
 			var run = Start(bought ? keys.Append("store/fingeroftime") : keys);
 			run.Do("tap PageSelectionView/Academy", "wait 2", $"tap {Talent}/evolveButtons/evolveBtn_evolve", "wait 1");
-			var before = (float)Get(run, "Belvovia.TalentTablePresenter.Instance.talents[0].durationProgress.Value");
+			var before = (float)run.Get("Belvovia.TalentTablePresenter.Instance.talents[0].durationProgress.Value");
 			run.Do("tap TapAnywherePresenter/view", "tap TapAnywherePresenter/view", "tap TapAnywherePresenter/view");
-			var after = (float)Get(run, "Belvovia.TalentTablePresenter.Instance.talents[0].durationProgress.Value");
+			var after = (float)run.Get("Belvovia.TalentTablePresenter.Instance.talents[0].durationProgress.Value");
 			Assert.Equal(bought ? 3f : 0f, after - before);
 		}
 	}
@@ -136,20 +135,20 @@ public class NavigationTests
 		Assert.NotNull(run.Saved("tutorial/makemoviestudio"));
 		run.Do("tap TapAnywherePresenter/view", "tap TapAnywherePresenter/view", "tap TapAnywherePresenter/view", "tap TapAnywherePresenter/view");
 		FinishAndClaim(run, 20);
-		Assert.True((int)Get(run, Player + ".directorLevel.Value") >= 2);
+		Assert.True((int)run.Get(Player + ".directorLevel.Value") >= 2);
 		Assert.Contains("TUTORIAL:FINISH:MakeMovie", run.Output);
 
 		Assert.Null(run.Saved("tutorial/upgradetalentstartkey"));
 		run.Do("tap DirectorPopUpPresenter/view/Okay", "wait 2", "tap UpgradeTalentTutorialPresenter/view/pageSelectionBtn", "wait 2");
 		Assert.Equal("TalentTablePresenter", run.Current);
-		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal("TUTORIAL", run.Get(Player + ".gameStatus").ToString());
 		for (int i = 0; i < 3; i++) run.Do("tap UpgradeTalentTutorialPresenter/view/smallConvoButton", "wait 2");
 		run.Do("wait 1");
-		Assert.Equal(250.0, Get(run, Player + ".coin.Value")); // topped up to World.tutorialBonus
+		Assert.Equal(250.0, run.Get(Player + ".coin.Value")); // topped up to World.tutorialBonus
 		for (int i = 0; i < 9; i++) run.Do($"tap {Talent}/hiredButtons/physicalBtn_hired", "wait 0.3");
 		run.Do("wait 2");
 		Assert.NotNull(run.Saved("tutorial/upgradetalentstartkey"));
-		Assert.Equal("TUTORIALEVOLVE", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal("TUTORIALEVOLVE", run.Get(Player + ".gameStatus").ToString());
 		run.Do($"tap {Talent}/evolveButtons/evolveBtn_evolve", "wait 1");
 		Assert.NotNull(run.Saved("tutorial/evolvestart"));
 		Assert.DoesNotContain("[Error]", run.Output);
@@ -185,13 +184,13 @@ public class NavigationTests
 		run.Do("tap UpgradeTalentTutorialPresenter/view/pageSelectionBtn", "wait 2");
 		Assert.Equal("TalentTablePresenter", run.Current);
 		run.Do($"tap {Talent}[1]/empty/hireBtn_empty", "wait 3");
-		Assert.Equal("HIRED", Get(run, "Belvovia.TalentTablePresenter.Instance.talents[1].status.Value").ToString());
-		Assert.Equal(1100.0, Get(run, Player + ".coin.Value")); // topped up to World.tutorialEvolveBonus
+		Assert.Equal("HIRED", run.Get("Belvovia.TalentTablePresenter.Instance.talents[1].status.Value").ToString());
+		Assert.Equal(1100.0, run.Get(Player + ".coin.Value")); // topped up to World.tutorialEvolveBonus
 		Assert.Null(run.Saved("tutorial/upgradesecondtalentstartkey"));
 		for (int i = 0; i < 9; i++) run.Do($"tap {Talent}[1]/hiredButtons/charismaBtn_hired", "wait 0.3");
 		run.Do("wait 2");
 		Assert.NotNull(run.Saved("tutorial/upgradesecondtalentstartkey"));
-		Assert.Equal("TUTORIALSECONDEVOLVE", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal("TUTORIALSECONDEVOLVE", run.Get(Player + ".gameStatus").ToString());
 	}
 
 	// The second movie, with a Stunt Double in an Action movie: the skip tutorial gives the gems for the skip, the launch starts the
@@ -203,11 +202,11 @@ public class NavigationTests
 			"talent/0/G2U_ID=talent_001", "talent/0/name=Ann", "talent/0/level=10", "talent/openedTalent/talent_001", "director/unlockAcademy" }));
 		MakeMovie(run);
 		Assert.NotNull(run.Saved("tutorial/skipmovie"));
-		var gems = Get(run, "Belvovia.SelectStudioPresenter.Instance.studios[0].gemToSkip.Value");
+		var gems = run.Get("Belvovia.SelectStudioPresenter.Instance.studios[0].gemToSkip.Value");
 		run.Do("tap SkipMovieTutorialPresenter/view/smallConvoPanelBtn", "wait 3");
-		Assert.Equal(Convert.ToDouble(gems), Get(run, Player + ".gem.Value"));
+		Assert.Equal(Convert.ToDouble(gems), run.Get(Player + ".gem.Value"));
 		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/progress/skipGemBtn_progress", "wait 1", "tap BuyConfirmationPresenter/view/yesBtn", "wait 2");
-		Assert.Equal(0.0, Get(run, Player + ".gem.Value"));
+		Assert.Equal(0.0, run.Get(Player + ".gem.Value"));
 
 		Assert.Null(run.Saved("tutorial/firstmatch"));
 		run.Do("tap SelectStudioPresenter/view/itemViewList/StudioItemView/finish/finishBtn_finish", "wait 5");
@@ -216,7 +215,7 @@ public class NavigationTests
 		Assert.NotNull(run.Saved("tutorial/firstmatch"));
 		run.Do("tap LaunchingPresenter/view/claimBtn", "wait 3", "tap FirstMatchingTutorialPresenter/view/pageSelectionBtn", "wait 2");
 		Assert.Equal("TalentTablePresenter", run.Current);
-		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal("TUTORIAL", run.Get(Player + ".gameStatus").ToString());
 	}
 
 	// Store, Research Factory, Trophy House and TV show: each tutorial starts on the building's first visit and saves its key.
@@ -230,10 +229,10 @@ public class NavigationTests
 		run.Do("tap PageSelectionView/Store", "wait 2");
 		Assert.NotNull(run.Saved("tutorial/storestart"));
 		run.Do("tap StoreTutorialPresenter/view/smallConvoButton", "wait 8"); // the last text, then five seconds to scroll the store
-		Assert.Equal("NORMAL", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal("NORMAL", run.Get(Player + ".gameStatus").ToString());
 
 		run.Do("tap PageSelectionView/Research", "wait 2");
-		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal("TUTORIAL", run.Get(Player + ".gameStatus").ToString());
 		for (int i = 0; i < 3; i++) run.Do("tap ResearchFactoryTutorialPresenter/view/smallConvoPanelBtn", "wait 3");
 		run.Do("tap ResearchTablePresenter/view/buyBtn", "wait 2", "swipe Booster/animView/SwipeBtn", "wait 6");
 		Assert.Equal("ResearchPopUpPresenter", run.Current);
@@ -244,12 +243,12 @@ public class NavigationTests
 		run.Do("tap PageSelectionView/Trophy", "wait 2");
 		Assert.NotNull(run.Saved("tutorial/prominencetutorial"));
 		for (int i = 0; i < 3; i++) run.Do("tap ProminenceTutorialPresenter/view/smallConvoButton", "wait 3");
-		Assert.Equal("NORMAL", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal("NORMAL", run.Get(Player + ".gameStatus").ToString());
 
 		run.Do("tap \"PageSelectionView/TV Show\"", "wait 2");
 		Assert.NotNull(run.Saved("tutorial/tvshowstart"));
 		run.Do("tap TvShowTutorialPresenter/view/smallConvoButton", "wait 3");
-		Assert.Equal(2500.0, Get(run, Player + ".coin.Value")); // topped up to World.tutorialTvShowBonus
+		Assert.Equal(2500.0, run.Get(Player + ".coin.Value")); // topped up to World.tutorialTvShowBonus
 		Assert.DoesNotContain("[Error]", run.Output);
 	}
 
@@ -263,10 +262,10 @@ public class NavigationTests
 		Assert.NotNull(run.Saved("tutorial/goldenticket"));
 		run.Do("wait 3", "tap PrestigePopUpPresenter/view/claimBtn", "wait 3", "tap ProminenceTutorialPresenter/view/pageSelectionBtn", "wait 3");
 		Assert.Equal("TrophyTablePresenter", run.Current);
-		Assert.Equal("TUTORIAL", Get(run, Player + ".gameStatus").ToString());
+		Assert.Equal("TUTORIAL", run.Get(Player + ".gameStatus").ToString());
 		run.Do("tap TrophyTablePresenter/view/BuyBtn", "wait 2", "swipe Trophy/animView/SwipeBtn", "wait 8");
-		Assert.Equal("NORMAL", Get(run, Player + ".gameStatus").ToString());
-		Assert.Equal(true, Get(run, "Belvovia.ProminenceTutorialPresenter.Instance.BuyTrophyDone"));
+		Assert.Equal("NORMAL", run.Get(Player + ".gameStatus").ToString());
+		Assert.Equal(true, run.Get("Belvovia.ProminenceTutorialPresenter.Instance.BuyTrophyDone"));
 		run.Do("tap TrophyPopUpPresenter/view/Confirm", "wait 3");
 		Assert.Contains("TUTORIAL:FINISH:GoldenTicket", run.Output);
 		Assert.Equal("TrophyTablePresenter", run.Current);
@@ -281,7 +280,7 @@ public class NavigationTests
 		Assert.False(Shown(run, Bush));
 		MakeMovie(run);
 		FinishAndClaim(run, 60);
-		Assert.Equal(10, Get(run, Player + ".directorLevel.Value"));
+		Assert.Equal(10, run.Get(Player + ".directorLevel.Value"));
 		Assert.Contains("TUTORIAL:START:Decoration", run.Output);
 		run.Do("tap DirectorPopUpPresenter/view/Okay", "wait 3");
 		Assert.NotNull(run.Saved("tutorial/decoration"));

@@ -47,7 +47,7 @@ public class ShowTests
 
 		run.Do($"tap {Item}[1]/locked/unlockBtn_locked", "wait 1.5", $"tap {Item}/unlocked/toProfileBtn_unlocked", "wait 0.5");
 		Assert.Equal("UNLOCKED", run.Get(Show + "[1].status.Value").ToString());
-		Assert.Equal("TVShowProfilePresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+		Assert.Equal("TVShowProfilePresenter", run.Current);
 		Assert.Contains("\"Season 2\"", run.Do("show TVShowProfilePresenter/view/seasonTxt"));
 
 		var again = new GameRun(run.DataDir);
@@ -92,7 +92,7 @@ public class ShowTests
 		double income = Num(run, "Belvovia.PlayerPersistence.Instance.offlineIncome.Value");
 		Assert.InRange(income, 50 * 3600, 50 * 3660);
 		run.Do("tap CircleOfflinePresenter/view/ClaimButton", "wait 0.5");
-		Assert.Equal("OfflineCoinPresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+		Assert.Equal("OfflineCoinPresenter", run.Current);
 		double coin = Num(run, "Belvovia.PlayerPersistence.Instance.coin.Value"), exp = Num(run, "Belvovia.PlayerPersistence.Instance.TotalExp.Value");
 		run.Do("tap OfflineCoinPresenter/view/ClaimButton", "wait 0.5");
 		Assert.Equal(coin + income, Num(run, "Belvovia.PlayerPersistence.Instance.coin.Value"));

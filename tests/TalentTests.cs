@@ -15,9 +15,9 @@ public class TalentTests
 
 	static GameRun Academy(params string[] keys)
 	{
-		var run = new GameRun(GameRun.Seed(GameRun.PastTutorials.Concat(new[] { "player/directorLevel=13", "player/totaldirector=13" }).Concat(keys).ToArray()));
+		var run = GameRun.Veteran(new[] { "player/directorLevel=13", "player/totaldirector=13" }.Concat(keys).ToArray());
 		run.Do("wait 20", "tap PageSelectionView/Academy", "wait 1");
-		Assert.Equal("TalentTablePresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+		Assert.Equal("TalentTablePresenter", run.Current);
 		return run;
 	}
 
@@ -113,7 +113,7 @@ public class TalentTests
 		Assert.Equal("1", run.Saved("Achievement/ach_01/CurrentPoint"));
 		Assert.Equal("1", run.Saved("Achievement/ach_05/CurrentPoint"));
 		run.Do("tap EvolvePresenter[1]/view/okBtn", "wait 2");
-		Assert.Equal("TalentTablePresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+		Assert.Equal("TalentTablePresenter", run.Current);
 		Assert.Equal("5", run.Saved("player/starpoint"));
 		Assert.Equal("talent_001", run.Saved("talent/0/G2U_ID"));
 		Assert.Equal("1", run.Saved("talent/0/milestone"));
@@ -148,7 +148,7 @@ public class TalentTests
 	{
 		var run = Academy(Talent(0, "talent_009", 999, 9).Append("player/starpoint=7").ToArray());
 		run.Do($"tap {Item(0)}/toProfileBtn_hired");
-		Assert.Equal("TalentProfilePresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+		Assert.Equal("TalentProfilePresenter", run.Current);
 		run.Do("type TalentProfilePresenter/view/nameInput Bob");
 		Assert.Equal("Bob", run.Saved("talent/0/name"));
 		run.Do("type TalentProfilePresenter/view/nameInput");
@@ -156,9 +156,9 @@ public class TalentTests
 		Assert.Contains("[input \"Bob\"]", run.Do("show TalentProfilePresenter/view/nameInput"));
 
 		run.Do("tap TalentProfilePresenter/view/rebirthBtn");
-		Assert.Equal("RebirthPopUpPresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+		Assert.Equal("RebirthPopUpPresenter", run.Current);
 		run.Do("tap RebirthPopUpPresenter/view/ConfirmBtn", "wait 2");
-		Assert.Equal("TalentTablePresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+		Assert.Equal("TalentTablePresenter", run.Current);
 		Assert.Equal("57", run.Saved("player/starpoint")); // + World.rebirthStarReward 50
 		Assert.Equal("talent_000", run.Saved("talent/0/G2U_ID"));
 		Assert.Equal("0", run.Saved("talent/0/milestone"));
@@ -175,7 +175,7 @@ public class TalentTests
 		run.Do("tap TalentProfilePresenter/view/previousBtn", $"tap {Item(1)}/toProfileBtn_hired");
 		Assert.Contains("rebirthBtn  [button off]", run.Do("show TalentProfilePresenter/view/rebirthBtn"));
 		run.Do("tap TalentProfilePresenter/view/rebirthBtn");
-		Assert.Equal("TalentProfilePresenter", run.Get("Belvovia.FSM.Instance.current").GetType().Name);
+		Assert.Equal("TalentProfilePresenter", run.Current);
 	}
 
 	// A pause stops the game: a resume catches the training up by the world clock, and a paused hour pays the show's
