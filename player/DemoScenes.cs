@@ -47,7 +47,7 @@ namespace Player
         {
             var demo = new GameObject(name).AddComponent<T>();
             foreach (var m in typeof(T).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 0))
-                Child(demo.gameObject, m.Name).AddComponent<Button>().onClick.AddListener((UnityAction)m.CreateDelegate(typeof(UnityAction), demo));
+                Child(demo.gameObject, m.Name).AddComponent<Button>().onClick.AddListener(m.CreateDelegate<UnityAction>(demo));
             return demo;
         }
 

@@ -161,9 +161,9 @@ namespace Player
             selectStudio.studios = new System.Collections.Generic.List<Studio>(); // [HideInInspector], yet serialized: an empty list
             selectStudio.view = Child<SelectStudioView>(selectStudio, "view");
             selectStudio.view.itemViewList = Child<Transform>(selectStudio.view, "itemViewList");
-            var studioItems = Children<StudioItemView>(selectStudio.view.itemViewList, "StudioItemView", 3);
+            var studioItems = Children<StudioItemView>(selectStudio.view.itemViewList, "StudioItemView", studios.Length);
             selectStudio.studioEffectViewCollection = Child<Transform>(selectStudio, "studioEffectViewCollection");
-            var effectViews = Children<StudioEffectView>(selectStudio.studioEffectViewCollection, "StudioEffectView", 3);
+            var effectViews = Children<StudioEffectView>(selectStudio.studioEffectViewCollection, "StudioEffectView", studios.Length);
             var tapEffects = Find<TapEffectCollection>();
             tapEffects.studios = studios;
             tapEffects.myCanvas = Root<Canvas>();
@@ -365,7 +365,7 @@ namespace Player
             Find<CVNotifPresenter>().view = Children<CVNotifView>(Find<CVNotifPresenter>(), "view", 1);
             var mentors = Find<MentorPresenter>();
             mentors.mentors = Children<Mentor>(mentors, "Mentor", 3);
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < mentors.mentors.Length; i++)
             {
                 mentors.mentors[i].id = i.ToString();
                 mentors.mentors[i].ClaimBtn = Child<Button>(Child<Transform>(mentors.mentors[i], "claim"), "ClaimBtn");
@@ -377,8 +377,7 @@ namespace Player
             foreach (var t in new[] { typeof(LaunchingPresenter), typeof(TrophyPopUpPresenter), typeof(ResearchPopUpPresenter), typeof(PrestigePopUpPresenter),
                 typeof(Belvovia.PopUp.EvolvePresenter), typeof(DirectorPopUpPresenter) })
             {
-                var presenter = Find(t);
-                var view = View(presenter);
+                var view = View(Find(t));
                 view.GetType().GetField("popupContent").SetValue(view, Children<Transform>(view, "popupContent", 4).Select(c => c.gameObject).ToArray());
             }
             launching.claimBtn = launching.popupContent[3].AddComponent<Button>(); // the launching pop-up's last piece is its claim button
@@ -508,7 +507,7 @@ namespace Player
                     var type = field.FieldType.GetElementType();
                     var array = (Array)field.GetValue(view) ?? Array.CreateInstance(type, 2);
                     var element = Child<Transform>(box, name);
-                    array.SetValue(type == typeof(GameObject) ? element.gameObject : (object)element.gameObject.AddComponent(type), i);
+                    array.SetValue(type == typeof(GameObject) ? element.gameObject : element.gameObject.AddComponent(type), i);
                     field.SetValue(view, array);
                 }
             }

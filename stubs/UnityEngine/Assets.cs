@@ -142,9 +142,10 @@ namespace UnityEngine
             if (o == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
             {
                 Engine.assetDepth++;
-                try { o = new GameObject(name); Engine.BuildPrefab(path, (GameObject)o); } finally { Engine.assetDepth--; }
+                GameObject go;
+                try { o = go = new GameObject(name); Engine.BuildPrefab(path, go); } finally { Engine.assetDepth--; }
                 cache[path] = o;
-                return type == typeof(GameObject) ? o : ((GameObject)o).GetComponent(type) ?? AddTo((GameObject)o, type);
+                return type == typeof(GameObject) ? go : go.GetComponent(type) ?? AddTo(go, type);
             }
             if (o == null && type != typeof(Object) && !type.IsAbstract)
                 o = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Engine.New(type);
