@@ -103,11 +103,7 @@ namespace Belvovia
             {
                 PlayerPersistence.Instance.coin.Where(coin => coin >= talenttablePres.talents[0].EvolvePrice && talenttablePres.talents[0].isEvolvable.Value).Take(1).Subscribe(coin =>
                 {
-                    if (coin >= talenttablePres.talents[0].EvolvePrice && talenttablePres.talents[0].isEvolvable.Value)
-                    {
-                        disposableCheck.Clear();
-                        startEvoTutorial (0, false);
-                    }
+                    startEvoTutorial (0, false);
                 }).AddTo(disposableCheck);
 
             }
@@ -120,10 +116,7 @@ namespace Belvovia
                     {
                         PlayerPersistence.Instance.coin.Where(coin => coin >= talenttablePres.talents[1].EvolvePrice && talenttablePres.talents[1].isEvolvable.Value).Take(1).Subscribe(coin =>
                             {
-                                if (coin >= talenttablePres.talents [1].EvolvePrice && talenttablePres.talents [1].isEvolvable.Value) {
-                                    disposableCheck.Clear ();
-                                    startEvoTutorial (1, true);
-                                }
+                                startEvoTutorial (1, true);
                             }).AddTo (disposableCheck);
                     }
                     else
